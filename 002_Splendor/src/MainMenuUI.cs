@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using BaseUI;
+using Managers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Splendor
+{
+    /// <summary>
+    /// Main menu screen; wires the start and chapter buttons when the UI is initialised.
+    /// </summary>
+    public class MainMenuUI : AbstractUI
+    {
+        [SerializeField] private BaseBtn startGameBtn;
+        [SerializeField] private BaseBtn chapterBtn;
+
+        public override void Init0(Dictionary<string, object> param)
+        {
+            startGameBtn.AddClickListener(StartGame);
+            chapterBtn.AddClickListener(ChooseChapter);
+        }
+
+        private void StartGame()
+        {
+            // Opens the game start screen with a scale-in intro; the two trailing flags are passed
+            // through to the UI manager as they stand.
+            UIManager.GetInst()
+                .CreateUI<GameStartUI>(new GameStartUIFactory(), null, UIIntroType.ScaleShow, true, true);
+        }
+
+        private void ChooseChapter()
+        {
+            UIManager.GetInst().CreateUI<ChapterUI>(new ChapterUIFactory(), null);
+        }
+    }
+}

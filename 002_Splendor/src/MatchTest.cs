@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Google.Protobuf;
+using Managers;
+using Nice.Proto;
+
+namespace Splendor
+{
+    /// <summary>
+    /// Test scene that logs in, requests a match and loads GameScene when the server announces the
+    /// start.
+    /// </summary>
+    public class MatchTest : SceneLoader
+    {
+        protected override void OnLoadFinish0(Dictionary<string, object> param)
+        {
+            NetManager.WriteProto(MsgId.TaplogInReq, new TapLoginReq(), LoginFinish);
+        }
+
+        /// <summary>
+        /// The listener must be registered before StartGameReq is sent, or a fast StartGameNotify
+        /// could arrive unheard.
+        /// </summary>
+        void LoginFinish(ServerMessage serverMessage)
+        {
+            EventManager.GetInst().ListenNetEvent(gameObject, MsgId.StartGameNotify, StartGameNotify.Parser, msg =>
+            {
+                // Stage 103 is fixed here; the notify payload itself is ignored.
+                LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>
+                {
+                    {"stageId", 103}
+                });
+            });
+            NetManager.WriteProto(MsgId.StartGameReq, new StartGameReq());
+        }
+    }
+}

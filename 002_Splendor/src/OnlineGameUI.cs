@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using BaseUI;
+using Google.Protobuf;
+using Managers;
+using Nice.Proto;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Splendor
+{
+    /// <summary>
+    /// Room lobby; the master sees start and kick, everyone else sees ready.
+    /// </summary>
+    public class OnlineGameUI : AbstractUI
+    {
+        [SerializeField] private List<RoomPlayerItem> playerItems;
+        [SerializeField] private BaseBtn startBtn;
+        [SerializeField] private Button backBtn;
+        [SerializeField] private BaseBtn readyBtn;
+
+        private bool ready = false;
+        private int masterId;
+
+        public override void Init0(Dictionary<string, object> param)
+        {
+            // Expects "roomInfoNotify"; a missing or wrong value throws on use.
+            RoomInfoNotify roomInfoNotify = param["roomInfoNotify"] as RoomInfoNotify;
+            int playerId = (int)DataManager.GetInst().FindCacheData("playerId");
+            masterId = roomInfoNotify.Info.MasterId;
+            startBtn.gameObject.SetActive(roomInfoNotify.Info.MasterId == playerId);
+            readyBtn.gameObject.SetActive(!(roomInfoNotify.Info.MasterId == playerId));
+            // Start is disabled until a later room change passes CheckAllReady.
+            startBtn.ChangeStatus(BtnStatus.Disable);
+
+            foreach (var item in playerItems)
+            {
+                item.Init(param);
+            }
+
+            foreach (var player in roomInfoNotify.Info.PlayerInfos)
+            {
+                // Idx is used directly as the seat index; a value outside playerItems throws.
+                playerItems[player.Idx].SetPlayerInfo(Splendor.GamePlayerInfo.ParseProto(player), false);
+                if (masterId == playerId)
+                {
+                    // The master can kick everyone but themselves.
+                    playerItems[player.Idx].ChangeCanKick(roomInfoNotify.Info.MasterId != player.PlayerInfo.PlayerId);
+                }
+            }
+
+            EventManager.GetInst().ListenEvent(gameObject, EventConst.RoomItemKickPlayer, kickParam =>
+            {
+                int idx = (int)kickParam["idx"];
+                NetManager.WriteProto((int)ProtoMessageID.RoomKickReq, new RoomKickReq()
+                {
+                    Idx = idx
+                });
+            });
+
+
+            startBtn.AddClickListener(() => { StartGame(); });
+
+            backBtn.onClick.AddListener(() =>
+            {
+                // The leave request is sent without waiting for a reply before the lobby closes.
+                NetManager.WriteProto((int)ProtoMessageID.RoomLeaveReq, new EmptyReq());
+                UIManager.GetInst().CloseUI(UIOutroType.ScaleHide);
+            });
+            EventManager.GetInst().ListenNetEvent(gameObject,
+                (int)ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, PlayerInfoChange);
+            readyBtn.AddClickListener(ChangeReady);
+            EventManager.GetInst().ListenNetEvent(gameObject, (int)ProtoMessageID.StartGameNotify, StartGameNotify.Parser,
+                EnterGame);
+        }
+
+        private void EnterGame(IMessage msg)
+        {
+            StartGameNotify notify = (StartGameNotify)msg;
+            GameInfo gameInfo = notify.GameInfo;
+            List<Nice.Proto.GamePlayerInfo> playerList = new List<Nice.Proto.GamePlayerInfo>(gameInfo.Players.Values);
+            LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>()
+            {
+                { "playerInfos", playerList },
+                { "gameType", (int)GameType.Online },
+            });
+        }
+
+        private void ChangeReady()
+        {
+            ready = !ready;
+            // Label flips with local state before the server confirms.
+            readyBtn.ChangeTxt(ready ? "取消准备" : "准备");
+            NetManager.WriteProto((int)ProtoMessageID.RoomReadyReq, new RoomReadyReq()
+            {
+                Ready = ready,
+            });
+        }
+
+        /// <summary>
+        /// Stops at the first unready seat; with all ready, more than one occupied seat is needed
+        /// to enable start.
+        /// </summary>
+        private void CheckAllReady()
+        {
+            bool enableStart = true;
+            int actualPlayer = 0;
+            foreach (var item in playerItems)
+            {
+                if (!item.IsReady())
+                {
+                    enableStart = false;
+                    break;
+                }
+
+                if (item.HavePlayer)
+                {
+                    actualPlayer++;
+                }
+            }
+
+            startBtn.ChangeStatus(enableStart && actualPlayer > 1 ? BtnStatus.Highlight : BtnStatus.Disable);
+        }
+
+        /// <summary>
+        /// Switches this client to master controls, e.g. after the old master leaves.
+        /// </summary>
+        private void currentPlayerToMaster()
+        {
+            startBtn.gameObject.SetActive(true);
+            readyBtn.gameObject.SetActive(false);
+            CheckAllReady();
+        }
+
+        private void PlayerInfoChange(IMessage msg)
+        {
+            RoomChangeInfo changeInfo = msg as RoomChangeInfo;
+            int idx = changeInfo.Idx;
+            int changePlayerId = changeInfo.PlayerId;
+            int playerId = (int)DataManager.GetInst().FindCacheData("playerId");
+            // Types 1 and 3 add or update a seat; every other type counts as a removal.
+            if (changeInfo.Type == 1 || changeInfo.Type == 3)
+            {
+                if (changeInfo.IsMaster)
+                {
+                    masterId = changeInfo.PlayerId;
+                }
+
+                playerItems[idx].SetPlayerInfo(Splendor.GamePlayerInfo.ParseProto(changeInfo.PlayerInfo), false);
+                if (masterId == playerId)
+                {
+                    currentPlayerToMaster();
+                    // Kick rights are set only on the changed seat.
+                    playerItems[idx].ChangeCanKick(masterId != changeInfo.PlayerInfo.PlayerInfo.PlayerId);
+                }
+            }
+            else
+            {
+                // A removal naming this player means this client was kicked.
+                if (playerId == changePlayerId)
+                {
+                    UIManager.GetInst().ShowTipInfo("您被踢出房间.");
+                    UIManager.GetInst().CloseUI(UIOutroType.ScaleHide);
+                }
+                else
+                {
+                    playerItems[idx].ChangeToEmpty();
+                }
+            }
+
+            // Runs on every change, including after this client's lobby closed from a kick.
+            CheckAllReady();
+        }
+
+        private void StartGame()
+        {
+            NetManager.WriteProto((int)ProtoMessageID.StartGameReq, new StartGameReq());
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using Managers;
+using Nice.Proto;
+using UnityEngine;
+
+namespace Splendor
+{
+    /// <summary>
+    /// Test scene that replays the first locally saved replay id.
+    /// </summary>
+    public class ReplayGameTest : SceneLoader
+    {
+        protected override void OnLoadFinish0(Dictionary<string, object> param)
+        {
+            var localReplay = new LocalReplay();
+            DataManager.GetInst().Load(typeof(LocalReplay), LocalReplay.Parser, ref localReplay);
+            Debug.Log(localReplay);
+            // The break after the first load means only the first id is ever used; with no saved
+            // ids nothing loads.
+            foreach (var repId in localReplay.RepId)
+            {
+                LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>()
+                {
+                    {"stageId", 0},
+                    {"gameType", 3},
+                    {"replayId", repId}
+                });
+                break;
+            }
+        }
+    }
+}
