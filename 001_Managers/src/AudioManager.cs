@@ -207,7 +207,7 @@ public class AudioManager : IManager
         /// </summary>
         public void PlaySoundByPath(string path, string name, GameObject parent)
         {
-            AudioObject clip = ObjectPoolManager.GetInst().GetAudio(path, name, parent);
+            AudioSource clip = ObjectPoolManager.GetInst().GetAudio(path, name, parent);
             clip?.Play();
         }
      

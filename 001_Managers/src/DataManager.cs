@@ -44,7 +44,7 @@ namespace Managers
         public void LoginGuest(UnityAction<int> callback)
         {
             int guestId = PlayerPrefs.GetInt(GUEST_PLAYER_ID);
-            NetManager.WriteProto((int)RequestCode.GuestLogin,
+            NetManager.WriteProto(ProtoMessageID.GuestLogin,
                             new GuestLoginReq { GuestId = guestId },
                             msg =>
                             {
@@ -192,6 +192,39 @@ namespace Managers
             int id = (int)GameManager.GetDataManager().FindCacheData(CACHE_PLAYER_ID);
             Load(id.ToString(), type, parser, ref outData);
 
+        }
+
+        /// <summary>
+        /// Returns the stored record, or the default (saved as the record) when there is none. The
+        /// bool's meaning is not known; every caller passes false.
+        /// </summary>
+        public T Load<T>(string name, Type type, MessageParser parser, T defaultValue, bool _) where T : IMessage
+        {
+            Load(name, type, parser, ref defaultValue);
+            return defaultValue;
+        }
+
+        /// <summary>
+        /// Reads the current player's record; false when there is none.
+        /// </summary>
+        public bool LoadLocal<T>(out T outData) where T : IMessage<T>, new()
+        {
+            int id = (int)FindCacheData(CACHE_PLAYER_ID);
+            return LoadLocal(id.ToString(), out outData);
+        }
+
+        /// <summary>
+        /// Reads the record stored under name; false when there is none.
+        /// </summary>
+        public bool LoadLocal<T>(string name, out T outData) where T : IMessage<T>, new()
+        {
+            outData = new T();
+            if (!HaveRecord(name, typeof(T)))
+            {
+                return false;
+            }
+            Load(name, typeof(T), outData.Descriptor.Parser, ref outData);
+            return true;
         }
 
 

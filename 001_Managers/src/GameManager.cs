@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Nice.Proto;
-using Storage;
 using UnityEngine;
 using BaseUI;
 using UnityEngine.Analytics;
@@ -268,7 +267,6 @@ namespace Managers
             // waitCount 0 means OnReconnectSucc runs on every reconnect, not just the first one.
             EventManager.GetInst()
                 .ListenEvent(this, (int) EventType.ReconnectSucc, OnReconnectSucc, 0);
-            UIManager.GetInst().DoOnHotupdateStatusChange(true, 3000);
         }
 
         private void OnReconnectSucc(Dictionary<string, object> param)
@@ -279,7 +277,7 @@ namespace Managers
             Util.LogUtil.Log("OnReconnectSucc()...", "GameManager");
             if (playerId > 0)
             {
-                NetManager.WriteProto((int) EventType.ReconnectReq, new ReconnectReq() {PlayerId = playerId});
+                NetManager.WriteProto(ProtoMessageID.ReconnectReq, new ReconnectReq() {PlayerId = playerId});
             }
         }
 

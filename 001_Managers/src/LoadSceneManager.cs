@@ -8,7 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Util;
 using Action = Configs.Action;
-using EventType = Configs.EventType;
 
 namespace Managers
 {
@@ -74,7 +73,7 @@ namespace Managers
             {
                 if (!string.IsNullOrEmpty(currentScene.initerPath))
                 {
-                    GameObjectManager.CreateGameObjectInstance<SceneLoader>(currentScene.initerPath,currentScene.initerName).LoadScene(param);
+                    GameObjectManager.CreateGameObjectInstance<SceneLoader>(currentScene.initerPath,currentScene.initerName,null).LoadScene(param);
                 }
             }, new List<LoadingTask>
             {

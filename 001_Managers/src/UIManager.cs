@@ -165,7 +165,7 @@ namespace Managers
             }
         }
 
-        public void PushPopup<T>(UIFactory factory, Dictionary<string, object> param = null, PopupAniType aniType = PopupAniType.None) where T : BasePopup
+        public T PushPopup<T>(UIFactory factory, Dictionary<string, object> param = null, PopupAniType aniType = PopupAniType.None) where T : BasePopup
         {
             AudioManager.GetInst().PlaySound(SoundType.openPopup);
             T popup = CreateUIItem<T>(factory.AssetPath(), factory.UIName(), UIRoot, param, false);
@@ -208,6 +208,7 @@ namespace Managers
             }
             popupStack.Add(popup);
             GameManager.GetEventManager().DispatchEvent(108, null);
+            return popup;
         }
 
         public void ChangeLocalization()

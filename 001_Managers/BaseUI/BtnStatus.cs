@@ -1,0 +1,8 @@
+namespace BaseUI
+{
+    public enum BtnStatus
+    {
+        Highlight,
+        Disable
+    }
+}

@@ -1,0 +1,10 @@
+namespace BaseUI
+{
+    public enum PopupAniType
+    {
+        None,
+        Bottom,
+        BottomAndScale,
+        ZoomIn
+    }
+}

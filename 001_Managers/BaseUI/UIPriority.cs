@@ -1,0 +1,7 @@
+namespace BaseUI
+{
+    public static class UIPriority
+    {
+        public const int Animation = 1;
+    }
+}

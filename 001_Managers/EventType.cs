@@ -1,0 +1,17 @@
+namespace Managers
+{
+    /// <summary>
+    /// The event ids the Managers files name, each the GameEventType id of the same purpose.
+    /// </summary>
+    public static class EventType
+    {
+        public const int UIEvenet = GameEventType.UIEvent;
+        public const int StartGame = GameEventType.LoginFinish;
+        public const int ReleaseAbFinish = GameEventType.AbReleaseFinish;
+        public const int ManagerInit = GameEventType.ManagerPerLoadFinish;
+        public const int ManagerInit2 = GameEventType.ManagerLoadFinish;
+        public const int NetEvent = GameEventType.ReceiveMsg;
+        public const int ReconnectSucc = GameEventType.ReconnectSucc;
+        public const int GuideFinish = GameEventType.GUIDE_FINISH;
+    }
+}
