@@ -23,7 +23,7 @@ namespace Splendor
             {
                 // Times the exit and scene load together.
                 TimeRecorder.CreateRecord("EndPopup");
-                EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.ExitGame);
+                EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.CliExitGameUi);
                 LoadSceneManager.GetInst().LoadScene("MainScene");
                 TimeRecorder.RecordEnd("EndPopup");
             });
@@ -78,9 +78,9 @@ namespace Splendor
             bodyRect.sizeDelta = new Vector2(bodyRect.sizeDelta.x, contentRect.rect.height + 100);
 
             // The task reward is only granted for first place, and never in quick game mode.
-            if (PlayerRank == 0 && gameType != (int) FoodEnum.QuickGameMode)
+            if (PlayerRank == 0 && gameType != (int) GameType.Online)
             {
-                GlobalEventManager.GetInst().PushLocalEvent(GlobalEventType.MainTaskCompleted, new (){
+                GlobalEventManager.GetInst().PushLocalEvent(GlobalEventType.addExp, new (){
                     {"exp", 10}
                 });            
             }

@@ -29,8 +29,8 @@ namespace Splendor
             {
                 // The exit message goes first, then local listeners are told, then the scene
                 // changes.
-                NetManager.WriteProto((int)MsgOption.CltSvrExitGame, new EmptyReq());
-                EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.ExitGame);
+                NetManager.WriteProto((int)ProtoMessageID.CltSvrExitGame, new EmptyReq());
+                EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.CliExitGameUi);
                 LoadSceneManager.GetInst().LoadScene("MainScene");
             });
         }

@@ -73,7 +73,7 @@ namespace Splendor
             if (foodElementConfig.canOperate && canClick)
             {
                 AudioManager.GetInst().PlaySoundByPath("gameaudios.ab", "PickElement", gameObject);
-                EventManager.GetInst().DispatchEvent((int) SplendorGameEvent.PickFoodElement, new (){
+                EventManager.GetInst().DispatchEvent((int) SplendorGameEvent.CliClickFoodElement, new (){
                     {"foodElement", this}
                 });
             }

@@ -199,7 +199,7 @@ namespace Splendor
         {
             if (_isSelf)
             {
-                if (GetUi<SplendorGameUI>().GameType != ConfigEnums.GroupType.Replay)
+                if (GetUi<SplendorGameUI>().GameType != GameType.Replay)
                 {
                     SelfStoreCard();
                 }

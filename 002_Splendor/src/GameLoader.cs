@@ -3,7 +3,6 @@ using BaseUI;
 using Configs;
 using Managers;
 using Nice.Proto;
-using Utils;
 
 namespace Splendor
 {

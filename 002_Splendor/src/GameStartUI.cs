@@ -33,7 +33,7 @@ namespace Splendor
 
         public override void Init0(Dictionary<string, object> param)
         {
-            NetManager.WriteProto((int) NetProtoIdEnum.TapLoginReq, new TapLoginReq());
+            NetManager.WriteProto((int) ProtoMessageID.TapLoginReq, new TapLoginReq());
             areas = new GameObject[3];
             areas[0] = btns;
             areas[1] = singleArea;
@@ -61,7 +61,7 @@ namespace Splendor
                         }
                     });
                 });
-                Managers.NetManager.WriteProto((int)NetProtoIdEnum.ExchangeStartGame, new StartGameReq());
+                Managers.NetManager.WriteProto((int)ProtoMessageID.StartGameReq, new StartGameReq());
             });
         }
 

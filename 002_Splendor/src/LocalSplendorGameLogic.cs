@@ -89,7 +89,7 @@ namespace Splendor {
                 nobleIdx = nobleIdx,
                 score = player.Score
             };
-            BroadcastGameNotify((int)MessageId.MSG_ID_PICK_NOBLE_NOTIFY, dto);
+            BroadcastGameNotify((int)SplendorGameEvent.SvrPickNoble, dto);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Splendor {
                     // Only winType 1 sets GAME_END. RoundEndStatus reads this flag, so the game
                     // stops only after the current round finishes.
                     Payloads[LogicPayloads.GAME_END] = true;
-                    BroadcastGameNotify((int)MessageId.MSG_ID_GAME_END, new GameEndRoundDTO());
+                    BroadcastGameNotify((int)SplendorGameEvent.SvrGameEndRound, new GameEndRoundDTO());
                     return true;
                 }
 
@@ -169,7 +169,7 @@ namespace Splendor {
             Log($"logic playerId {playerId} change to {status.GetType()}");
             currentStatus?.Exit(this);
             status.Enter(this);
-            EventManager.GetInst().DispatchEvent((int)EventId.EVENT_ID_GAME_STATUS_CHANGE, new Dictionary<string, object>() {
+            EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.SvrGameStatusChange, new Dictionary<string, object>() {
                 { "gameStatusName", status.GetType().Name }
             });
             currentStatus = status;
@@ -255,9 +255,9 @@ namespace Splendor {
             Dictionary<int, int> eleNums = new Dictionary<int, int>();
             // Reserving grants one gold only while the bank still has gold. An empty bank leaves
             // foodElementIds and eleNums empty.
-            if (Game.FoodElements[(int)FoodElement.Gold] != 0) {
-                foodElementIds.Add((int)FoodElement.Gold);
-                eleNums[(int)FoodElement.Gold] = AddElementToPlayer(playerId, (int)FoodElement.Gold);
+            if (Game.FoodElements[6] != 0) {
+                foodElementIds.Add(6);
+                eleNums[6] = AddElementToPlayer(playerId, 6);
             }
 
             dto.playerId = playerId;
@@ -268,7 +268,7 @@ namespace Splendor {
             dto.eleNums = eleNums;
             dto.storeIdx = storeIdx;
 
-            BroadcastGameNotify((int)MessageId.MSG_ID_STORE_HAND_CARD_NOTIFY, dto);
+            BroadcastGameNotify((int)SplendorGameEvent.SvrStoreFoodFromBoard, dto);
         }
 
         int EmptyStoreIdx(GamePlayerInfo playerInfo) {
@@ -361,7 +361,7 @@ namespace Splendor {
                 dto.score = player.Score;
             }
 
-            BroadcastGameNotify((int)MessageId.MSG_ID_BUY_FOOD_FROM_BOARD_NOTIFY, dto);
+            BroadcastGameNotify((int)SplendorGameEvent.SvrBuyFoodFromBoard, dto);
             CheckEnd(playerId);
         }
 

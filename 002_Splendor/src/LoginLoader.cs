@@ -21,7 +21,7 @@ namespace Splendor
             {
                 LogUtil.Log(name, "LoginLoader");
             }
-            UIManager.GetInst().CreateUI<LoginUI>(new LoginUIFactory(), new Dictionary<string, object>(), UIIntroType.SlideUp);
+            UIManager.GetInst().CreateUI<LoginUI>(new LoginUIFactory(), new Dictionary<string, object>(), UIIntroType.Move);
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace Splendor
             int guestPlayerId = DataManager.GetInst().GetLocalDataInt("guestPlayerId");
             if (NetManager.Connected())
             {
-                NetManager.WriteProto((int)NetProtoIdEnum.TapLoginReq, new TapLoginReq {                 
+                NetManager.WriteProto((int)ProtoMessageID.TapLoginReq, new TapLoginReq {                 
                     PlayerId = guestPlayerId,
                     Name = playerName
                 }, (msg) => {
@@ -103,7 +103,7 @@ namespace Splendor
 
         private void ToMainMenuScene(int playerId)
         {
-            var defaultPlayer = new PlayerInfo
+            var defaultPlayer = new Nice.Proto.PlayerInfo
             {
                 PlayerId = playerId,
                 PlayerName = playerName,
@@ -112,11 +112,11 @@ namespace Splendor
                 Exp = 0,
                 GuideId = 0
             };
-            UIManager.GetInst().CloseUI(UIOutroType.SideDownDestroy);
-            var playerInfo = (PlayerInfo)DataManager.GetInst().Load(
+            UIManager.GetInst().CloseUI(UIOutroType.Move);
+            var playerInfo = (Nice.Proto.PlayerInfo)DataManager.GetInst().Load(
                 "0", 
-                typeof(PlayerInfo), 
-                PlayerInfo.Parser, 
+                typeof(Nice.Proto.PlayerInfo), 
+                Nice.Proto.PlayerInfo.Parser, 
                 defaultPlayer,
                 false);
             // The saved player id is replaced only when the server gave a non-zero id that
@@ -129,7 +129,7 @@ namespace Splendor
             var playerInfoData = Splendor.PlayerInfo.ParseProto(playerInfo);
             DataManager.GetInst().PutCacheData("playerInfo", playerInfoData);
             DataManager.GetInst().PutCacheData("playerId", playerInfoData.PlayerId);
-            UIManager.GetInst().CreateUI<SplendorMainMenu>(new SplendorMainMenuFactory(), new Dictionary<string, object> { { "playerInfo", playerInfoData } }, UIIntroType.SlideUp);
+            UIManager.GetInst().CreateUI<SplendorMainMenu>(new SplendorMainMenuFactory(), new Dictionary<string, object> { { "playerInfo", playerInfoData } }, UIIntroType.Move);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Splendor
         protected override void OnLoadFinish0(Dictionary<string, object> param)
         {
             LogUtil.Log("update 5", "MainMenuLoader");
-            var defaultPlayer = new PlayerInfo
+            var defaultPlayer = new Nice.Proto.PlayerInfo
             {
                 PlayerId = 0,
                 PlayerName = "guest",
@@ -26,15 +26,15 @@ namespace Splendor
                 Exp = 0,
                 GuideId = 0
             };
-            var playerInfo = (PlayerInfo)DataManager.GetInst().Load(
+            var playerInfo = (Nice.Proto.PlayerInfo)DataManager.GetInst().Load(
                 "0",
-                typeof(PlayerInfo),
-                PlayerInfo.Parser,
+                typeof(Nice.Proto.PlayerInfo),
+                Nice.Proto.PlayerInfo.Parser,
                 defaultPlayer,
                 false);
             var playerInfoData = Splendor.PlayerInfo.ParseProto(playerInfo);
             DataManager.GetInst().PutCacheData("playerInfo", playerInfoData);
-            UIManager.GetInst().CreateUI<SplendorMainMenu>(new SplendorMainMenuFactory(), new Dictionary<string, object> { { "playerInfo", playerInfoData } }, UIIntroType.SlideUp);
+            UIManager.GetInst().CreateUI<SplendorMainMenu>(new SplendorMainMenuFactory(), new Dictionary<string, object> { { "playerInfo", playerInfoData } }, UIIntroType.Move);
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace Splendor
             // Opens the game start screen with a scale-in intro; the two trailing flags are passed
             // through to the UI manager as they stand.
             UIManager.GetInst()
-                .CreateUI<GameStartUI>(new GameStartUIFactory(), null, UIIntroType.ScaleShow, true, true);
+                .CreateUI<GameStartUI>(new GameStartUIFactory(), null, UIIntroType.None, true, true);
         }
 
         private void ChooseChapter()

@@ -60,7 +60,7 @@ namespace Splendor
             }
 
             // Going offline closes every popup, this one included.
-            EventManager.GetInst().ListenEvent(this, EventConst.Offline, OnOffline, -1, null, 100);
+            EventManager.GetInst().ListenEvent(this, GameEventType.Offline, OnOffline, -1, null, 100);
         }
 
         private void OnOffline(Dictionary<string, object> param)

@@ -13,7 +13,7 @@ namespace Splendor
     {
         protected override void OnLoadFinish0(Dictionary<string, object> param)
         {
-            NetManager.WriteProto(MsgId.TaplogInReq, new TapLoginReq(), LoginFinish);
+            NetManager.WriteProto(ProtoMessageID.TapLoginReq, new TapLoginReq(), LoginFinish);
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Splendor
         /// </summary>
         void LoginFinish(ServerMessage serverMessage)
         {
-            EventManager.GetInst().ListenNetEvent(gameObject, MsgId.StartGameNotify, StartGameNotify.Parser, msg =>
+            EventManager.GetInst().ListenNetEvent(gameObject, ProtoMessageID.StartGameNotify, StartGameNotify.Parser, msg =>
             {
                 // Stage 103 is fixed here; the notify payload itself is ignored.
                 LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>
@@ -30,7 +30,7 @@ namespace Splendor
                     {"stageId", 103}
                 });
             });
-            NetManager.WriteProto(MsgId.StartGameReq, new StartGameReq());
+            NetManager.WriteProto(ProtoMessageID.StartGameReq, new StartGameReq());
         }
     }
 }

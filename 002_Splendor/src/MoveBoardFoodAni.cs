@@ -36,7 +36,7 @@ namespace Splendor
             Vector3 endPos;
             if (_isSelf)
             {
-                if (ui.GameType != ConfigEnums.GroupType.Replay)
+                if (ui.GameType != GameType.Replay)
                 {
                     // 移除已经存储的食物卡
                     if (_foodStatus == 3)

@@ -50,7 +50,7 @@ namespace Splendor
             {
                 if (CanClick)
                 {
-                    EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.PickNoble, new (){
+                    EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.CliClickNoble, new (){
                         {"nobleIdx", NobleIdx}
                     });
                 }

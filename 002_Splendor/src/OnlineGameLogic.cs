@@ -14,27 +14,27 @@ namespace Splendor {
 
         public override void InitGame(GameStartType startType, SplendorGameInfo splendorGame, GamePlayerInfo selfInfo) {
             listener = new GameObject("OnlineGameLogic");
-            EventManager.GetInst().ListenNetEvent(listener, (int)MessageId.MSG_ID_GAME_LOGIC_BROADCAST_INFO,
+            EventManager.GetInst().ListenNetEvent(listener, (int)ProtoMessageID.GameLogicBroadcastInfo,
                 GameLogicBroadcastInfo.Parser,
                 OnGameLogicBroadcast);
             // For LocalSignal it tells the server it is ready and waits for broadcasts. Otherwise
             // it replays the supplied GameInfo to the UI right away and announces the current
             // operator.
-            if (startType.GameType == GameType.LocalSignal
+            if (startType.GameType == GameType.Online
                 ) {
-                NetManager.WriteProto((int)MessageId.MSG_ID_GAME_START_READY, new EmptyReq());
+                NetManager.WriteProto((int)ProtoMessageID.GameStartReady, new EmptyReq());
             }
             else {
                 GameInfoDTO gameInfoDto = new GameInfoDTO { gameInfo = startType.GameInfo };
-                BroadcastGameNotify((int)MessageId.MSG_ID_GAME_INIT_NOTIFY, gameInfoDto);
+                BroadcastGameNotify((int)SplendorGameEvent.SvrGameStart, gameInfoDto);
                 PlayerStartOperateDTO operate = new PlayerStartOperateDTO() {
                     playerId = startType.GameInfo.OperatePlayerId
                 };
-                BroadcastGameNotify((int)MessageId.MSG_ID_PLAYER_START_OPERATE, operate);
+                BroadcastGameNotify((int)SplendorGameEvent.SvrPlayerStartOperate, operate);
             }
 
             // Destroying the listener object on module quit is how the net listener is dropped.
-            EventManager.GetInst().ListenEvent(listener, (int)EventId.EVENT_ID_GAME_MODULE_QUIT, (msg) => {
+            EventManager.GetInst().ListenEvent(listener, (int)SplendorGameEvent.CliExitGameUi, (msg) => {
                     GameObjectManager.DestroyGameObject(listener);
                 }
             );
@@ -52,7 +52,7 @@ namespace Splendor {
 
         public override void PlayerOperator(Dictionary<string, object> param) {
             var operateDto = SplendorGameUtil.ParsePlayerOperateFromMap(param);
-            NetManager.WriteProto((int)MessageId.MSG_ID_PLAYER_OPERATE_REQ, operateDto);
+            NetManager.WriteProto((int)ProtoMessageID.PlayerOperateReq, operateDto);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace Splendor
                 }
             }
 
-            EventManager.GetInst().ListenEvent(gameObject, EventConst.RoomItemKickPlayer, kickParam =>
+            EventManager.GetInst().ListenEvent(gameObject, SplendorGameEvent.ClickKickPlayer, kickParam =>
             {
                 int idx = (int)kickParam["idx"];
                 NetManager.WriteProto((int)ProtoMessageID.RoomKickReq, new RoomKickReq()
@@ -64,7 +64,7 @@ namespace Splendor
             {
                 // The leave request is sent without waiting for a reply before the lobby closes.
                 NetManager.WriteProto((int)ProtoMessageID.RoomLeaveReq, new EmptyReq());
-                UIManager.GetInst().CloseUI(UIOutroType.ScaleHide);
+                UIManager.GetInst().CloseUI(UIOutroType.None);
             });
             EventManager.GetInst().ListenNetEvent(gameObject,
                 (int)ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, PlayerInfoChange);
@@ -159,7 +159,7 @@ namespace Splendor
                 if (playerId == changePlayerId)
                 {
                     UIManager.GetInst().ShowTipInfo("您被踢出房间.");
-                    UIManager.GetInst().CloseUI(UIOutroType.ScaleHide);
+                    UIManager.GetInst().CloseUI(UIOutroType.None);
                 }
                 else
                 {

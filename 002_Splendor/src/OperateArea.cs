@@ -119,8 +119,8 @@ namespace Splendor
         public void ShowFoodOperArea(bool canStore, bool canBuy)
         {
             foodOperArea.gameObject.SetActive(true);
-            storeBtn.ChangeStatus(canStore ? BtnStatus.NORMAL : BtnStatus.NOT_CLICK);
-            buyBtn.ChangeStatus(canBuy ? BtnStatus.NORMAL : BtnStatus.NOT_CLICK);
+            storeBtn.ChangeStatus(canStore ? BtnStatus.Highlight : BtnStatus.Disable);
+            buyBtn.ChangeStatus(canBuy ? BtnStatus.Highlight : BtnStatus.Disable);
         }
 
         public void HideFoodOperArea()

@@ -37,7 +37,7 @@ namespace Splendor
                 endPos = ui.GetPlayerArea().PlayerPos(_playerId);
             }
             List<FoodElement> elements;
-            if (_isSelf && ui.GameType != ConfigEnums.GroupType.Replay)
+            if (_isSelf && ui.GameType != GameType.Replay)
             {
                 // Copy the list before clearing it, so the tokens stay reachable once the payload
                 // list is emptied.

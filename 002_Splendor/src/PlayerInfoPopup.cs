@@ -52,7 +52,7 @@ namespace Splendor
             avatar.image.sprite =
                 GameObjectManager.LoadSprite("avatar.ab", playerInfo.Avatar);
             // Avatar picks arrive as events from the avatar popup.
-            EventManager.GetInst().ListenEvent(this, EventConst.PickAvatar, OnPickAvatar);
+            EventManager.GetInst().ListenEvent(this, GameEventType.AvatarChanged, OnPickAvatar);
         }
 
         private void SaveInfo()
@@ -63,7 +63,7 @@ namespace Splendor
             playerInfo.PlayerName = nameInput.text;
             playerInfo.Avatar = avatarPath;
             DataManager.GetInst().Save(Constant.PlayerInfoTableId, playerInfo.BuildProto());
-            EventManager.GetInst().DispatchEvent(EventConst.ChangeNameAndAvatar,
+            EventManager.GetInst().DispatchEvent(GameEventType.PlayerNameChanged,
                 new Dictionary<string, object>()
                 {
                     { "playerName", playerInfo.PlayerName }
@@ -77,10 +77,10 @@ namespace Splendor
             if (!NetManager.WriteProto((int)ProtoMessageID.ChangePlayerInfoReq, req))
             {
                 DataManager.GetInst()
-                    .SetLocalData(Constant.NeedSyncPlayerInfo, Constant.NeedSyncPlayerInfoTrue);
+                    .SetLocalData(DataManager.LOCAL_NEED_SYNC_PLAYER_INFO, "1");
             }
 
-            UIManager.GetInst().ClosePopup(this, PopupAniType.Scale);
+            UIManager.GetInst().ClosePopup(this, PopupAniType.ZoomIn);
         }
 
         private void OnPickAvatar(Dictionary<string, object> param)

@@ -24,7 +24,7 @@ namespace Splendor {
             PlayerStartOperateDTO operate = new PlayerStartOperateDTO() {
                 playerId = playerId
             };
-            logic.BroadcastGameNotify((int)MessageId.MSG_ID_PLAYER_START_OPERATE, operate);
+            logic.BroadcastGameNotify((int)SplendorGameEvent.SvrPlayerStartOperate, operate);
         }
 
         public override void PlayerOperator(LocalSplendorGameLogic logic, Dictionary<string, object> param) {
@@ -47,7 +47,7 @@ namespace Splendor {
                 }
 
                 dto.playerId = playerId;
-                logic.BroadcastGameNotify((int)MessageId.MSG_ID_PICK_FOOD_ELEMENT_NOTIFY, dto);
+                logic.BroadcastGameNotify((int)SplendorGameEvent.SvrPickEle, dto);
             }
             else if (operateType == 2) {
                 //先尝试在牌面购买

@@ -39,7 +39,7 @@ namespace Splendor
                 Nice.Proto.RoomInfoNotify notify = Nice.Proto.RoomInfoNotify.Parser.ParseFrom(msg.MsgBody);
                 UIManager.GetInst()
                     .CreateUI<OnlineGameUI>(new OnlineGameUIFactory(), new Dictionary<string, object>()
-                        {{"roomInfoNotify", notify}}, UIIntroType.FadeIn);
+                        {{"roomInfoNotify", notify}}, UIIntroType.None);
             });
         }
     }

@@ -30,7 +30,7 @@ namespace Splendor
                 Reconnect = false
             });
             
-            UIManager.GetInst().ClosePopup(this, PopupAniType.SCALE);
+            UIManager.GetInst().ClosePopup(this, PopupAniType.ZoomIn);
         }
 
         private void Reconnect()
@@ -53,7 +53,7 @@ namespace Splendor
             var gameInfo = SplendorGameInfo.ParseProto(resp.GameInfo);
             LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>
             {
-                {"gameType", SceneType.ONLINE_GAME},
+                {"gameType", GameType.Restore},
                 {"gameInfo", gameInfo}
             });
         }

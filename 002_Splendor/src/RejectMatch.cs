@@ -1,7 +1,6 @@
 using UnityEngine;
 using BaseUI;
 using Managers;
-using Protos;
 
 namespace Splendor
 {

@@ -9,7 +9,7 @@ using EventManager = Managers.EventManager;
 
 namespace Splendor {
     public class ReplayGameLogic : LocalSplendorGameLogic {
-        private GameReplay gameReplay;
+        private Nice.Proto.GameReplay gameReplay;
         private List<GameReplayStep> steps;
         private int stepCount = 0;
 
@@ -20,7 +20,7 @@ namespace Splendor {
         public override void InitGame(GameStartType startType, SplendorGameInfo splendorGame, GamePlayerInfo selfInfo) {
             int repId = startType.ReplayId;
             if (startType.isOnline) {//在线回放  
-                NetManager.WriteProto((int)MessageId.MSG_ID_REPLAY_INFO_REQ, new ReplayInfoReq {
+                NetManager.WriteProto((int)ProtoMessageID.ReplayInfoReq, new ReplayInfoReq {
                     ReplayId = repId
                 }, (msg) => {
                     ReplayInfoResp resp = ReplayInfoResp.Parser.ParseFrom(msg.MsgBody);
@@ -29,9 +29,9 @@ namespace Splendor {
                 });
             }
             else {//本地回放
-                gameReplay = new GameReplay();
+                gameReplay = new Nice.Proto.GameReplay();
                 DataManager.GetInst()
-                    .Load(repId.ToString(), typeof(GameReplay), GameReplay.Parser, ref gameReplay);
+                    .Load(repId.ToString(), typeof(Nice.Proto.GameReplay), Nice.Proto.GameReplay.Parser, ref gameReplay);
                 LoadRepFinish();
             }
         }
@@ -47,7 +47,7 @@ namespace Splendor {
             // The config must be reattached from StageId, because rule checks such as CheckEnd
             // read Game.Config.
             Game.Config = Configs.StageConfig.findById(gameReplay.InitStatus.StageId);
-            BroadcastGameNotify((int)MessageId.MSG_ID_GAME_INIT_NOTIFY, gameInfoDto);
+            BroadcastGameNotify((int)SplendorGameEvent.SvrGameStart, gameInfoDto);
             ChangeStatus(new RoundStartStatus());
         }
 

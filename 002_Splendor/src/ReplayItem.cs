@@ -53,7 +53,7 @@ namespace Splendor
             else
             {
                 // No listener is added, so pressing a row that cannot replay does nothing.
-                replayBtn.ChangeStatus(BtnStatus.NORMAL);
+                replayBtn.ChangeStatus(BtnStatus.Highlight);
             }
 
             timeTxt.text = GameUtil.TimestampToStr(replayInfo.Timestamp);
@@ -64,7 +64,7 @@ namespace Splendor
             LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>
             {
                 {"stageId", 0},
-                {"gameType", SceneType.REPLAY_GAME},
+                {"gameType", GameType.Replay},
                 {"replayId", repId},
                 {"isOnline", isOnline}
             });

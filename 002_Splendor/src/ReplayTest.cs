@@ -17,9 +17,9 @@ namespace Splendor
             Debug.Log(localReplay);
             foreach (var repId in localReplay.RepId)
             {
-                var gameReplay = new GameReplay();
+                var gameReplay = new Nice.Proto.GameReplay();
                 // Each replay is stored under its id as a string key, such as "42" for id 42.
-                DataManager.GetInst().Load($"{repId}", typeof(GameReplay), GameReplay.Parser, ref gameReplay);
+                DataManager.GetInst().Load($"{repId}", typeof(Nice.Proto.GameReplay), Nice.Proto.GameReplay.Parser, ref gameReplay);
                 Debug.Log(gameReplay);
             }
         }

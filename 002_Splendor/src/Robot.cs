@@ -77,12 +77,12 @@ namespace Splendor
         /// </summary>
         public void Init(int robotId, SplendorGameInfo gameInfo)
         {
-            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)GameEventConst.PLAYER_START_OPERATE,
+            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)SplendorGameEvent.SvrPlayerStartOperate,
                 OnOperate);
-            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)GameEventConst.RETURN_ELEMENT,
+            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)SplendorGameEvent.SvrPlayerReturnElement,
                 OnReturnElement);
             
-            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)GameEventConst.START_PICK_NOBLE,
+            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)SplendorGameEvent.SvrStartPickNoble,
                 OnStartPickNoble);
             this.gameInfo = gameInfo;
             this.playerInfo = gameInfo.Players[robotId];
@@ -99,7 +99,7 @@ namespace Splendor
             // Noble choice is uniformly random among the offered ones; an empty list throws.
             var noble = ls[UnityEngine.Random.Range(0, ls.Count)];
             
-            this.DispatchEvent((int)GameEventConst.PICK_AND_STORE, new Dictionary<string, object>()
+            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"nobleIdx", noble},
             });
@@ -159,7 +159,7 @@ namespace Splendor
                     cons["foodStatus"] = int.Parse(foodStatus2);
                 }
                 
-                DispatchEvent((int)GameEventConst.PICK_AND_STORE, cons);
+                DispatchEvent((int)SplendorGameEvent.RobOperate, cons);
                 return;
 
             }
@@ -277,7 +277,7 @@ namespace Splendor
                         
                         // Buying is sent with operateType 2; the robot's own internal codes differ
                         // from the event's codes.
-                        this.DispatchEvent((int)GameEventConst.PICK_AND_STORE, new Dictionary<string, object>()
+                        this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
                         {
                             {"lv", op.Lv},
                             {"idx", op.Idx},
@@ -316,7 +316,7 @@ namespace Splendor
                 }
             }
             Log("robot ReturnElement.");
-            this.DispatchEvent((int)GameEventConst.PICK_AND_STORE, new Dictionary<string, object>()
+            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"foodElementId", num},
             });
@@ -324,7 +324,7 @@ namespace Splendor
 
         private void StoreFood(int lv, int idx)
         {
-            this.DispatchEvent((int)GameEventConst.PICK_AND_STORE, new Dictionary<string, object>()
+            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"lv", lv},
                 {"idx", idx},
@@ -333,7 +333,7 @@ namespace Splendor
         }
         private void TakeElement(List<int> foodElementIds)
         {
-            this.DispatchEvent((int)GameEventConst.PICK_AND_STORE, new Dictionary<string, object>()
+            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"foodElementIds", foodElementIds},
                 {"operateType", 1},

@@ -110,7 +110,7 @@ namespace Splendor
             LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>
             {
                 {"stageId", config.id},
-                {"gameType", SceneType.LOCAL_ROBOT_GAME},
+                {"gameType", GameType.LocalRobot},
                 {"gameRobotIds", gameRobotIds},
             });
         }

@@ -126,7 +126,7 @@ namespace Splendor
                 dropdown.value = index;
             }
 
-            AudioManager.GetInst().PlaySound(SoundType.BTN);
+            AudioManager.GetInst().PlaySound(SoundType.settingChange);
             LocalizationManager.GetInst().ChangeLanguage(nameToCode[dropdown.options[index].text]);
         }
     }

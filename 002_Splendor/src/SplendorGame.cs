@@ -172,7 +172,7 @@ namespace Splendor
 					this.gameType
 				}
 			};
-			UIManager.GetInst().PushPopup<EndPopup>(new EndPopupUIFactory(), param, PopupAniType.NONE);
+			UIManager.GetInst().PushPopup<EndPopup>(new EndPopupUIFactory(), param, PopupAniType.None);
 		}
 
 		private void OnSvrGameEndRoung(object obj)
@@ -548,13 +548,13 @@ namespace Splendor
 
 		private void OnOffline(Dictionary<string, object> param)
 		{
-			UIManager.GetInst().PushPopup<ReconnectGamePopup>(new ReconnectGamePopupFactory(), null, PopupAniType.NONE);
+			UIManager.GetInst().PushPopup<ReconnectGamePopup>(new ReconnectGamePopupFactory(), null, PopupAniType.None);
 		}
 
 		private void OnReconnectSucc(Dictionary<string, object> param)
 		{
 			Util.LogUtil.Log("OnReconnectSucc()...", "SplendorGame");
-			UIManager.GetInst().ClosePopup(null, PopupAniType.NONE);
+			UIManager.GetInst().ClosePopup(null, PopupAniType.None);
 			ReconnectGameReq reconnectGameReq = new ReconnectGameReq();
 			reconnectGameReq.BroadcastId = this.broadcastId;
 			NetManager.WriteProto(3405, reconnectGameReq, new NetManager.MsgListener(this.OnReconnectGame), null);

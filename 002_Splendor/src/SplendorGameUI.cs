@@ -117,7 +117,7 @@ namespace Splendor
 
         public override void Init0(Dictionary<string, object> param)
         {
-            AudioManager.GetInst().PlaySound(SoundType.TABLETEST_MUSIC);
+            AudioManager.GetInst().PlaySound(SoundType.battleBgm);
             // Animations stay paused until DoGameInit finishes building the board.
             ChangeIsPauseAni(true);
             var gameType = (int)param["gameType"];

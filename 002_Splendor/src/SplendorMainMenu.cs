@@ -138,30 +138,30 @@ namespace Splendor
             
             onlineBtn.AddClickListener(() =>
             {
-                UIManager.GetInst().PushPopup<OnlineGamePopup>(new OnlineGamePopupFactory(), null, PopupAniType.ALPHA);
+                UIManager.GetInst().PushPopup<OnlineGamePopup>(new OnlineGamePopupFactory(), null, PopupAniType.None);
                 
             });
             
             replayBtn.AddClickListener(() =>
             {
-                UIManager.GetInst().PushPopup<ReplayPopup>(new ReplayPopupFactory(), null, PopupAniType.DIRECT);
+                UIManager.GetInst().PushPopup<ReplayPopup>(new ReplayPopupFactory(), null, PopupAniType.None);
                 
             });
             
             settingsBtn.AddClickListener(() =>
             {
-                UIManager.GetInst().PushPopup<SettingsPopup>(new SettingsPopupFactory(), null, PopupAniType.SCALE);
+                UIManager.GetInst().PushPopup<SettingsPopup>(new SettingsPopupFactory(), null, PopupAniType.ZoomIn);
             });
             
             infoPopupBtn.onClick.AddListener(() =>
             {
-                UIManager.GetInst().PushPopup<PlayerInfoPopup>(new PlayerInfoPopupFactory(), null, PopupAniType.DOWN_TOP);
+                UIManager.GetInst().PushPopup<PlayerInfoPopup>(new PlayerInfoPopupFactory(), null, PopupAniType.Bottom);
             });
         }
         
         public override void Init0(Dictionary<string, object> param)
         {
-            AudioManager.GetInst().PlaySound(SoundType.MAIN_MENU);
+            AudioManager.GetInst().PlaySound(SoundType.mainMenuBgm);
             
             playerInfoData = param["playerInfo"] as PlayerInfo;
             
@@ -191,7 +191,7 @@ namespace Splendor
             ShowExpInfo(playerInfoData.Lv, playerInfoData.Exp);
 
             // listen event
-            EventManager.GetInst().ListenEvent(gameObject, (int) EventNames.EVENT_CHANGE_USER_NAME, eventParam =>
+            EventManager.GetInst().ListenEvent(gameObject, (int) GameEventType.PlayerNameChanged, eventParam =>
             {
                 string name = (string) eventParam["playerName"];
                 nameTxt.text = name;
@@ -218,14 +218,14 @@ namespace Splendor
             }
             
             // listen connect to server
-            EventManager.GetInst().ListenEvent(this, (int) EventNames.EVENT_RECONNECT_TO_SERVER, OnReconnectToServer);
+            EventManager.GetInst().ListenEvent(this, (int) GameEventType.ReconnectSucc, OnReconnectToServer);
             // Online button visibility follows connection changes after load.
-            EventManager.GetInst().ListenEvent(this, (int) EventNames.EVENT_OFFLINE, OnOffline);
+            EventManager.GetInst().ListenEvent(this, (int) GameEventType.Offline, OnOffline);
         }
 
         private void PollExp()
         {
-            var pollResults = GlobalEventManager.GetInst().PollLocalEvent(GlobalEventType.ROOM_GETEXP);
+            var pollResults = GlobalEventManager.GetInst().PollLocalEvent(GlobalEventType.addExp);
             // for local create room
             if (pollResults != null)
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.U2D;
 using System.Linq;
-using Protos;
 using Managers;
 using Util;
 

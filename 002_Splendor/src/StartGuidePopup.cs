@@ -44,7 +44,7 @@ namespace Splendor
             DataManager.GetInst().SetLocalData("guideFinish", "1");
             PlayerPrefs.SetString("guideFinish", "1");
             LogUtil.Log("guide change to 1", "StartGuidePopup");
-            UIManager.GetInst().ClosePopup(this, PopupAniType.Scale);
+            UIManager.GetInst().ClosePopup(this, PopupAniType.ZoomIn);
         }
 
     }

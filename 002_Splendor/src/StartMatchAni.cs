@@ -1,6 +1,5 @@
 using UnityEngine;
 using BaseUI;
-using Protos;
 using Managers;
 
 namespace Splendor

@@ -140,7 +140,7 @@ namespace Splendor
                         checkFoodCard.CancelOperate();
                     } else
                     {
-                        if (checkFoodCard.Food.Status == FoodStatus.Storage)
+                        if (checkFoodCard.Food.Status == FoodStatus.InHand)
                         {
                             ui.CurrentFoodBackToStore();
                         } else

@@ -1,0 +1,8 @@
+namespace Splendor
+{
+    public enum BoardCardType
+    {
+        FoodCard = 1,
+        BlindStoreCard = 2,
+    }
+}
