@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): web requests over real HTTP (System.Net.Http) and file:// reads, on a background task.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -18,7 +19,8 @@ namespace UnityEngine.Networking
             DataProcessingError
         }
 
-        private static readonly HttpClient Http = new HttpClient();
+        private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        private static readonly List<Task> Pending = new List<Task>();
         private volatile bool done;
         private long received;
         private long total;
@@ -49,8 +51,26 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            Task.Run(Fetch);
+            lock (Pending)
+            {
+                Pending.Add(Task.Run(Fetch));
+            }
             return new UnityWebRequestAsyncOperation(this);
+        }
+
+        /// <summary>
+        /// Frames take no real time here, so each frame first lets the requests sent before it
+        /// finish: a request takes one frame of simulated time (at most the client's timeout).
+        /// </summary>
+        internal static void FinishPending()
+        {
+            Task[] tasks;
+            lock (Pending)
+            {
+                tasks = Pending.ToArray();
+                Pending.Clear();
+            }
+            Task.WaitAll(tasks);
         }
 
         private async Task Fetch()

@@ -91,6 +91,7 @@ namespace StandIn
         /// <summary>One frame: time; sceneLoaded; Start; Update; coroutines; posted continuations; end-of-frame coroutines; destroys; scene load.</summary>
         public static void Frame()
         {
+            UnityEngine.Networking.UnityWebRequest.FinishPending();
             Time.frameCount++;
             Time.deltaTime = FrameTime;
             Time.now += FrameTime;
