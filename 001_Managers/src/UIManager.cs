@@ -175,12 +175,12 @@ namespace Managers
             if (!basePopup.IsComponentInited())
             {
                 popup.InitComponent();
-                popup.Init(param);
                 basePopup.AddCloseEvent(() =>
                 {
                     ClosePopup(basePopup, aniType);
                 });
             }
+            popup.Init(param);
 
             basePopup.AniType = aniType;
             switch (aniType)

@@ -12,6 +12,16 @@ namespace Splendor
     {
         [SerializeField] private GameObject content;
 
+        public override void ResetStatus()
+        {
+            // Entries from an earlier showing are removed, so a reopened popup does not list them
+            // twice.
+            foreach (Transform child in content.transform)
+            {
+                Destroy(child.gameObject);
+            }
+        }
+
         public override void Init0(Dictionary<string, object> param)
         {
             var avatars = AvatarConfig.findAll(new Dictionary<string, object>());

@@ -107,9 +107,9 @@ namespace Splendor
         public override void Init0(Dictionary<string, object> param)
         {
             var curLanguage = LocalizationManager.GetInst().CurrentLanguage();
-            // IndexOf returns -1 if the current language is not a config name; OnValueChanged then
-            // falls back to the first entry.
-            dropdown.value = languages.IndexOf(curLanguage);
+            // CurrentLanguage returns a codeFull, so it is looked up among the codes (kept in the
+            // names' order); -1 makes OnValueChanged fall back to the first entry.
+            dropdown.value = new List<string>(nameToCode.Values).IndexOf(curLanguage);
 
             var volume = AudioManager.GetInst().GameVolume();
             // Component a is music and b is voice, matching the argument order of SetVolume.

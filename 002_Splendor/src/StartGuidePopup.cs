@@ -21,7 +21,7 @@ namespace Splendor
         {
             startBtn.AddClickListener(StartGuide);
             skipBtn.AddClickListener(SkipGuide);
-            AddCloseEvent(SkipGuide);
+            AddCloseEvent(() => DataManager.GetInst().SetLocalData("guideFinish", "1"));
         }
 
         /// <summary>
