@@ -17,9 +17,14 @@ using Xunit;
 public static class Game
 {
     public static readonly List<string> Log = new List<string>();
+    private static readonly string DataRoot = Path.Combine(Path.GetTempPath(), "splendor-tests");
 
     static Game()
     {
+        if (Directory.Exists(DataRoot))
+        {
+            Directory.Delete(DataRoot, true);
+        }
         // The tests use the Splendor types they reference, so that copy is loaded first and the
         // prefabs find their components in it.
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Splendor.SplendorGame).TypeHandle);
@@ -30,7 +35,7 @@ public static class Game
     {
         Engine.Reset();
         Log.Clear();
-        data ??= Path.Combine(Path.GetTempPath(), "splendor-test-" + Guid.NewGuid().ToString("N"));
+        data ??= Path.Combine(DataRoot, Guid.NewGuid().ToString("N"));
         Engine.LogSink = line => Log.Add(line);
         StartScene.Build(new StartOptions { Ctrl = ctrl, Data = data });
         Program.Settle(0);
