@@ -29,7 +29,7 @@ namespace Splendor
             //需求元素数量相对卡牌需要的元素数量最大差距的比值
             float costScore = RobotConfit.CostWeight;
             // The cost term shrinks as the remaining cost grows and is weighted by rateScore.
-            costScore *= (1 - requireEleNum / (gameAnalyze.MaxCardReqElementNum - gameAnalyze.MinCardReqElementNum)) * rateScore;
+            costScore *= (1 - requireEleNum * 1f / (gameAnalyze.MaxCardReqElementNum - gameAnalyze.MinCardReqElementNum)) * rateScore;
             Log($"foodCard {foodCard.CardId} scoreScore {scoreScore} elementScore {elementScore} costScore {costScore}");
             return scoreScore + elementScore + costScore;
         }

@@ -226,7 +226,8 @@ namespace Splendor {
             StoreFoodFromBoardDTO dto =
                 new StoreFoodFromBoardDTO();
             // idx -1 means a blind reserve from the top of the stack, and dto.foodCardInfo then
-            // stays unset. Otherwise the slot is cleared first and then refilled from the stack.
+            // stays unset; an empty stack reserves nothing. Otherwise the slot is cleared first and
+            // then refilled from the stack.
             if (idx != -1) {
                 storeCard = Game.BoardFoodCards[lv][idx];
                 Game.BoardFoodCards[lv][idx] = null;
@@ -235,6 +236,9 @@ namespace Splendor {
             }
             else {
                 storeCard = PopCardFromStack(lv);
+                if (storeCard == null) {
+                    return;
+                }
             }
 
             //添加到手牌
