@@ -23,7 +23,7 @@ namespace NiceFramework
             gameObject.SetActive(true);
         }
 
-        public void OnRelease(Transform poolRoot)
+        public virtual void OnRelease(Transform poolRoot)
         {
             gameObject.SetActive(false);
             gameObject.transform.SetParent(poolRoot, false);
@@ -73,6 +73,12 @@ namespace NiceFramework
         public override bool CanRelease()
         {
             return !source.isPlaying;
+        }
+
+        /// <summary>ObjectPoolManager.GetAudio takes a source again without OnCreate, so it stays active when parked.</summary>
+        public override void OnRelease(Transform poolRoot)
+        {
+            gameObject.transform.SetParent(poolRoot, false);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace Splendor
             SplendorGameUI gameUI = UIManager.GetInst().CreateUI<SplendorGameUI>(new SplendorGameUICreator(), new Dictionary<string, object>()
             {
                 { "gameType", gameType}
-            });
+            }, fromPool: false);
             GameStartType gameStartType = new GameStartType()
             {
                 StageId = stageId,

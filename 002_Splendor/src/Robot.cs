@@ -187,8 +187,9 @@ namespace Splendor
                         operates.Add(ps);
                     }
 
-                    // Reserving is offered only while fewer than three cards are held in reserve.
-                    if (playerInfo.StoreCards.Count<3)
+                    // Reserving is offered only while fewer than three cards are held in reserve,
+                    // and only for cards not already reserved.
+                    if (playerInfo.StoreCards.Count<3 && food.Status != FoodStatus.InHand)
                     {
                         var ps = new RobotOperate();
                         ps.OperateType = 2;
