@@ -30,14 +30,17 @@ public static class Game
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Splendor.SplendorGame).TypeHandle);
     }
 
-    /// <summary>Boots with a fresh data folder (or the given one) and runs until the game settles.</summary>
-    public static string Boot(string ctrl = "MainMenuLoader", string data = null)
+    /// <summary>Boots with a fresh data folder (or the given one) and the given options (e.g. net) and runs until the game settles.</summary>
+    public static string Boot(string ctrl = "MainMenuLoader", string data = null, StartOptions options = null)
     {
         Engine.Reset();
         Log.Clear();
         data ??= Path.Combine(DataRoot, Guid.NewGuid().ToString("N"));
         Engine.LogSink = line => Log.Add(line);
-        StartScene.Build(new StartOptions { Ctrl = ctrl, Data = data });
+        options ??= new StartOptions();
+        options.Ctrl = ctrl;
+        options.Data = data;
+        StartScene.Build(options);
         Program.Settle(0);
         return data;
     }

@@ -22,7 +22,7 @@ namespace Managers
             {
                 GameManager.instance.GetManager<ConfigManager>(typeof(ConfigManager), true).LoadData();
             }
-            InitializeFinish();
+            else InitializeFinish();
         }
     }
 }

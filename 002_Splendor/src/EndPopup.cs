@@ -77,8 +77,8 @@ namespace Splendor
             // 100 pixels of padding around the rows, e.g. rows 300 tall give a body 400 tall.
             bodyRect.sizeDelta = new Vector2(bodyRect.sizeDelta.x, contentRect.rect.height + 100);
 
-            // The task reward is only granted for first place, and never in quick game mode.
-            if (PlayerRank == 0 && gameType != (int) GameType.Online)
+            // The task reward is only granted for first place, and never for a watched replay.
+            if (PlayerRank == 0 && gameType != (int) GameType.Replay)
             {
                 GlobalEventManager.GetInst().PushLocalEvent(GlobalEventType.addExp, new (){
                     {"exp", 10}
