@@ -162,9 +162,8 @@ namespace Managers
                     GameManager.GetEventManager().DispatchEvent(10007, null);
                     NetUtil.newReconnect = false;
                 }
-                if (NetUtil.msgQueue?.Count > 0)
+                if (NetUtil.msgQueue != null && NetUtil.msgQueue.TryDequeue(out ServerMessage serverMessage))
                 {
-                    ServerMessage serverMessage = NetUtil.msgQueue.Dequeue();
                     GameManager.GetEventManager().DispatchNetEvent(serverMessage.MsgId, GameUtil.Hash("serverMessage", serverMessage));
                     // Seq 0 marks a message with no awaiting caller; only a matching registered
                     // seq fires the callback.
@@ -180,9 +179,8 @@ namespace Managers
 
         void OnDestroy()
         {
-            // Stops the reader thread and the loop flag before disposing the client, so the loop
-            // does not reconnect after teardown.
-            t1?.Abort();
+            // Clears the loop flag before disposing the client, so the reader thread ends after its
+            // current pass (.NET has no Thread.Abort).
             NetUtil.gameOn = false;
             NetUtil.client.Dispose();
         }

@@ -1,6 +1,7 @@
 using Google.Protobuf;
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -37,7 +38,7 @@ namespace Managers
         public static bool newDisconnect = false;
 
         public static bool newReconnect = false;
-        public static Queue<ServerMessage> msgQueue;
+        public static ConcurrentQueue<ServerMessage> msgQueue;
 
         static bool debugDisconnect = false; // 网络调试代码
 
@@ -62,7 +63,7 @@ namespace Managers
             try
             {
                 gameOn = true;
-                msgQueue = new Queue<ServerMessage>();
+                msgQueue = new ConcurrentQueue<ServerMessage>();
                 client = new TcpClient();
                 client.Connect(IPAddress.Parse(GameConfig.SERVER_IP), 8000);
                 connected = true;
@@ -107,6 +108,9 @@ namespace Managers
                         catch (Exception e)
                         {
                             Debug.Log(e);
+                            // A bad or cut-off frame (a closed stream reads as zeros) drops the link,
+                            // so the check below reconnects.
+                            client.Close();
                         }
                         if (received)
                         {

@@ -59,7 +59,7 @@ namespace Splendor
                 var btn = UIManager.GetInst().CreateUIItem<BaseBtn>("splendor.ab", "StageItem", stageContent);
                 btn.ChangeTxt(stageConfig.name);
                 btn.AddClickListener(() => {
-                    LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", stageConfig.id } });
+                    LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", stageConfig.id }, { "gameType", GameType.LocalRobot }, { "gameRobotIds", new List<int> { 1, 2, 3 } } });
                 });
             }
             chapterContent.SetActive(false);

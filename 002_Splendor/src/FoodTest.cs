@@ -26,7 +26,7 @@ namespace Splendor
         {
             UIManager.GetInst().CreateUIItem<FoodCard>("splendor.ab", "FoodCard", content, new Dictionary<string, object>()
             {
-                {"foodId", foodId},
+                {"foodCardInfo", new FoodCardInfo {CardId = foodId}},
             });
         }
     }

@@ -47,18 +47,17 @@ namespace Splendor
             });
             singleTwoBtn.onClick.AddListener(() => {
                 // Single-player stages 101 and 102 are fixed here for two or three players.
-                Managers.LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", 101 } });
+                Managers.LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", 101 }, { "gameType", GameType.LocalRobot }, { "gameRobotIds", new List<int> { 1 } } });
             });
             singleThreeBtn.onClick.AddListener(() => {
-                Managers.LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", 102 } });
+                Managers.LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", 102 }, { "gameType", GameType.LocalRobot }, { "gameRobotIds", new List<int> { 1, 2 } } });
             });          
             multiTwoBtn.onClick.AddListener(() => {
                 // The listener for net event 3003 is added before the start request is sent, so a
                 // fast reply still loads stage 103. Each click adds another listener.
                 EventManager.GetInst().ListenNetEvent(gameObject, 3003, EmptyNotify.Parser, (msg) => {
                     Managers.LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> {
-                        { "stageId", 103
-                        }
+                        { "stageId", 103 }, { "gameType", GameType.LocalRobot }, { "gameRobotIds", new List<int> { 1 } }
                     });
                 });
                 Managers.NetManager.WriteProto((int)ProtoMessageID.StartGameReq, new StartGameReq());

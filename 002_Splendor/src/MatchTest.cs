@@ -13,6 +13,7 @@ namespace Splendor
     {
         protected override void OnLoadFinish0(Dictionary<string, object> param)
         {
+            DataManager.GetInst().PutCacheData("playerInfo", new PlayerInfo {PlayerName = "guest", Avatar = "Avatar_1"});
             NetManager.WriteProto(ProtoMessageID.TapLoginReq, new TapLoginReq(), LoginFinish);
         }
 
@@ -27,10 +28,18 @@ namespace Splendor
                 // Stage 103 is fixed here; the notify payload itself is ignored.
                 LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>
                 {
-                    {"stageId", 103}
+                    {"stageId", 103}, {"gameType", GameType.LocalRobot}, {"gameRobotIds", new List<int> {1}}
                 });
             });
             NetManager.WriteProto(ProtoMessageID.StartGameReq, new StartGameReq());
+        }
+
+        /// <summary>
+        /// Leaving for GameScene closes the popups, which plays a sound from uiaudios.
+        /// </summary>
+        protected override List<string> RefAbs()
+        {
+            return new List<string> { "uiaudios.ab" };
         }
     }
 }

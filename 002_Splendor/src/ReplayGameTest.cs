@@ -12,6 +12,7 @@ namespace Splendor
     {
         protected override void OnLoadFinish0(Dictionary<string, object> param)
         {
+            DataManager.GetInst().PutCacheData("playerInfo", new PlayerInfo {PlayerName = "guest", Avatar = "Avatar_1"});
             var localReplay = new LocalReplay();
             DataManager.GetInst().Load(typeof(LocalReplay), LocalReplay.Parser, ref localReplay);
             Debug.Log(localReplay);
@@ -23,10 +24,19 @@ namespace Splendor
                 {
                     {"stageId", 0},
                     {"gameType", 3},
-                    {"replayId", repId}
+                    {"replayId", repId},
+                    {"isOnline", false}
                 });
                 break;
             }
+        }
+
+        /// <summary>
+        /// Leaving for GameScene closes the popups, which plays a sound from uiaudios.
+        /// </summary>
+        protected override List<string> RefAbs()
+        {
+            return new List<string> { "uiaudios.ab" };
         }
     }
 }

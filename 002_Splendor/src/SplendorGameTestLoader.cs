@@ -16,7 +16,8 @@ namespace Splendor
             // The player id is cached before creating the UI so the UI can read it during
             // creation.
             DataManager.GetInst().PutCacheData("playerId", 1);
-            UIManager.GetInst().CreateUI<SplendorGameUI>(new SplendorGameUICreator());
+            DataManager.GetInst().PutCacheData("playerInfo", new PlayerInfo {PlayerId = 1});
+            UIManager.GetInst().CreateUI<SplendorGameUI>(new SplendorGameUICreator(), new Dictionary<string, object> {{"gameType", GameType.LocalRobot}});
             // The player list is built but never passed anywhere.
             var players = new List<GamePlayerInfo>();
             var player = new GamePlayerInfo();
@@ -24,8 +25,8 @@ namespace Splendor
         }
 
         /// <summary>
-        /// Both bundles must be loaded before the scene finishes loading, since the game UI draws
-        /// on baseui assets.
+        /// The bundles must be loaded before the scene finishes loading, since the game UI draws
+        /// on baseui assets and plays sounds from the audio bundles.
         /// </summary>
         protected override List<string> RefAbs()
         {
@@ -34,6 +35,8 @@ namespace Splendor
                 "splendor.ab",
             };
             list.Add("baseui.ab");
+            list.Add("uiaudios.ab");
+            list.Add("gameaudios.ab");
             return list;
         }
     }

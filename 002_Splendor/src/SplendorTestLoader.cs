@@ -15,13 +15,15 @@ namespace Splendor
         }
 
         /// <summary>
-        /// Only the splendor bundle is required because the preview UI and its items come from it.
+        /// The preview UI and its items come from the splendor bundle; opening a UI plays a sound
+        /// from uiaudios.
         /// </summary>
         protected override List<string> RefAbs()
         {
             return new List<string>()
             {
                 "splendor.ab",
+                "uiaudios.ab",
             };
         }
     }

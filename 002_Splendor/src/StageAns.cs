@@ -11,11 +11,11 @@ namespace Splendor
 	{
 		private int restCount;
 		private int useRound;
-		private SplendorGameLogic logic;
+		private LocalSplendorGameLogic logic;
 		private RobotSettingConfig robotConfig = new RobotSettingConfig();
 		private int gameCount = 20;
 		private List<GameObject> gameObjects = new List<GameObject>();
-		private int stageId = 4;
+		private int stageId = 1;
 
 		public void StartAns()
 		{
@@ -38,6 +38,7 @@ namespace Splendor
 			EventManager.GetInst().ListenPayloadEvent(ansGameObj, 20025, (obj) =>
 			{
 				Clear();
+				useRound += logic.Game.Round;
 				if (--this.restCount == 0)
 				{
 					PrintUseRound();
@@ -68,19 +69,21 @@ namespace Splendor
 		{
 			List<GamePlayerInfo> gamePlayerInfos = new List<GamePlayerInfo>();
 			var gamePlayerInfo = new GamePlayerInfo();
-			gamePlayerInfo.IsRobot = true;
+			gamePlayerInfo.PlayerInfo = new PlayerInfo { PlayerId = 1, PlayerName = "Robot", Avatar = "Avatar_1" };
 			gamePlayerInfos.Add(gamePlayerInfo);
 
-			SplendorGameInfo gameInfo = new SplendorGameInfo();
+			SplendorGameInfo gameInfo = new SplendorGameInfo { StageId = stageId };
+			gameInfo.Players[1] = gamePlayerInfo;
 			var robotObj = new GameObject();
 			robotObj.name = "Robot_" + gamePlayerInfo.PlayerInfo.PlayerId;
-			var robotScript = robotObj.AddComponent<Robot>();
+			var robotScript = robotObj.AddComponent<GameRobot>();
 			robotScript.RobotConfit = robotConfig;
 			robotScript.Type = gamePlayerInfo.PlayerInfo.PlayerId;
 			robotScript.Init(gamePlayerInfo.PlayerInfo.PlayerId, gameInfo);
 			gameObjects.Add(robotObj);
 
-			logic = new SplendorGameLogic();
+			logic = new LocalSplendorGameLogic();
+			logic.InitGame(new GameStartType { StageId = stageId }, gameInfo, gamePlayerInfo);
 		}
 	}
 }

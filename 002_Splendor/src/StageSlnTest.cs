@@ -20,7 +20,7 @@ namespace Splendor
 		{
 			this.statusTxt = GameObject.Find("Canvas/StatusTxt").GetComponent<TMP_Text>();
 
-			StageAns stageAns = new StageAns();
+			StageAns stageAns = gameObject.AddComponent<StageAns>();
 			stageAns.StartAns();
 			EventManager.GetInst().ListenEvent(gameObject, 20026, (eventParam) => 
 			{

@@ -1,8 +1,11 @@
 // Console stand-in for the Unity player: runs the frame loop and plays typed commands as taps.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using DG.Tweening;
 using Managers;
 using StandIn;
@@ -15,6 +18,8 @@ namespace Player
 {
     public static class Program
     {
+        private static readonly FieldInfo Callbacks = typeof(NetManager).GetField("callbacks", BindingFlags.Instance | BindingFlags.NonPublic);
+
         private const string Commands =
             "commands: tree [path], click <path> [link], type <path> <text>, select <path> <index>, toggle <path>, slide <path> <value>, wait <seconds>, quit";
 
@@ -44,6 +49,8 @@ namespace Player
                     break;
                 }
             }
+            // The process ends with the game, as the Unity player's does, whatever threads the game left running.
+            Environment.Exit(0);
             return 0;
         }
 
@@ -130,7 +137,7 @@ namespace Player
             return false;
         }
 
-        /// <summary>Runs `wait` seconds, then until 10 calm frames in a row, within 120 s of simulated time.</summary>
+        /// <summary>Runs `wait` seconds, then until 10 calm frames in a row (not loading, no tween, no queued message, no reply awaited), within 120 s of simulated time.</summary>
         public static void Settle(float wait)
         {
             for (float t = 0; t < wait && !Engine.QuitRequested; t += Engine.FrameTime)
@@ -146,9 +153,29 @@ namespace Player
                     return;
                 }
                 Step();
-                bool quiet = DOTween.IsSettled() && (NetUtil.msgQueue == null || NetUtil.msgQueue.Count == 0);
+                bool awaiting = AwaitingReply();
+                if (awaiting)
+                {
+                    // A reply comes in real time: give the network a moment per frame.
+                    Thread.Sleep(1);
+                }
+                bool quiet = !awaiting && !Loading() && DOTween.IsSettled() && (NetUtil.msgQueue == null || NetUtil.msgQueue.Count == 0);
                 calm = quiet ? calm + 1 : 0;
             }
+        }
+
+        /// <summary>Whether the NetManager holds a reply callback for a sent request.</summary>
+        private static bool AwaitingReply()
+        {
+            NetManager net = GameManager.instance == null ? null : GameManager.instance.GetComponentInChildren<NetManager>();
+            return net != null && ((IDictionary)Callbacks.GetValue(net)).Count > 0;
+        }
+
+        /// <summary>Whether the game is loading: its managers' task lists run, or a loading screen shows.</summary>
+        private static bool Loading()
+        {
+            GameObject loading = Find("UIRoot/LoadingUI(Clone)");
+            return FindRoot("EventTaskListListener") != null || loading != null && loading.activeInHierarchy;
         }
 
         private static void Step()

@@ -110,6 +110,11 @@ namespace Player
                 SetField(p, "confirmBtn", Ui("confirmBtn", content).AddComponent<Button>());
                 SetField(p, "txt", text);
             }
+            if (o.Ctrl == "StageSlnTest")
+            {
+                // The balance tool's scene shows the game status in this text.
+                Ui("StatusTxt", canvas).AddComponent<TextMeshProUGUI>();
+            }
 
             GameObject root = new GameObject("GameManager");
             root.SetActive(false);
