@@ -192,7 +192,10 @@ namespace Player
             return Engine.Roots.FirstOrDefault(r => r != null && r.name == name);
         }
 
-        /// <summary>A path under Canvas, or one starting with a root object's name.</summary>
+        /// <summary>
+        /// A path under Canvas, or one starting with a root object's name. A part `name#n` is the
+        /// n-th of several siblings with that name (as `tree` shows them), counting from 1.
+        /// </summary>
         private static GameObject Find(string path)
         {
             if (string.IsNullOrEmpty(path))
@@ -200,30 +203,45 @@ namespace Player
                 return null;
             }
             GameObject canvas = FindRoot("Canvas");
-            Transform t = canvas == null ? null : canvas.transform.Find(path);
+            Transform t = canvas == null ? null : Walk(canvas.transform, path.Split('/'), 0);
             if (t != null)
             {
                 return t.gameObject;
             }
-            string[] parts = path.Split('/', 2);
+            string[] parts = path.Split('/');
             GameObject root = FindRoot(parts[0]);
-            if (root == null || parts.Length == 1)
-            {
-                return root;
-            }
-            t = root.transform.Find(parts[1]);
+            t = root == null ? null : Walk(root.transform, parts, 1);
             return t == null ? null : t.gameObject;
         }
 
-        private static void Tree(GameObject go, int depth)
+        private static Transform Walk(Transform t, string[] parts, int from)
         {
-            Console.WriteLine(new string(' ', depth * 2) + go.name + Describe(go));
-            for (int i = 0; i < go.transform.childCount; i++)
+            for (int i = from; i < parts.Length && t != null; i++)
             {
-                GameObject child = go.transform.GetChild(i).gameObject;
-                if (child.activeSelf)
+                string[] nameAndIndex = parts[i].Split('#');
+                int n = nameAndIndex.Length > 1 && int.TryParse(nameAndIndex[1], out int k) ? k : 1;
+                t = Children(t).Where(c => c.name == nameAndIndex[0]).Skip(n - 1).FirstOrDefault();
+            }
+            return t;
+        }
+
+        private static IEnumerable<Transform> Children(Transform t)
+        {
+            for (int i = 0; i < t.childCount; i++)
+            {
+                yield return t.GetChild(i);
+            }
+        }
+
+        private static void Tree(GameObject go, int depth, string label = null)
+        {
+            Console.WriteLine(new string(' ', depth * 2) + (label ?? go.name) + Describe(go));
+            foreach (Transform child in Children(go.transform))
+            {
+                List<Transform> named = Children(go.transform).Where(c => c.name == child.name).ToList();
+                if (child.gameObject.activeSelf)
                 {
-                    Tree(child, depth + 1);
+                    Tree(child.gameObject, depth + 1, named.Count > 1 ? child.name + "#" + (named.IndexOf(child) + 1) : null);
                 }
             }
         }
