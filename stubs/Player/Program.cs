@@ -137,7 +137,7 @@ namespace Player
             return false;
         }
 
-        /// <summary>Runs `wait` seconds, then until 10 calm frames in a row (not loading, no tween, no queued message, no reply awaited), within 120 s of simulated time.</summary>
+        /// <summary>Runs `wait` seconds, then until 10 calm frames in a row (not loading, no tween or timer, no queued message, no reply awaited), within 120 s of simulated time.</summary>
         public static void Settle(float wait)
         {
             for (float t = 0; t < wait && !Engine.QuitRequested; t += Engine.FrameTime)
@@ -159,7 +159,7 @@ namespace Player
                     // A reply comes in real time: give the network a moment per frame.
                     Thread.Sleep(1);
                 }
-                bool quiet = !awaiting && !Loading() && DOTween.IsSettled() && (NetUtil.msgQueue == null || NetUtil.msgQueue.Count == 0);
+                bool quiet = !awaiting && !Loading() && DOTween.IsSettled() && !Engine.TimersRunning && (NetUtil.msgQueue == null || NetUtil.msgQueue.Count == 0);
                 calm = quiet ? calm + 1 : 0;
             }
         }

@@ -17,6 +17,7 @@ namespace UnityEngine
         internal int minFrame;
         internal Func<bool> ready;
         internal int endOfFrame;
+        internal bool timed;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {

@@ -55,6 +55,9 @@ namespace StandIn
         internal static string pendingScene;
         private static readonly List<MonoBehaviour> Updatables = new List<MonoBehaviour>();
         private static readonly List<Coroutine> Running = new List<Coroutine>();
+
+        /// <summary>Whether a coroutine is waiting out a WaitForSeconds (the host waits for it before it takes a command).</summary>
+        public static bool TimersRunning => Running.Exists(c => !c.done && c.timed);
         private static readonly List<Object> PendingDestroy = new List<Object>();
         private static readonly ConcurrentQueue<(SendOrPostCallback, object)> Posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
         private static readonly ConcurrentDictionary<Type, Messages> MessageCache = new ConcurrentDictionary<Type, Messages>();
@@ -624,6 +627,7 @@ namespace StandIn
                 }
                 object yielded = top.Current;
                 co.ready = null;
+                co.timed = yielded is WaitForSeconds;
                 co.endOfFrame = 0;
                 co.minFrame = Time.frameCount + 1;
                 switch (yielded)
