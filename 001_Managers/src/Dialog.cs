@@ -66,7 +66,8 @@ namespace Managers
                 });
             }
 
-            // The listener is added on each Init0 and never removed in this class.
+            // A pooled dialog runs Init0 again, so the listener is removed before it is added.
+            typewriter?.onTextShowed.RemoveListener(ContentFinish);
             typewriter?.onTextShowed.AddListener(ContentFinish);
         }
 

@@ -42,7 +42,7 @@ namespace Managers
             Destroy(target.gameObject.GetComponent<CanvasGroup>());
             GameManager.GetUIManager().ResetClick();
             GameManager.GetEventManager().DispatchEvent(EventType.GuideFinish, new Dictionary<string, object>{{"guideId",guideId}});
-            target.GetComponentInChildren<Button>().onClick.RemoveListener(GuildClick);
+            target.GetComponentInChildren<Button>(true).onClick.RemoveListener(GuildClick);
             Debug.Log("destroy guide()...");
             GameObjectManager.DestroyGameObject(gameObject);
         }

@@ -59,10 +59,10 @@ namespace Managers
             if (guideConfig.recordId != 0)
             {
                 PlayerInfo playerInfo = new PlayerInfo();
-                GameManager.GetDataManager().Load(typeof(PlayerInfo),
+                GameManager.GetDataManager().Load("0", typeof(PlayerInfo),
                     PlayerInfo.Parser, ref playerInfo);
                 playerInfo.GuideId = guideConfig.recordId;
-                GameManager.GetDataManager().Save<PlayerInfo>(playerInfo);
+                GameManager.GetDataManager().Save("0", playerInfo);
             }
 
             List<GuideConfig> configs = GuideConfig.findAll(new Dictionary<string, object>
@@ -138,6 +138,7 @@ namespace Managers
                     break;
                 case 4:
                     GuideFinish(param);
+                    GameManager.GetUIManager().ResetClick();
                     LoadSceneManager.GetInst().LoadScene(param["sceneName"].ToString(), param);
                     break;
                 default:

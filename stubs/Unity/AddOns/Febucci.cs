@@ -29,28 +29,16 @@ namespace Febucci.UI.Core
 
         private IEnumerator Type(TMP_Text target, string text, int myRun)
         {
-            int shown = 0;
-            float time = 0f;
             target.text = "";
-            while (shown < text.Length)
+            for (int shown = 0; shown < text.Length;)
             {
-                yield return null;
+                yield return new WaitForSeconds(CharDelay);
                 if (myRun != run)
                 {
                     yield break;
                 }
-                time += Time.deltaTime;
-                int count = (int)(time / CharDelay);
-                while (count > 0 && shown < text.Length)
-                {
-                    int close = text[shown] == '<' ? text.IndexOf('>', shown) : -1;
-                    shown = close >= 0 ? close + 1 : shown + 1;
-                    if (close < 0)
-                    {
-                        count--;
-                        time -= CharDelay;
-                    }
-                }
+                int close = text[shown] == '<' ? text.IndexOf('>', shown) : -1;
+                shown = close >= 0 ? close + 1 : shown + 1;
                 target.text = text.Substring(0, shown);
             }
             onTextShowed.Invoke();
