@@ -42,13 +42,8 @@ namespace Splendor
         private int matcherGroupId;
         private MatchPopupStatus status;
 
-        /// <summary>
-        /// Matching starts immediately with the current toggle choices, before any listener is
-        /// wired.
-        /// </summary>
-        public override void Init0(Dictionary<string, object> param)
+        protected override void InitComponent0()
         {
-            StartMatch();
             optionBtn.AddClickListener(ShowOption);
             optionMatchBtn.AddClickListener(OptionStartMatch);
             confirmBtn.AddClickListener(ConfirmMatched);
@@ -58,6 +53,14 @@ namespace Splendor
             {
                 t.onValueChanged.AddListener(OnPlayerNumChange);
             }
+        }
+
+        /// <summary>
+        /// Matching starts immediately with the current toggle choices.
+        /// </summary>
+        public override void Init0(Dictionary<string, object> param)
+        {
+            StartMatch();
 
             // Going offline closes every popup, this one included.
             EventManager.GetInst().ListenEvent(this, GameEventType.Offline, OnOffline, -1, null, 100);

@@ -38,6 +38,7 @@ namespace Splendor {
                     GameObjectManager.DestroyGameObject(listener);
                 }
             );
+            EventManager.GetInst().AddChangeSceneClearListener(listener);
         }
 
         void OnGameLogicBroadcast(IMessage msg) {

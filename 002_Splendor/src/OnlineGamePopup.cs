@@ -17,7 +17,7 @@ namespace Splendor
 
         [SerializeField] private Button matchBtn;
 
-        public override void Init0(Dictionary<string, object> param)
+        protected override void InitComponent0()
         {
             createRoomBtn.onClick.AddListener(() => { UIManager.GetInst().PushPopup<PwdInputPopup>(new PwdInputPopupFactory(), null, PopupAniType.None); });
             matchBtn.onClick.AddListener(() => { UIManager.GetInst().PushPopup<MatchPopup>(new MatchPopupFactory(), null, PopupAniType.None); });

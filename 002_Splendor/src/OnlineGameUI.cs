@@ -21,6 +21,31 @@ namespace Splendor
         private bool ready = false;
         private int masterId;
 
+        protected override void InitComponent0()
+        {
+            startBtn.AddClickListener(() => { StartGame(); });
+            backBtn.onClick.AddListener(() =>
+            {
+                // The leave request is sent without waiting for a reply before the lobby closes.
+                NetManager.WriteProto((int)ProtoMessageID.RoomLeaveReq, new EmptyReq());
+                UIManager.GetInst().CloseUI(UIOutroType.None);
+            });
+            readyBtn.AddClickListener(ChangeReady);
+        }
+
+        /// <summary>
+        /// A pooled lobby opened again starts unready, with empty seats that nobody may kick.
+        /// </summary>
+        public override void ResetStatus()
+        {
+            ready = false;
+            foreach (var item in playerItems)
+            {
+                item.ChangeCanKick(false);
+                item.ChangeToEmpty();
+            }
+        }
+
         public override void Init0(Dictionary<string, object> param)
         {
             // Expects "roomInfoNotify"; a missing or wrong value throws on use.
@@ -57,18 +82,8 @@ namespace Splendor
                 });
             });
 
-
-            startBtn.AddClickListener(() => { StartGame(); });
-
-            backBtn.onClick.AddListener(() =>
-            {
-                // The leave request is sent without waiting for a reply before the lobby closes.
-                NetManager.WriteProto((int)ProtoMessageID.RoomLeaveReq, new EmptyReq());
-                UIManager.GetInst().CloseUI(UIOutroType.None);
-            });
             EventManager.GetInst().ListenNetEvent(gameObject,
                 (int)ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, PlayerInfoChange);
-            readyBtn.AddClickListener(ChangeReady);
             EventManager.GetInst().ListenNetEvent(gameObject, (int)ProtoMessageID.StartGameNotify, StartGameNotify.Parser,
                 EnterGame);
         }

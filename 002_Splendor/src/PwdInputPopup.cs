@@ -18,7 +18,7 @@ namespace Splendor
 
         [SerializeField] private Button confirmBtn;
 
-        public override void Init0(Dictionary<string, object> param)
+        protected override void InitComponent0()
         {
             confirmBtn.onClick.AddListener(() =>
             {

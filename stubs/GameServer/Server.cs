@@ -499,10 +499,18 @@ namespace GameServer
             }
         }
 
+        /// <summary>The room's master starts the room's game; a player in no room (MatchTest, GameStartUI) is told alone, then pushed 3003.</summary>
         private void StartRoomGame(Player master)
         {
             Room r = master.Room;
-            if (r == null || r.MasterId != master.Id)
+            if (r == null)
+            {
+                var alone = new GameInfo { Players = { { master.Id, new Nice.Proto.GamePlayerInfo { PlayerInfo = master.Info() } } } };
+                Push(master, ProtoMessageID.StartGameNotify, new StartGameNotify { GameInfo = alone });
+                Push(master, ProtoMessageID.StartNotify, new EmptyNotify());
+                return;
+            }
+            if (r.MasterId != master.Id)
             {
                 return;
             }

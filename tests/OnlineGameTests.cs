@@ -1,0 +1,355 @@
+using System;
+using System.Buffers.Binary;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using Google.Protobuf;
+using Managers;
+using Nice.Proto;
+using Player;
+using Splendor;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Util;
+using Xunit;
+
+/// <summary>
+/// Online play between the game and a second player that speaks NetUtil's frames to the game server
+/// stand-in started here on 127.0.0.1:8000: rooms, matching and an online game.
+/// </summary>
+public class OnlineGameTests : IDisposable
+{
+    private const string Online = "UIRoot/OnlineGamePopup(Clone)/";
+    private const string Room = "UIRoot/OnlineGameUI(Clone)/";
+    private const string Match = "UIRoot/MatchPopup(Clone)/";
+    private const string G = "UIRoot/SplendorGameUI(Clone)/";
+    private readonly string host = Environment.GetEnvironmentVariable("SPLENDOR_SERVER_HOST");
+    private readonly GameServer.Server server = new GameServer.Server();
+    private readonly List<Peer> peers = new List<Peer>();
+    private int me;
+
+    public OnlineGameTests()
+    {
+        Environment.SetEnvironmentVariable("SPLENDOR_SERVER_HOST", "127.0.0.1");
+        server.Start(8000);
+        Game.Boot(options: new StartOptions { Net = true });
+        Game.Do("click UIRoot/StartGuidePopup(Clone)/skipBtn");
+        Game.Do("click UIRoot/SplendorMainMenu(Clone)/onlineBtn");
+        me = (int)DataManager.GetInst().FindCacheData(DataManager.CACHE_PLAYER_ID);
+    }
+
+    public void Dispose()
+    {
+        peers.ForEach(p => p.Client.Close());
+        server.Stop();
+        Engine.Reset();
+        Thread.Sleep(100);
+        NetUtil.newReconnect = NetUtil.newDisconnect = false;
+        Environment.SetEnvironmentVariable("SPLENDOR_SERVER_HOST", host);
+    }
+
+    [Fact]
+    public void RoomIsMadeJoinedReadiedAndStarted()
+    {
+        Peer master = NewPeer();
+        master.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "7" });
+        OpenRoom("7");
+        Assert.Equal("Player" + master.Id, Text(Room + "seats/seat0/infoArea/nameTxt"));
+        Assert.False(Shown(Room + "startBtn"));
+
+        Game.Do("click " + Room + "readyBtn");
+        Assert.True(master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3).PlayerInfo.Ready);
+        Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame"));
+        master.Send(ProtoMessageID.StartGameReq, new StartGameReq());
+        Until(() => Game.Ui<SplendorGameUI>() != null);
+        // The board is dealt once both clients say they are ready.
+        master.Send(ProtoMessageID.GameStartReady, new EmptyReq());
+        master.Broadcast(20001);
+        Until(() => Game.Ui<SplendorGameUI>().FoodAreaDictionary.Count == 3);
+
+        Assert.Equal("Player" + master.Id, Game.Ui<PlayerInfoItem>().transform.Find("nameTxt").GetComponent<TMP_Text>().text);
+        Assert.Empty(Game.Errors);
+    }
+
+    [Fact]
+    public void StartIsEnabledOnlyWhenEverySeatIsReadyAndMoreThanOnePlayerSits()
+    {
+        OpenRoom("8");
+        Assert.False(Interactable(Room + "startBtn"));
+        Peer first = NewPeer();
+        Peer second = NewPeer();
+        first.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "8" });
+        second.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "8" });
+        first.Send(ProtoMessageID.RoomReadyReq, new RoomReadyReq { Ready = true });
+        Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame") && Shown(Room + "seats/seat2/infoArea"));
+        Assert.False(Interactable(Room + "startBtn"));
+
+        // The master kicks the unready player, who is told.
+        Game.Do("click " + Room + "seats/seat2/infoArea/kickBtn");
+        Assert.Equal(2, second.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == second.Id).Type);
+        Until(() => Shown(Room + "seats/seat2/emptyArea"));
+        Assert.True(Interactable(Room + "startBtn"));
+
+        first.Send(ProtoMessageID.RoomLeaveReq, new EmptyReq());
+        Until(() => Shown(Room + "seats/seat1/emptyArea"));
+        Assert.False(Interactable(Room + "startBtn"));
+    }
+
+    [Fact]
+    public void KickedPlayerIsToldAndLeavesAndJoinsAgainUnready()
+    {
+        Peer master = NewPeer();
+        master.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "9" });
+        OpenRoom("9");
+        Game.Do("click " + Room + "readyBtn");
+        master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3);
+        master.Send(ProtoMessageID.RoomKickReq, new RoomKickReq { Idx = 1 });
+        Until(() => Game.Find(Room) == null);
+        Assert.True(Shown(Online + "createRoomBtn"));
+
+        // The lobby comes back from the pool: one lobby, and the first tap readies again.
+        OpenRoom("9");
+        Assert.Single(Game.Find("UIRoot").GetComponentsInChildren<OnlineGameUI>());
+        Game.Do("click " + Room + "readyBtn");
+        Assert.True(master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3).PlayerInfo.Ready);
+    }
+
+    [Fact]
+    public void MatchIsConfirmedIntoAGameAfterARejectClosedItForThatPlayer()
+    {
+        Game.Do("click " + Online + "matchBtn");
+        Assert.Equal("2", Text(Match + "matchingArea/matchTxt"));
+        Peer other = NewPeer();
+        other.Call(ProtoMessageID.StartMatchReq, new StartMatchReq { PlayerNumMask = 1, Operate = 1 });
+        other.Wait(ProtoMessageID.MatchedNotify, MatchedNotify.Parser);
+        Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2);
+
+        Game.Do("click " + Match + "matchedArea/rejectBtn");
+        Assert.Null(Game.Find(Match));
+        Assert.Equal(2, other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser, n => n.PlayerId == me).Operate);
+
+        // The other player went back to the queue: matching again finds them at once.
+        Game.Do("click " + Online + "matchBtn");
+        int group = other.Wait(ProtoMessageID.MatchedNotify, MatchedNotify.Parser).MatcherGourpId;
+        Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2);
+        Game.Do("click " + Match + "matchedArea/confirmBtn");
+        Assert.Equal(1, other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser, n => n.PlayerId == me).Status);
+        other.Send(ProtoMessageID.MatchedConfirmReq, new MatchedConfirmReq { Operate = 1, MatcherGourpId = group });
+        other.Wait(ProtoMessageID.StartGameNotify, StartGameNotify.Parser);
+        // The reopened popup confirmed once.
+        other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser, n => n.Status == 2);
+        Assert.False(other.Has(ProtoMessageID.MatchedConfirmNotify));
+
+        Until(() => Game.Ui<SplendorGameUI>() != null);
+        Assert.Null(Game.Find(Match));
+        Assert.Empty(Game.Errors);
+    }
+
+    [Fact]
+    public void MatchingNeedsAPlayerCount()
+    {
+        Game.Do("click " + Online + "matchBtn");
+        Game.Do("click " + Match + "matchingArea/optionBtn");
+        Game.Do("toggle " + Match + "optionArea/two");
+        Assert.False(Interactable(Match + "optionArea/matchBtn"));
+        Game.Do("click " + Match + "optionArea/matchBtn");
+        Assert.True(Shown(Match + "optionArea"));
+
+        Game.Do("toggle " + Match + "optionArea/four");
+        Game.Do("click " + Match + "optionArea/matchBtn");
+        Assert.Equal("4", Text(Match + "matchingArea/matchTxt"));
+    }
+
+    [Fact]
+    public void FirstMovesOfAnOnlineGameShowTheSameOnBothClients()
+    {
+        Peer other = NewPeer();
+        other.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "10" });
+        OpenRoom("10");
+        Game.Do("click " + Room + "readyBtn");
+        other.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3);
+        other.Send(ProtoMessageID.StartGameReq, new StartGameReq());
+        Until(() => Game.Ui<SplendorGameUI>() != null);
+        other.Send(ProtoMessageID.GameStartReady, new EmptyReq());
+        Nice.Proto.SplendorGameInfo dealt = other.Broadcast(20001).GameInfo.Info;
+        SplendorGameUI ui = Game.Ui<SplendorGameUI>();
+        Until(() => ui.FoodAreaDictionary.Count == 3);
+        for (int lv = 1; lv <= 3; lv++)
+        {
+            Assert.Equal(dealt.BoardFoodCards[lv].Infos.Select(c => c.CardId), ui.FoodAreaDictionary[lv].Select(c => c.Food.CardId));
+        }
+
+        // The room's master moves first: three elements.
+        var take = new PlayerOperate { OperateType = 1, FoodElementIds = { 1, 2, 3 }, StepId = other.Broadcast(20002).PlayerStartOperate.StepId };
+        other.Send(ProtoMessageID.PlayerOperateReq, take);
+        other.Broadcast(20006);
+        Until(() => ui.GetPlayerArea().GetPlayerInfoItem(other.Id).GetElementResItem(3).GetElementNumTxt().text == "1");
+        Assert.Equal(dealt.FoodElements[1] - 1, ui.FoodElementStacks[1].Elements.Count);
+
+        // Then this player reserves the first level 1 card and gets a gold element.
+        Assert.Equal(me, other.Broadcast(20002).PlayerStartOperate.PlayerId);
+        Until(() => ui.CurrentStatus is RoundStartOperateStatus);
+        int reserved = ui.FoodAreaDictionary[1][0].Food.CardId;
+        Click(ui.FoodAreaDictionary[1][0]);
+        Game.Do("click " + G + "operateArea/Game/foodOperArea/storeBtn");
+        Game.Do("click " + G + "operateArea/Game/confirmBtn");
+        StoreFoodFromBoardBroadcast store = other.Broadcast(20014).StoreFoodFromBoard;
+        Assert.Equal(reserved, store.BlindCardId);
+        Until(() => ui.ResItems[6].ElementNum == 1 && ui.FoodAreaDictionary[1][0].Food.CardId == store.FoodCardInfo.CardId);
+        Assert.Equal(1, ui.GetStoreArea().StoreCount());
+        Assert.Empty(Game.Errors);
+    }
+
+    [Fact]
+    public void MatchTestIsAnsweredByTheServerAndStartsItsGame()
+    {
+        Game.Boot("MatchTest", options: new StartOptions { Net = true });
+        Until(() => Game.Ui<SplendorGameUI>() != null);
+    }
+
+    private Peer NewPeer()
+    {
+        Peer peer = new Peer();
+        peers.Add(peer);
+        return peer;
+    }
+
+    private static void OpenRoom(string pwd)
+    {
+        Game.Do("click " + Online + "createRoomBtn");
+        Game.Do("type UIRoot/PwdInputPopup(Clone)/pwdInput " + pwd);
+        Game.Do("click UIRoot/PwdInputPopup(Clone)/confirmBtn");
+    }
+
+    private static string Text(string path)
+    {
+        return Game.Find(path).GetComponent<TMP_Text>().text;
+    }
+
+    private static bool Shown(string path)
+    {
+        return Game.Find(path) != null && Game.Find(path).activeInHierarchy;
+    }
+
+    private static bool Interactable(string path)
+    {
+        return Game.Find(path).GetComponent<Button>().interactable;
+    }
+
+    private static void Click(Component c)
+    {
+        List<string> names = new List<string>();
+        for (Transform t = c.transform; t.name != "Canvas"; t = t.parent)
+        {
+            names.Insert(0, t.name);
+        }
+        Game.Do("click " + string.Join("/", names));
+    }
+
+    /// <summary>Runs the game until the condition holds; pushes from the server come in real time.</summary>
+    private static void Until(Func<bool> done)
+    {
+        for (Stopwatch clock = Stopwatch.StartNew(); !done(); Thread.Sleep(20))
+        {
+            Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
+            Game.Do("wait 0.1");
+        }
+    }
+
+    /// <summary>A second player: a guest on its own socket, writing and reading frames as NetUtil does.</summary>
+    private sealed class Peer
+    {
+        public readonly TcpClient Client = new TcpClient("127.0.0.1", 8000);
+        public readonly int Id;
+        private readonly List<(int MsgId, int Seq, byte[] Body)> frames = new List<(int, int, byte[])>();
+        private int seq;
+
+        public Peer()
+        {
+            new Thread(Read) { IsBackground = true }.Start();
+            Id = GuestLoginResp.Parser.ParseFrom(Call(ProtoMessageID.GuestLogin, new GuestLoginReq())).GuestId;
+        }
+
+        public int Send(int msgId, IMessage msg)
+        {
+            byte[] body = msg.ToByteArray();
+            byte[] frame = new byte[12 + body.Length];
+            BinaryPrimitives.WriteInt32BigEndian(frame, 8 + body.Length);
+            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(4), msgId);
+            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(8), ++seq);
+            body.CopyTo(frame, 12);
+            Client.GetStream().Write(frame);
+            return seq;
+        }
+
+        /// <summary>Sends a request and returns the body of its reply.</summary>
+        public byte[] Call(int msgId, IMessage msg)
+        {
+            int sent = Send(msgId, msg);
+            return Take(f => f.Seq == sent).Body;
+        }
+
+        /// <summary>The next pushed message with the id (and matching), taken out of what was received.</summary>
+        public T Wait<T>(int msgId, MessageParser<T> parser, Func<T, bool> match = null) where T : IMessage<T>
+        {
+            return parser.ParseFrom(Take(f => f.Seq == 0 && f.MsgId == msgId && (match == null || match(parser.ParseFrom(f.Body)))).Body);
+        }
+
+        public bool Has(int msgId)
+        {
+            lock (frames)
+            {
+                return frames.Any(f => f.MsgId == msgId);
+            }
+        }
+
+        public GameLogicBroadcastInfo Broadcast(int gameMsgId)
+        {
+            return Wait(ProtoMessageID.GameLogicBroadcastInfo, GameLogicBroadcastInfo.Parser, b => b.MsgId == gameMsgId);
+        }
+
+        private (int MsgId, int Seq, byte[] Body) Take(Func<(int MsgId, int Seq, byte[] Body), bool> match)
+        {
+            for (Stopwatch clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 10000; Thread.Sleep(10))
+            {
+                lock (frames)
+                {
+                    int i = frames.FindIndex(f => match(f));
+                    if (i >= 0)
+                    {
+                        var frame = frames[i];
+                        frames.RemoveAt(i);
+                        return frame;
+                    }
+                }
+            }
+            throw new TimeoutException("no such message for player " + Id);
+        }
+
+        private void Read()
+        {
+            byte[] head = new byte[12];
+            try
+            {
+                NetworkStream stream = Client.GetStream();
+                while (true)
+                {
+                    stream.ReadExactly(head);
+                    byte[] body = new byte[BinaryPrimitives.ReadInt32BigEndian(head) - 8];
+                    stream.ReadExactly(body);
+                    lock (frames)
+                    {
+                        frames.Add((BinaryPrimitives.ReadInt32BigEndian(head.AsSpan(4)), BinaryPrimitives.ReadInt32BigEndian(head.AsSpan(8)), body));
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
