@@ -157,7 +157,7 @@ namespace Player
                 if (awaiting)
                 {
                     // A reply comes in real time: give the network a moment per frame.
-                    Thread.Sleep(1);
+                    Thread.Sleep(5);
                 }
                 bool quiet = !awaiting && !Loading() && DOTween.IsSettled() && !Engine.TimersRunning && (NetUtil.msgQueue == null || NetUtil.msgQueue.Count == 0);
                 calm = quiet ? calm + 1 : 0;
