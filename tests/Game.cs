@@ -1,8 +1,14 @@
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using Google.Protobuf;
 using Managers;
+using Nice.Proto;
 using Player;
 using StandIn;
 using UnityEngine;
@@ -61,5 +67,113 @@ public static class Game
     public static T Ui<T>() where T : Component
     {
         return GameObject.Find("Canvas/UIRoot").GetComponentsInChildren<T>(true).FirstOrDefault();
+    }
+}
+
+/// <summary>
+/// A second player for online tests: a guest on its own socket to the game server stand-in on 127.0.0.1:8000,
+/// writing and reading frames as NetUtil does.
+/// </summary>
+public sealed class Peer
+{
+    public readonly TcpClient Client = new TcpClient("127.0.0.1", 8000);
+    public readonly int Id;
+    /// <summary>Passes each own turn (20002) as soon as it comes.</summary>
+    public bool AutoSkip;
+    private readonly List<(int MsgId, int Seq, byte[] Body)> frames = new List<(int, int, byte[])>();
+    private int seq;
+
+    public Peer()
+    {
+        new Thread(Read) { IsBackground = true }.Start();
+        Id = GuestLoginResp.Parser.ParseFrom(Call(ProtoMessageID.GuestLogin, new GuestLoginReq())).GuestId;
+    }
+
+    public int Send(int msgId, IMessage msg)
+    {
+        byte[] body = msg.ToByteArray();
+        byte[] frame = new byte[12 + body.Length];
+        BinaryPrimitives.WriteInt32BigEndian(frame, 8 + body.Length);
+        BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(4), msgId);
+        int sent = Interlocked.Increment(ref seq);
+        BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(8), sent);
+        body.CopyTo(frame, 12);
+        lock (Client)
+        {
+            Client.GetStream().Write(frame);
+        }
+        return sent;
+    }
+
+    /// <summary>Sends a request and returns the body of its reply.</summary>
+    public byte[] Call(int msgId, IMessage msg)
+    {
+        int sent = Send(msgId, msg);
+        return Take(f => f.Seq == sent).Body;
+    }
+
+    /// <summary>The next pushed message with the id (and matching), taken out of what was received.</summary>
+    public T Wait<T>(int msgId, MessageParser<T> parser, Func<T, bool> match = null) where T : IMessage<T>
+    {
+        return parser.ParseFrom(Take(f => f.Seq == 0 && f.MsgId == msgId && (match == null || match(parser.ParseFrom(f.Body)))).Body);
+    }
+
+    public bool Has(int msgId)
+    {
+        lock (frames)
+        {
+            return frames.Any(f => f.MsgId == msgId);
+        }
+    }
+
+    public GameLogicBroadcastInfo Broadcast(int gameMsgId, Func<GameLogicBroadcastInfo, bool> match = null)
+    {
+        return Wait(ProtoMessageID.GameLogicBroadcastInfo, GameLogicBroadcastInfo.Parser, b => b.MsgId == gameMsgId && (match == null || match(b)));
+    }
+
+    private (int MsgId, int Seq, byte[] Body) Take(Func<(int MsgId, int Seq, byte[] Body), bool> match)
+    {
+        for (Stopwatch clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 10000; Thread.Sleep(10))
+        {
+            lock (frames)
+            {
+                int i = frames.FindIndex(f => match(f));
+                if (i >= 0)
+                {
+                    var frame = frames[i];
+                    frames.RemoveAt(i);
+                    return frame;
+                }
+            }
+        }
+        throw new TimeoutException("no such message for player " + Id);
+    }
+
+    private void Read()
+    {
+        byte[] head = new byte[12];
+        try
+        {
+            NetworkStream stream = Client.GetStream();
+            while (true)
+            {
+                stream.ReadExactly(head);
+                byte[] body = new byte[BinaryPrimitives.ReadInt32BigEndian(head) - 8];
+                stream.ReadExactly(body);
+                int msgId = BinaryPrimitives.ReadInt32BigEndian(head.AsSpan(4));
+                lock (frames)
+                {
+                    frames.Add((msgId, BinaryPrimitives.ReadInt32BigEndian(head.AsSpan(8)), body));
+                }
+                var turn = msgId == ProtoMessageID.GameLogicBroadcastInfo ? GameLogicBroadcastInfo.Parser.ParseFrom(body).PlayerStartOperate : null;
+                if (AutoSkip && turn != null && turn.PlayerId == Id)
+                {
+                    Send(ProtoMessageID.PlayerOperateReq, new PlayerOperate { IsSkip = true, StepId = turn.StepId });
+                }
+            }
+        }
+        catch (Exception)
+        {
+        }
     }
 }

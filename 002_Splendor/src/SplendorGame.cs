@@ -100,6 +100,7 @@ namespace Splendor
 				{
 					gameInfo = startType.GameInfo;
 					this.operateStepId = startType.GameInfo.StepId;
+					selfInfo = gameInfo.Players[this.gamePlayerId];
 				}
 			}
 			else if (startType.GameType == 3)
@@ -123,7 +124,7 @@ namespace Splendor
 			if (skipNotify.PlayerId == this.gamePlayerId)
 			{
 				this.ui.StopSelfTimer();
-				this.ui.CurrentStatus.CancelOperate(this.ui, new RoundStartOperateStatus(false));
+				this.ui.CurrentStatus?.CancelOperate(this.ui, new WaitOtherPlayerOperateStatus());
 			}
 		}
 
@@ -225,10 +226,14 @@ namespace Splendor
 			{
 				this.ui.ChangeOperateStatus(new WaitOtherPlayerOperateStatus());
 				this.ui.ChangeSelfRes(eleNums, null);
+				foreach (KeyValuePair<int, int> current in eleNums)
+				{
+					this.selfInfo.FoodElements[current.Key] = current.Value;
+				}
 			}
 			else
 			{
-				this.ui.StopSelfTimer();
+				this.ui.StopOtherTimer();
 				this.ui.OtherPlayerResChange(playerId, eleNums, null);
 			}
 			this.ui.PlayAni(new SvrElementReturnToStackAni(isSelf, playerId, foodElementId, this.ui));

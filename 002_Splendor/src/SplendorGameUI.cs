@@ -331,6 +331,7 @@ namespace Splendor
                 newCard.transform.SetParent(GetStoreArea().transform);
                 newCard.transform.position = toPos;
                 newCard.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+                newCard.ToStore(card.Key);
             }
 
             scoreTxt.text = gamePlayerInfo.Score.ToString();
