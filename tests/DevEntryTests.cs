@@ -6,6 +6,7 @@ using Splendor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static Game;
 using Xunit;
 
 /// <summary>The developer entry points and the older menu, each started by its loader's name as EnterGame starts it.</summary>
@@ -13,11 +14,6 @@ public class DevEntryTests
 {
     private const string G = "UIRoot/SplendorGameUI(Clone)/";
     private const string End = "UIRoot/EndPopup(Clone)";
-
-    private static string Text(string path)
-    {
-        return Game.Find(path).GetComponent<TMP_Text>().text;
-    }
 
     private static string[] Texts(string path)
     {

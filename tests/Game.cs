@@ -68,6 +68,43 @@ public static class Game
     {
         return GameObject.Find("Canvas/UIRoot").GetComponentsInChildren<T>(true).FirstOrDefault();
     }
+
+    public static string Text(string path)
+    {
+        return Find(path).GetComponent<TMPro.TMP_Text>().text;
+    }
+
+    public static bool Shown(string path)
+    {
+        return Find(path) != null && Find(path).activeInHierarchy;
+    }
+
+    public static bool Interactable(string path)
+    {
+        return Find(path).GetComponent<UnityEngine.UI.Button>().interactable;
+    }
+
+    /// <summary>Taps the object as a typed `click` of its path would (with `name#n` where siblings share its name).</summary>
+    public static void Click(Component c)
+    {
+        List<string> names = new List<string>();
+        for (Transform t = c.transform; t.name != "Canvas"; t = t.parent)
+        {
+            List<Transform> same = Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild).Where(s => s.name == t.name).ToList();
+            names.Insert(0, same.Count > 1 ? t.name + "#" + (same.IndexOf(t) + 1) : t.name);
+        }
+        Do("click " + string.Join("/", names));
+    }
+
+    /// <summary>Runs the game until the condition holds: the server and a peer work in real time.</summary>
+    public static void Until(Func<bool> done, int seconds = 15)
+    {
+        for (System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew(); !done(); System.Threading.Thread.Sleep(20))
+        {
+            Assert.True(clock.ElapsedMilliseconds < seconds * 1000, "timed out");
+            Do("wait 0.1");
+        }
+    }
 }
 
 /// <summary>

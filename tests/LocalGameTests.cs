@@ -5,6 +5,7 @@ using Splendor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static Game;
 using Xunit;
 
 /// <summary>A local game against a robot, played through the Player's typed commands from the main menu and back.</summary>
@@ -18,31 +19,6 @@ public class LocalGameTests
 
     private static SplendorGameUI Ui => Game.Ui<SplendorGameUI>();
     private static GamePlayerInfo Me => Ui.PlayerInfo;
-
-    private static string Text(string path)
-    {
-        return Game.Find(path).GetComponent<TMP_Text>().text;
-    }
-
-    private static bool Shown(string path)
-    {
-        return Game.Find(path) != null && Game.Find(path).activeInHierarchy;
-    }
-
-    private static bool Interactable(string path)
-    {
-        return Game.Find(path).GetComponent<Button>().interactable;
-    }
-
-    private static void Click(Component c)
-    {
-        List<string> names = new List<string>();
-        for (Transform t = c.transform; t.name != "Canvas"; t = t.parent)
-        {
-            names.Insert(0, t.name);
-        }
-        Game.Do("click " + string.Join("/", names));
-    }
 
     private static void Take(params int[] elementIds)
     {

@@ -3,6 +3,7 @@ using Managers;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static Game;
 using Xunit;
 
 public class MainMenuTests
@@ -10,11 +11,6 @@ public class MainMenuTests
     private const string Menu = "UIRoot/SplendorMainMenu(Clone)/";
     private const string Info = "UIRoot/PlayerInfoPopup(Clone)/";
     private const string Settings = "UIRoot/SettingsPopup(Clone)/";
-
-    private static string Text(string path)
-    {
-        return Game.Find(path).GetComponent<TMP_Text>().text;
-    }
 
     /// <summary>Boots (again, with data, to see what was kept) and skips the first-start guide offer if it is shown.</summary>
     private static string BootPastGuide(string data = null)

@@ -15,6 +15,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Util;
+using static Game;
 using Xunit;
 
 /// <summary>
@@ -63,13 +64,13 @@ public class OnlineGameTests : IDisposable
 
         Game.Do("click " + Room + "readyBtn");
         Assert.True(master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3).PlayerInfo.Ready);
-        Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame"));
+        Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame"), 10);
         master.Send(ProtoMessageID.StartGameReq, new StartGameReq());
-        Until(() => Game.Ui<SplendorGameUI>() != null);
+        Until(() => Game.Ui<SplendorGameUI>() != null, 10);
         // The board is dealt once both clients say they are ready.
         master.Send(ProtoMessageID.GameStartReady, new EmptyReq());
         master.Broadcast(20001);
-        Until(() => Game.Ui<SplendorGameUI>().FoodAreaDictionary.Count == 3);
+        Until(() => Game.Ui<SplendorGameUI>().FoodAreaDictionary.Count == 3, 10);
 
         Assert.Equal("Player" + master.Id, Game.Ui<PlayerInfoItem>().transform.Find("nameTxt").GetComponent<TMP_Text>().text);
         Assert.Empty(Game.Errors);
@@ -85,17 +86,17 @@ public class OnlineGameTests : IDisposable
         first.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "8" });
         second.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "8" });
         first.Send(ProtoMessageID.RoomReadyReq, new RoomReadyReq { Ready = true });
-        Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame") && Shown(Room + "seats/seat2/infoArea"));
+        Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame") && Shown(Room + "seats/seat2/infoArea"), 10);
         Assert.False(Interactable(Room + "startBtn"));
 
         // The master kicks the unready player, who is told.
         Game.Do("click " + Room + "seats/seat2/infoArea/kickBtn");
         Assert.Equal(2, second.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == second.Id).Type);
-        Until(() => Shown(Room + "seats/seat2/emptyArea"));
+        Until(() => Shown(Room + "seats/seat2/emptyArea"), 10);
         Assert.True(Interactable(Room + "startBtn"));
 
         first.Send(ProtoMessageID.RoomLeaveReq, new EmptyReq());
-        Until(() => Shown(Room + "seats/seat1/emptyArea"));
+        Until(() => Shown(Room + "seats/seat1/emptyArea"), 10);
         Assert.False(Interactable(Room + "startBtn"));
     }
 
@@ -108,7 +109,7 @@ public class OnlineGameTests : IDisposable
         Game.Do("click " + Room + "readyBtn");
         master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3);
         master.Send(ProtoMessageID.RoomKickReq, new RoomKickReq { Idx = 1 });
-        Until(() => Game.Find(Room) == null);
+        Until(() => Game.Find(Room) == null, 10);
         Assert.True(Shown(Online + "createRoomBtn"));
 
         // The lobby comes back from the pool: one lobby, and the first tap readies again.
@@ -126,7 +127,7 @@ public class OnlineGameTests : IDisposable
         Peer other = NewPeer();
         other.Call(ProtoMessageID.StartMatchReq, new StartMatchReq { PlayerNumMask = 1, Operate = 1 });
         other.Wait(ProtoMessageID.MatchedNotify, MatchedNotify.Parser);
-        Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2);
+        Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2, 10);
 
         Game.Do("click " + Match + "matchedArea/rejectBtn");
         Assert.Null(Game.Find(Match));
@@ -135,7 +136,7 @@ public class OnlineGameTests : IDisposable
         // The other player went back to the queue: matching again finds them at once.
         Game.Do("click " + Online + "matchBtn");
         int group = other.Wait(ProtoMessageID.MatchedNotify, MatchedNotify.Parser).MatcherGourpId;
-        Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2);
+        Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2, 10);
         Game.Do("click " + Match + "matchedArea/confirmBtn");
         Assert.Equal(1, other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser, n => n.PlayerId == me).Status);
         other.Send(ProtoMessageID.MatchedConfirmReq, new MatchedConfirmReq { Operate = 1, MatcherGourpId = group });
@@ -144,7 +145,7 @@ public class OnlineGameTests : IDisposable
         other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser, n => n.Status == 2);
         Assert.False(other.Has(ProtoMessageID.MatchedConfirmNotify));
 
-        Until(() => Game.Ui<SplendorGameUI>() != null);
+        Until(() => Game.Ui<SplendorGameUI>() != null, 10);
         Assert.Null(Game.Find(Match));
         Assert.Empty(Game.Errors);
     }
@@ -173,11 +174,11 @@ public class OnlineGameTests : IDisposable
         Game.Do("click " + Room + "readyBtn");
         other.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3);
         other.Send(ProtoMessageID.StartGameReq, new StartGameReq());
-        Until(() => Game.Ui<SplendorGameUI>() != null);
+        Until(() => Game.Ui<SplendorGameUI>() != null, 10);
         other.Send(ProtoMessageID.GameStartReady, new EmptyReq());
         Nice.Proto.SplendorGameInfo dealt = other.Broadcast(20001).GameInfo.Info;
         SplendorGameUI ui = Game.Ui<SplendorGameUI>();
-        Until(() => ui.FoodAreaDictionary.Count == 3);
+        Until(() => ui.FoodAreaDictionary.Count == 3, 10);
         for (int lv = 1; lv <= 3; lv++)
         {
             Assert.Equal(dealt.BoardFoodCards[lv].Infos.Select(c => c.CardId), ui.FoodAreaDictionary[lv].Select(c => c.Food.CardId));
@@ -187,19 +188,19 @@ public class OnlineGameTests : IDisposable
         var take = new PlayerOperate { OperateType = 1, FoodElementIds = { 1, 2, 3 }, StepId = other.Broadcast(20002).PlayerStartOperate.StepId };
         other.Send(ProtoMessageID.PlayerOperateReq, take);
         other.Broadcast(20006);
-        Until(() => ui.GetPlayerArea().GetPlayerInfoItem(other.Id).GetElementResItem(3).GetElementNumTxt().text == "1");
+        Until(() => ui.GetPlayerArea().GetPlayerInfoItem(other.Id).GetElementResItem(3).GetElementNumTxt().text == "1", 10);
         Assert.Equal(dealt.FoodElements[1] - 1, ui.FoodElementStacks[1].Elements.Count);
 
         // Then this player reserves the first level 1 card and gets a gold element.
         Assert.Equal(me, other.Broadcast(20002).PlayerStartOperate.PlayerId);
-        Until(() => ui.CurrentStatus is RoundStartOperateStatus);
+        Until(() => ui.CurrentStatus is RoundStartOperateStatus, 10);
         int reserved = ui.FoodAreaDictionary[1][0].Food.CardId;
         Click(ui.FoodAreaDictionary[1][0]);
         Game.Do("click " + G + "operateArea/Game/foodOperArea/storeBtn");
         Game.Do("click " + G + "operateArea/Game/confirmBtn");
         StoreFoodFromBoardBroadcast store = other.Broadcast(20014).StoreFoodFromBoard;
         Assert.Equal(reserved, store.BlindCardId);
-        Until(() => ui.ResItems[6].ElementNum == 1 && ui.FoodAreaDictionary[1][0].Food.CardId == store.FoodCardInfo.CardId);
+        Until(() => ui.ResItems[6].ElementNum == 1 && ui.FoodAreaDictionary[1][0].Food.CardId == store.FoodCardInfo.CardId, 10);
         Assert.Equal(1, ui.GetStoreArea().StoreCount());
         Assert.Empty(Game.Errors);
     }
@@ -208,7 +209,7 @@ public class OnlineGameTests : IDisposable
     public void MatchTestIsAnsweredByTheServerAndStartsItsGame()
     {
         Game.Boot("MatchTest", options: new StartOptions { Net = true });
-        Until(() => Game.Ui<SplendorGameUI>() != null);
+        Until(() => Game.Ui<SplendorGameUI>() != null, 10);
     }
 
     private Peer NewPeer()
@@ -223,133 +224,5 @@ public class OnlineGameTests : IDisposable
         Game.Do("click " + Online + "createRoomBtn");
         Game.Do("type UIRoot/PwdInputPopup(Clone)/pwdInput " + pwd);
         Game.Do("click UIRoot/PwdInputPopup(Clone)/confirmBtn");
-    }
-
-    private static string Text(string path)
-    {
-        return Game.Find(path).GetComponent<TMP_Text>().text;
-    }
-
-    private static bool Shown(string path)
-    {
-        return Game.Find(path) != null && Game.Find(path).activeInHierarchy;
-    }
-
-    private static bool Interactable(string path)
-    {
-        return Game.Find(path).GetComponent<Button>().interactable;
-    }
-
-    private static void Click(Component c)
-    {
-        List<string> names = new List<string>();
-        for (Transform t = c.transform; t.name != "Canvas"; t = t.parent)
-        {
-            names.Insert(0, t.name);
-        }
-        Game.Do("click " + string.Join("/", names));
-    }
-
-    /// <summary>Runs the game until the condition holds; pushes from the server come in real time.</summary>
-    private static void Until(Func<bool> done)
-    {
-        for (Stopwatch clock = Stopwatch.StartNew(); !done(); Thread.Sleep(20))
-        {
-            Assert.True(clock.ElapsedMilliseconds < 10000, "timed out");
-            Game.Do("wait 0.1");
-        }
-    }
-
-    /// <summary>A second player: a guest on its own socket, writing and reading frames as NetUtil does.</summary>
-    private sealed class Peer
-    {
-        public readonly TcpClient Client = new TcpClient("127.0.0.1", 8000);
-        public readonly int Id;
-        private readonly List<(int MsgId, int Seq, byte[] Body)> frames = new List<(int, int, byte[])>();
-        private int seq;
-
-        public Peer()
-        {
-            new Thread(Read) { IsBackground = true }.Start();
-            Id = GuestLoginResp.Parser.ParseFrom(Call(ProtoMessageID.GuestLogin, new GuestLoginReq())).GuestId;
-        }
-
-        public int Send(int msgId, IMessage msg)
-        {
-            byte[] body = msg.ToByteArray();
-            byte[] frame = new byte[12 + body.Length];
-            BinaryPrimitives.WriteInt32BigEndian(frame, 8 + body.Length);
-            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(4), msgId);
-            BinaryPrimitives.WriteInt32BigEndian(frame.AsSpan(8), ++seq);
-            body.CopyTo(frame, 12);
-            Client.GetStream().Write(frame);
-            return seq;
-        }
-
-        /// <summary>Sends a request and returns the body of its reply.</summary>
-        public byte[] Call(int msgId, IMessage msg)
-        {
-            int sent = Send(msgId, msg);
-            return Take(f => f.Seq == sent).Body;
-        }
-
-        /// <summary>The next pushed message with the id (and matching), taken out of what was received.</summary>
-        public T Wait<T>(int msgId, MessageParser<T> parser, Func<T, bool> match = null) where T : IMessage<T>
-        {
-            return parser.ParseFrom(Take(f => f.Seq == 0 && f.MsgId == msgId && (match == null || match(parser.ParseFrom(f.Body)))).Body);
-        }
-
-        public bool Has(int msgId)
-        {
-            lock (frames)
-            {
-                return frames.Any(f => f.MsgId == msgId);
-            }
-        }
-
-        public GameLogicBroadcastInfo Broadcast(int gameMsgId)
-        {
-            return Wait(ProtoMessageID.GameLogicBroadcastInfo, GameLogicBroadcastInfo.Parser, b => b.MsgId == gameMsgId);
-        }
-
-        private (int MsgId, int Seq, byte[] Body) Take(Func<(int MsgId, int Seq, byte[] Body), bool> match)
-        {
-            for (Stopwatch clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 10000; Thread.Sleep(10))
-            {
-                lock (frames)
-                {
-                    int i = frames.FindIndex(f => match(f));
-                    if (i >= 0)
-                    {
-                        var frame = frames[i];
-                        frames.RemoveAt(i);
-                        return frame;
-                    }
-                }
-            }
-            throw new TimeoutException("no such message for player " + Id);
-        }
-
-        private void Read()
-        {
-            byte[] head = new byte[12];
-            try
-            {
-                NetworkStream stream = Client.GetStream();
-                while (true)
-                {
-                    stream.ReadExactly(head);
-                    byte[] body = new byte[BinaryPrimitives.ReadInt32BigEndian(head) - 8];
-                    stream.ReadExactly(body);
-                    lock (frames)
-                    {
-                        frames.Add((BinaryPrimitives.ReadInt32BigEndian(head.AsSpan(4)), BinaryPrimitives.ReadInt32BigEndian(head.AsSpan(8)), body));
-                    }
-                }
-            }
-            catch (Exception)
-            {
-            }
-        }
     }
 }

@@ -10,6 +10,7 @@ using Splendor;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
+using static Game;
 using Xunit;
 
 /// <summary>
@@ -279,26 +280,6 @@ public class OnlineResumeTests : IDisposable
             Click(Ui.FoodElementStacks[e].Peek());
         }
         Game.Do("click " + G + "operateArea/Game/confirmBtn");
-    }
-
-    private static void Click(Component c)
-    {
-        List<string> names = new List<string>();
-        for (Transform t = c.transform; t.name != "Canvas"; t = t.parent)
-        {
-            names.Insert(0, t.name);
-        }
-        Game.Do("click " + string.Join("/", names));
-    }
-
-    /// <summary>Runs the game until the condition holds; the server and the peer work in real time.</summary>
-    private static void Until(Func<bool> done)
-    {
-        for (Stopwatch clock = Stopwatch.StartNew(); !done(); Thread.Sleep(20))
-        {
-            Assert.True(clock.ElapsedMilliseconds < 15000, "timed out");
-            Game.Do("wait 0.1");
-        }
     }
 
     private static bool Within(Func<bool> done)

@@ -5,6 +5,7 @@ using Nice.Proto;
 using Splendor;
 using TMPro;
 using UnityEngine;
+using static Game;
 using Xunit;
 
 /// <summary>A finished local game is saved, listed in the replay popup and played back move by move.</summary>
@@ -17,16 +18,6 @@ public class ReplayTests
     private const string End = "UIRoot/EndPopup(Clone)";
 
     private static SplendorGameUI Ui => Game.Ui<SplendorGameUI>();
-
-    private static void Click(Component c)
-    {
-        List<string> names = new List<string>();
-        for (Transform t = c.transform; t.name != "Canvas"; t = t.parent)
-        {
-            names.Insert(0, t.name);
-        }
-        Game.Do("click " + string.Join("/", names));
-    }
 
     /// <summary>One move of the player: claim a noble, give back an element, buy a card, take three kinds of elements, else reserve.</summary>
     private static void PlayStep()
