@@ -31,7 +31,7 @@ namespace GameServer
         private readonly List<GameLogicBroadcastInfo> log = new List<GameLogicBroadcastInfo>();
         private readonly GameReplay replay = new GameReplay();
         private Tables tables;
-        private StageRow stage;
+        private Configs.StageConfig stage;
         private int phase;
         private int round;
         private List<int> roundList = new List<int>();
@@ -155,7 +155,7 @@ namespace GameServer
                 }
                 foreach (var seq in tables.Seqs.Where(r => r.stageId == stage.id).OrderBy(r => r.idx))
                 {
-                    FoodRow food = tables.Food(seq.cardId);
+                    Configs.FoodConfig food = tables.Food(seq.cardId);
                     stacks[food.lv].Add(NewCard(food.id, food.lv));
                 }
             }
@@ -469,7 +469,7 @@ namespace GameServer
                 cardId = gp.StoreCards[idx];
                 gp.StoreCards.Remove(idx);
             }
-            FoodRow food = tables.Food(cardId);
+            Configs.FoodConfig food = tables.Food(cardId);
             gp.Score += food.score;
             var buy = new BuyFoodFromBoardBroadcast { PlayerId = gp.PlayerInfo.PlayerId, Lv = lv, Idx = idx, FoodStatus = foodStatus };
             int gold = 0;

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the rows of the project's config tables that dealing a game reads.
+// Stand-in for the game's server: the rows of the project's config tables (the game's own row classes) that dealing a game reads.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -6,65 +6,28 @@ using System.Text.Json;
 
 namespace GameServer
 {
-    public class StageRow
-    {
-        public int id;
-        public int playerNum;
-        public bool online;
-        public string foodElements;
-        public string foodCardNum;
-        public string foodBoardNum;
-        public bool foodCardConst;
-        public int winType;
-        public string winParam;
-    }
-
-    public class FoodRow
-    {
-        public int id;
-        public int lv;
-        public int score;
-        public int foodElement;
-        public string requireFoodElements;
-        public bool guideCard;
-    }
-
-    public class NobleRow
-    {
-        public int id;
-        public int score;
-        public string reqFoods;
-    }
-
-    public class StageFoodSeqRow
-    {
-        public int stageId;
-        public int idx;
-        public int cardId;
-    }
-
     /// <summary>StageConfig, FoodConfig, NobleConfig and StageFoodSeqConfig read from StreamingAssets/Jsons.</summary>
     public class Tables
     {
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
 
-        public List<StageRow> Stages;
-        public List<FoodRow> Foods;
-        public List<NobleRow> Nobles;
-        public List<StageFoodSeqRow> Seqs;
+        public List<Configs.StageConfig> Stages;
+        public List<Configs.FoodConfig> Foods;
+        public List<Configs.NobleConfig> Nobles;
+        public List<Configs.StageFoodSeqConfig> Seqs;
 
         public static Tables Load(string dir)
         {
             return new Tables
             {
-                Stages = Read<StageRow>(dir, "StageConfig"),
-                Foods = Read<FoodRow>(dir, "FoodConfig"),
-                Nobles = Read<NobleRow>(dir, "NobleConfig"),
-                Seqs = Read<StageFoodSeqRow>(dir, "StageFoodSeqConfig")
+                Stages = Read<Configs.StageConfig>(dir, "StageConfig"),
+                Foods = Read<Configs.FoodConfig>(dir, "FoodConfig"),
+                Nobles = Read<Configs.NobleConfig>(dir, "NobleConfig"),
+                Seqs = Read<Configs.StageFoodSeqConfig>(dir, "StageFoodSeqConfig")
             };
         }
 
-        public FoodRow Food(int id)
+        public Configs.FoodConfig Food(int id)
         {
             return Foods.First(f => f.id == id);
         }
