@@ -144,6 +144,24 @@ public class LocalGameTests
         Game.Do("click " + End + "/closeBtn");
         Game.Do("wait 3");
         Assert.Equal(("2", "5/50"), (Text(Menu + "playerInfo/lvTxt"), Text(Menu + "playerInfo/expTxt")));
+
+        // A second win in the same session counts up from the first one's exp; its nobles, taken from the pool,
+        // show only their own requirements: one row per requirement icon.
+        Game.Do("click " + Menu + "soloBtn");
+        Game.Do("click " + Room + "startBtn");
+        Game.Do("wait 2");
+        Assert.All(Ui.GetNobleArea().GetComponentsInChildren<NobleItem>(), noble => Assert.Equal(
+            Enumerable.Range(0, 3).Count(i => noble.transform.Find("req" + i).gameObject.activeSelf),
+            noble.transform.Find("content").childCount));
+        for (int step = 0; step < 200 && Game.Find(End) == null; step++)
+        {
+            PlayStep();
+        }
+        Game.Do("click " + End + "/closeBtn");
+        Game.Do("wait 3");
+        player = (Splendor.PlayerInfo)DataManager.GetInst().FindCacheData("playerInfo");
+        Assert.True(player.Exp > 5);
+        Assert.Equal(player.Exp + "/50", Text(Menu + "playerInfo/expTxt"));
         Assert.Empty(Game.Errors);
     }
 

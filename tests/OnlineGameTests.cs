@@ -122,20 +122,36 @@ public class OnlineGameTests : IDisposable
     [Fact]
     public void MatchIsConfirmedIntoAGameAfterARejectClosedItForThatPlayer()
     {
+        // Matching started again handles the match once.
         Game.Do("click " + Online + "matchBtn");
+        Game.Do("click " + Match + "matchingArea/optionBtn");
+        Game.Do("click " + Match + "optionArea/matchBtn");
         Assert.Equal("2", Text(Match + "matchingArea/matchTxt"));
         Peer other = NewPeer();
         other.Call(ProtoMessageID.StartMatchReq, new StartMatchReq { PlayerNumMask = 1, Operate = 1 });
         other.Wait(ProtoMessageID.MatchedNotify, MatchedNotify.Parser);
         Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2, 10);
+        Game.Do("wait 1");
+        Assert.Single(Game.Log, line => line.EndsWith("uiaudios.ab/Matched"));
 
         Game.Do("click " + Match + "matchedArea/rejectBtn");
         Assert.Null(Game.Find(Match));
         Assert.Equal(2, other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser, n => n.PlayerId == me).Operate);
 
-        // The other player went back to the queue: matching again finds them at once.
+        // The other player went back to the queue: matching again finds them at once. When they decline, this
+        // player's decline of the broken match takes it out of the queue too, so the next match is a fresh one.
         Game.Do("click " + Online + "matchBtn");
         int group = other.Wait(ProtoMessageID.MatchedNotify, MatchedNotify.Parser).MatcherGourpId;
+        Until(() => Shown(Match + "matchedArea/players"), 10);
+        other.Send(ProtoMessageID.MatchedConfirmReq, new MatchedConfirmReq { Operate = 2, MatcherGourpId = group });
+        other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser);
+        Game.Do("click " + Match + "matchedArea/rejectBtn");
+        Assert.Null(Game.Find(Match));
+        // Each connection has its own thread on the server: the decline is given time to arrive first.
+        Thread.Sleep(300);
+        other.Call(ProtoMessageID.StartMatchReq, new StartMatchReq { PlayerNumMask = 1, Operate = 1 });
+        Game.Do("click " + Online + "matchBtn");
+        group = other.Wait(ProtoMessageID.MatchedNotify, MatchedNotify.Parser).MatcherGourpId;
         Until(() => Shown(Match + "matchedArea/players") && Game.Find(Match + "matchedArea/players").transform.childCount == 2, 10);
         Game.Do("click " + Match + "matchedArea/confirmBtn");
         Assert.Equal(1, other.Wait(ProtoMessageID.MatchedConfirmNotify, MatchedConfirmNotify.Parser, n => n.PlayerId == me).Status);

@@ -90,13 +90,18 @@ public class OnlineResumeTests : IDisposable
     {
         string data = StartGame();
         Take(1, 2, 3);
+        Play(new PlayerOperate { OperateType = 3, Lv = 1, Idx = 0 }, Turn(peer.Id));
+        Until(() => MyTurn);
+        Take(1, 2, 3);
         int step = Turn(peer.Id);
         Quit();
 
         Game.Boot(data: data, options: new StartOptions { Net = true });
         Game.Do("click " + Rejoin + "/confirmBtn");
         Game.Do("wait 1");
-        Assert.Equal(new[] { 1, 1, 1, 0, 0, 0 }, Ui.ResItems.Values.Select(r => r.ElementNum));
+        Assert.Equal(new[] { 2, 2, 2, 0, 0, 0 }, Ui.ResItems.Values.Select(r => r.ElementNum));
+        // The opponent's panel shows its restored hand card.
+        Assert.True(Shown(G + "players/PlayerInfoItem(Clone)/store/card0"));
         // The restored game waits for the operating player, then takes this player's move with the new step.
         Assert.False(MyTurn);
         Play(new PlayerOperate { OperateType = 3, Lv = 1, Idx = 0 }, step);

@@ -101,6 +101,9 @@ namespace Splendor
             // One particle per exp point, so each landing adds exactly one exp.
             particle.rateOverLifetime = exp;
             particle.attractorTarget = mainMenu.GetPlayerInfo();
+            // The effect comes from the pool, so the last win's listeners are dropped first.
+            particle.onAnyParticleFinished.RemoveAllListeners();
+            particle.onParticleStop.RemoveAllListeners();
             particle.onAnyParticleFinished.AddListener(() =>
             {
                 AudioManager.GetInst().PlaySoundByPath("uiaudios.ab", string.Format("Coin{0}", Random.Range(1, 4)), particle.gameObject);

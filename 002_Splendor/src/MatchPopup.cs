@@ -165,6 +165,7 @@ namespace Splendor
         /// </summary>
         public void ShowMatching()
         {
+            EventManager.GetInst().UnlistenNetEvent(gameObject, (int)ProtoMessageID.MatchedNotify);
             EventManager.GetInst().ListenNetEvent(gameObject, (int)ProtoMessageID.MatchedNotify,
                 MatchedNotify.Parser,
                 OnMatched);
@@ -255,6 +256,7 @@ namespace Splendor
             status = MatchPopupStatus.matched;
             // Confirm notifications are listened for only after a match, since they carry a player
             // id that must already have a row.
+            EventManager.GetInst().UnlistenNetEvent(gameObject, (int)ProtoMessageID.MatchedConfirmNotify);
             EventManager.GetInst().ListenNetEvent(gameObject, (int)ProtoMessageID.MatchedConfirmNotify,
                 MatchedConfirmNotify.Parser,
                 OnPlayerConfirmChange);

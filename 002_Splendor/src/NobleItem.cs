@@ -23,6 +23,25 @@ namespace Splendor
         private int NobleId;
         private int NobleIdx;
 
+        /// <summary>
+        /// Clears the requirement rows, icons and click listener so a reused noble does not keep
+        /// the last noble's.
+        /// </summary>
+        public override void ResetStatus()
+        {
+            while (content.transform.childCount > 0)
+            {
+                GameObjectManager.DestroyGameObject(content.transform.GetChild(0).gameObject);
+            }
+
+            foreach (var img in reqPos)
+            {
+                img.gameObject.SetActive(false);
+            }
+
+            GetComponent<Button>().onClick.RemoveAllListeners();
+        }
+
         public override void Init0(Dictionary<string, object> param)
         {
             this.NobleId = (int)param["nobleId"];

@@ -78,6 +78,11 @@ namespace Splendor
             ChangeElementNum(eleNum);
             var foodNum = gamePlayerInfo.BuyFoodCards;
             ChangeFoodNum(foodNum);
+            scoreTxt.text = gamePlayerInfo.Score.ToString();
+            foreach (var idx in gamePlayerInfo.StoreCards.Keys)
+            {
+                ChangeStoreShow(idx, true);
+            }
         }
 
         /// <summary>

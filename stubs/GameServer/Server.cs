@@ -392,6 +392,11 @@ namespace GameServer
                     break;
                 case ProtoMessageID.MatchedConfirmReq:
                     var confirm = MatchedConfirmReq.Parser.ParseFrom(body);
+                    if (confirm.Operate != 1)
+                    {
+                        // A decline leaves matching, also for a group another reject has broken.
+                        queue.Remove(p);
+                    }
                     if (p.Group != null && p.Group.Id == confirm.MatcherGourpId)
                     {
                         ConfirmMatch(p, confirm.Operate == 1);
