@@ -10,6 +10,7 @@ using Google.Protobuf;
 using Managers;
 using Nice.Proto;
 using Player;
+using Splendor;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -96,6 +97,83 @@ public static class Game
         Do("click " + string.Join("/", names));
     }
 
+    private const string Oper = "UIRoot/SplendorGameUI(Clone)/operateArea/Game/";
+
+    private static IEnumerable<FoodCard> Cards()
+    {
+        return Ui<SplendorGameUI>().FoodAreaDictionary.Values.SelectMany(row => row)
+            .Concat(Enumerable.Range(0, 3).Select(i => Ui<SplendorGameUI>().GetStoreArea().GetCard(i)))
+            .Where(c => c != null);
+    }
+
+    /// <summary>One step of the player: claim an offered noble, give back an element, buy the best card it can, or take elements.</summary>
+    public static void PlayStep()
+    {
+        SplendorGameUI ui = Ui<SplendorGameUI>();
+        if (ui.CurrentStatus is PickNobleOperateStatus)
+        {
+            foreach (NobleItem noble in ui.GetNobleArea().GetComponentsInChildren<NobleItem>())
+            {
+                if (ui.CurrentStatus is PickNobleOperateStatus)
+                {
+                    Click(noble);
+                }
+            }
+            return;
+        }
+        if (ui.CurrentStatus is ReturnElementOperateStatus)
+        {
+            Click(ui.ResItems.Values.OrderByDescending(r => r.ElementNum).First().transform.Find("subBtn"));
+            return;
+        }
+        FoodCard buy = Cards().Where(ui.CanBuy).OrderByDescending(c => c.Food.GetConfig().score).FirstOrDefault();
+        if (buy != null)
+        {
+            Click(buy);
+            Do("click " + Oper + "foodOperArea/buyBtn");
+        }
+        else
+        {
+            List<FoodElementStack> stacks = ui.FoodElementStacks.Values.Where(s => s.FoodElementId != 6 && s.Elements.Count > 0)
+                .OrderBy(s => ui.PlayerInfo.FoodElementNum(s.FoodElementId)).ToList();
+            FoodElementStack tall = stacks.FirstOrDefault(s => s.Elements.Count >= 3);
+            if (stacks.Count < 3 && tall != null)
+            {
+                Click(tall.Peek());
+                Click(tall.Peek());
+            }
+            else if (stacks.Count < 3)
+            {
+                Click(Cards().First());
+                Do("click " + Oper + "foodOperArea/storeBtn");
+            }
+            else
+            {
+                stacks.Take(3).ToList().ForEach(s => Click(s.Peek()));
+            }
+        }
+        Do("click " + Oper + "confirmBtn");
+    }
+
+    /// <summary>Ends the program as quitting does (its socket closes) and lets its reader thread stop.</summary>
+    public static void Quit()
+    {
+        Engine.Reset();
+        Thread.Sleep(100);
+        NetUtil.newReconnect = NetUtil.newDisconnect = false;
+    }
+
+    public static bool Within(Func<bool> done)
+    {
+        for (Stopwatch clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 5000; Thread.Sleep(10))
+        {
+            if (done())
+            {
+                return true;
+            }
+        }
+        return false;
+    }
     /// <summary>Runs the game until the condition holds: the server and a peer work in real time.</summary>
     public static void Until(Func<bool> done, int seconds = 15)
     {

@@ -59,61 +59,6 @@ public class LocalGameTests
         Game.Do("wait 2");
     }
 
-    private static IEnumerable<FoodCard> Cards()
-    {
-        return Ui.FoodAreaDictionary.Values.SelectMany(row => row)
-            .Concat(Enumerable.Range(0, 3).Select(i => Ui.GetStoreArea().GetCard(i)))
-            .Where(c => c != null);
-    }
-
-    /// <summary>One step of the player: claim an offered noble, give back an element, buy the best card it can, or take elements.</summary>
-    private static void PlayStep()
-    {
-        SplendorGameUI ui = Ui;
-        if (ui.CurrentStatus is PickNobleOperateStatus)
-        {
-            foreach (NobleItem noble in ui.GetNobleArea().GetComponentsInChildren<NobleItem>())
-            {
-                if (ui.CurrentStatus is PickNobleOperateStatus)
-                {
-                    Click(noble);
-                }
-            }
-            return;
-        }
-        if (ui.CurrentStatus is ReturnElementOperateStatus)
-        {
-            Click(ui.ResItems.Values.OrderByDescending(r => r.ElementNum).First().transform.Find("subBtn"));
-            return;
-        }
-        FoodCard buy = Cards().Where(ui.CanBuy).OrderByDescending(c => c.Food.GetConfig().score).FirstOrDefault();
-        if (buy != null)
-        {
-            Click(buy);
-            Game.Do("click " + Oper + "foodOperArea/buyBtn");
-        }
-        else
-        {
-            List<FoodElementStack> stacks = ui.FoodElementStacks.Values.Where(s => s.FoodElementId != 6 && s.Elements.Count > 0)
-                .OrderBy(s => Me.FoodElementNum(s.FoodElementId)).ToList();
-            FoodElementStack tall = stacks.FirstOrDefault(s => s.Elements.Count >= 3);
-            if (stacks.Count < 3 && tall != null)
-            {
-                Take(tall.FoodElementId, tall.FoodElementId);
-            }
-            else if (stacks.Count < 3)
-            {
-                Click(Cards().First());
-                Game.Do("click " + Oper + "foodOperArea/storeBtn");
-            }
-            else
-            {
-                Take(stacks.Take(3).Select(s => s.FoodElementId).ToArray());
-            }
-        }
-        Game.Do("click " + Oper + "confirmBtn");
-    }
-
     [Fact]
     public void ALocalGameAgainstARobotIsPlayedToItsEndPopupAndTheWinnersExpAndLevelUpReachTheMenu()
     {

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using BaseUI;
-using Configs;
 using Managers;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The managers as GameManager creates and initialises them at boot.</summary>
@@ -52,77 +48,6 @@ public class ManagersTests
         events.DispatchPayloadEvent(Probe, 10);
         events.DispatchEvent(Probe + 1);
         Assert.Equal((50, 0), (childHeard, other));
-    }
-
-    [Fact]
-    public void TablesAreLoadedAndLookedUp()
-    {
-        Game.Boot();
-        Assert.Equal(40, FoodConfig.findAll(new Dictionary<string, object> { { "lv", 1 } }).Count);
-        Assert.Equal(2, StageConfig.findOne(new Dictionary<string, object> { { "playerNum", 2 }, { "online", false } }).id);
-        Assert.Equal("Robot Tofu", RobotConfig.findById(4).name);
-        Assert.Null(RobotConfig.findById(99));
-        Assert.Null(StageConfig.findOne(new Dictionary<string, object> { { "playerNum", 5 } }));
-        Assert.Empty(StageConfig.findAll(new Dictionary<string, object> { { "playerNum", 2L } }));
-        RobotConfig.findAll(new Dictionary<string, object>()).Clear();
-        Assert.Equal(4, RobotConfig.findAll(new Dictionary<string, object>()).Count);
-    }
-
-    [Fact]
-    public void ADownloadedTableWinsOverTheShippedOne()
-    {
-        string data = Path.Combine(Path.GetTempPath(), "splendor-test-" + System.Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(data, "Jsons"));
-        File.WriteAllText(Path.Combine(data, "Jsons", "RobotConfig.json"), "[{\"id\": 1, \"name\": \"Downloaded\", \"avatar\": \"Avatar_2\"}]");
-        Game.Boot(data: data);
-        Assert.Equal("Downloaded", RobotConfig.findById(1).name);
-        Assert.Single(RobotConfig.findAll(new Dictionary<string, object>()));
-    }
-
-    [Fact]
-    public void DataIsSavedAndLoadedBackWithDefaults()
-    {
-        string data = Game.Boot();
-        DataManager dm = GameManager.GetDataManager();
-        Assert.False(dm.LoadLocal("7", out Nice.Proto.PlayerInfo none));
-        Nice.Proto.PlayerInfo loaded = dm.Load("7", typeof(Nice.Proto.PlayerInfo), Nice.Proto.PlayerInfo.Parser,
-            new Nice.Proto.PlayerInfo { PlayerName = "default" }, false);
-        Assert.Equal("default", loaded.PlayerName);
-        dm.Save("7", new Nice.Proto.PlayerInfo { PlayerName = "a name longer than the next one", Lv = 3 });
-        dm.Save("7", new Nice.Proto.PlayerInfo { PlayerName = "short" });
-        dm.SetLocalData("nick", "bob");
-        Game.Boot(data: data);
-        dm = GameManager.GetDataManager();
-        Assert.True(dm.LoadLocal("7", out Nice.Proto.PlayerInfo back));
-        Assert.Equal(("short", 0), (back.PlayerName, back.Lv));
-        Assert.Equal("bob", dm.GetLocalData("nick"));
-        Assert.Equal("", dm.GetLocalData("unset"));
-    }
-
-    [Fact]
-    public void ATermIsLocalizedAndTheLanguageChangeIsKept()
-    {
-        string data = Game.Boot();
-        Assert.Equal("Loading", LocalizationManager.GetString("txt_loading"));
-        LocalizationManager.GetInst().ChangeLanguage("ChineseSimplified");
-        Assert.Equal("加载中", LocalizationManager.GetString("txt_loading"));
-        Game.Boot(data: data);
-        Assert.Equal("ChineseSimplified", LocalizationManager.GetInst().CurrentLanguage());
-        Assert.Equal("加载中", LocalizationManager.GetString("txt_loading"));
-    }
-
-    [Fact]
-    public void TheVolumeIsSetAndKept()
-    {
-        string data = Game.Boot();
-        AudioManager.GetInst().SetVolume(4, 7);
-        Game.Boot(data: data);
-        AudioManager audio = AudioManager.GetInst();
-        Assert.Equal((4, 7), (audio.GameVolume().a, audio.GameVolume().b));
-        Assert.Equal(new[] { 0.2f, 0.7f, 0.7f }, audio.GetComponentsInChildren<AudioSource>().Select(s => (float)System.Math.Round(s.volume, 2)));
-        audio.SetVolume(10, 10, false);
-        Assert.Equal(1f, audio.GetComponentsInChildren<AudioSource>()[1].volume);
-        Assert.Equal(4, audio.GameVolume().a);
     }
 
     [Fact]

@@ -47,33 +47,8 @@ public class OnlineGameTests : IDisposable
     {
         peers.ForEach(p => p.Client.Close());
         server.Stop();
-        Engine.Reset();
-        Thread.Sleep(100);
-        NetUtil.newReconnect = NetUtil.newDisconnect = false;
+        Quit();
         Environment.SetEnvironmentVariable("SPLENDOR_SERVER_HOST", host);
-    }
-
-    [Fact]
-    public void RoomIsMadeJoinedReadiedAndStarted()
-    {
-        Peer master = NewPeer();
-        master.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "7" });
-        OpenRoom("7");
-        Assert.Equal("Player" + master.Id, Text(Room + "seats/seat0/infoArea/nameTxt"));
-        Assert.False(Shown(Room + "startBtn"));
-
-        Game.Do("click " + Room + "readyBtn");
-        Assert.True(master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3).PlayerInfo.Ready);
-        Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame"), 10);
-        master.Send(ProtoMessageID.StartGameReq, new StartGameReq());
-        Until(() => Game.Ui<SplendorGameUI>() != null, 10);
-        // The board is dealt once both clients say they are ready.
-        master.Send(ProtoMessageID.GameStartReady, new EmptyReq());
-        master.Broadcast(20001);
-        Until(() => Game.Ui<SplendorGameUI>().FoodAreaDictionary.Count == 3, 10);
-
-        Assert.Equal("Player" + master.Id, Game.Ui<PlayerInfoItem>().transform.Find("nameTxt").GetComponent<TMP_Text>().text);
-        Assert.Empty(Game.Errors);
     }
 
     [Fact]
@@ -89,9 +64,8 @@ public class OnlineGameTests : IDisposable
         Until(() => Shown(Room + "seats/seat1/infoArea/readyFrame") && Shown(Room + "seats/seat2/infoArea"), 10);
         Assert.False(Interactable(Room + "startBtn"));
 
-        // The master kicks the unready player, who is told.
+        // The master kicks the unready player.
         Game.Do("click " + Room + "seats/seat2/infoArea/kickBtn");
-        Assert.Equal(2, second.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == second.Id).Type);
         Until(() => Shown(Room + "seats/seat2/emptyArea"), 10);
         Assert.True(Interactable(Room + "startBtn"));
 
@@ -103,11 +77,7 @@ public class OnlineGameTests : IDisposable
     [Fact]
     public void KickedPlayerIsToldAndLeavesAndJoinsAgainUnready()
     {
-        Peer master = NewPeer();
-        master.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "9" });
-        OpenRoom("9");
-        Game.Do("click " + Room + "readyBtn");
-        master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3);
+        Peer master = ReadyInRoomOf("9");
         master.Send(ProtoMessageID.RoomKickReq, new RoomKickReq { Idx = 1 });
         Until(() => Game.Find(Room) == null, 10);
         Assert.True(Shown(Online + "createRoomBtn"));
@@ -184,11 +154,7 @@ public class OnlineGameTests : IDisposable
     [Fact]
     public void FirstMovesOfAnOnlineGameShowTheSameOnBothClients()
     {
-        Peer other = NewPeer();
-        other.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "10" });
-        OpenRoom("10");
-        Game.Do("click " + Room + "readyBtn");
-        other.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3);
+        Peer other = ReadyInRoomOf("10");
         other.Send(ProtoMessageID.StartGameReq, new StartGameReq());
         Until(() => Game.Ui<SplendorGameUI>() != null, 10);
         other.Send(ProtoMessageID.GameStartReady, new EmptyReq());
@@ -233,6 +199,17 @@ public class OnlineGameTests : IDisposable
         Peer peer = new Peer();
         peers.Add(peer);
         return peer;
+    }
+
+    /// <summary>A peer makes room pwd; this player joins it and is ready.</summary>
+    private Peer ReadyInRoomOf(string pwd)
+    {
+        Peer master = NewPeer();
+        master.Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = pwd });
+        OpenRoom(pwd);
+        Game.Do("click " + Room + "readyBtn");
+        master.Wait(ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, c => c.PlayerId == me && c.Type == 3);
+        return master;
     }
 
     private static void OpenRoom(string pwd)

@@ -14,7 +14,7 @@ using static Game;
 using Xunit;
 
 /// <summary>
-/// Online games that go on without the player (issue 13): turn skips, leaving, rejoining after a restart,
+/// Online games that go on without the player: turn skips, leaving, rejoining after a restart,
 /// reconnecting mid-game and online replays, against the game server stand-in on 127.0.0.1:8000; the other
 /// player is a plain frame-format client.
 /// </summary>
@@ -191,7 +191,7 @@ public class OnlineResumeTests : IDisposable
         Take(1, 2, 3);
         Game.Do("click " + G + "backBtn");
         Game.Do("click UIRoot/ExitGamePopup(Clone)/confirmBtn");
-        Until(() => { lock (server.Sync) { return server.ReplayInfos.Count == 1; } });
+        peer.Broadcast(20025);
 
         Game.Do("click " + Menu + "/replayBtn");
         string row = "UIRoot/ReplayPopup(Clone)/replayContent/ReplayItem(Clone)";
@@ -263,14 +263,6 @@ public class OnlineResumeTests : IDisposable
         return data;
     }
 
-    /// <summary>Ends the program as quitting does (its socket closes) and lets its reader thread stop.</summary>
-    private static void Quit()
-    {
-        Engine.Reset();
-        Thread.Sleep(100);
-        NetUtil.newReconnect = NetUtil.newDisconnect = false;
-    }
-
     /// <summary>The link drops; the reader thread connects again at once, the game hears of it at its next frame.</summary>
     private static void Drop()
     {
@@ -285,17 +277,5 @@ public class OnlineResumeTests : IDisposable
             Click(Ui.FoodElementStacks[e].Peek());
         }
         Game.Do("click " + G + "operateArea/Game/confirmBtn");
-    }
-
-    private static bool Within(Func<bool> done)
-    {
-        for (Stopwatch clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 5000; Thread.Sleep(10))
-        {
-            if (done())
-            {
-                return true;
-            }
-        }
-        return false;
     }
 }

@@ -10,6 +10,7 @@ using StandIn;
 using TMPro;
 using UnityEngine;
 using Util;
+using static Game;
 using Xunit;
 
 /// <summary>
@@ -30,7 +31,7 @@ public class OnlineTests : IDisposable
     public void Dispose()
     {
         server?.Stop();
-        EndGame();
+        Quit();
         Environment.SetEnvironmentVariable("SPLENDOR_SERVER_HOST", host);
     }
 
@@ -117,7 +118,7 @@ public class OnlineTests : IDisposable
     [Fact]
     public void ShortFrameDropsTheLinkAndAFrameWithNoBodyIsAMessage()
     {
-        EndGame();
+        Quit();
         GameConfig.SERVER_IP = "127.0.0.1";
         TcpListener listener = new TcpListener(IPAddress.Loopback, 8000);
         listener.Start();
@@ -151,29 +152,9 @@ public class OnlineTests : IDisposable
         }
     }
 
-    /// <summary>Ends the game and gives its reader thread a moment to stop (NetManager.OnDestroy clears NetUtil.gameOn).</summary>
-    private static void EndGame()
-    {
-        Engine.Reset();
-        Thread.Sleep(100);
-        NetUtil.newReconnect = NetUtil.newDisconnect = false;
-    }
-
     private static bool OnlineButtonShown()
     {
         return Game.Find(Menu).transform.Find("onlineBtn").gameObject.activeSelf;
-    }
-
-    private static bool Within(Func<bool> done)
-    {
-        for (Stopwatch clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 5000; Thread.Sleep(10))
-        {
-            if (done())
-            {
-                return true;
-            }
-        }
-        return false;
     }
 
     private void StartServer()

@@ -19,44 +19,6 @@ public class ReplayTests
 
     private static SplendorGameUI Ui => Game.Ui<SplendorGameUI>();
 
-    /// <summary>One move of the player: claim a noble, give back an element, buy a card, take three kinds of elements, else reserve.</summary>
-    private static void PlayStep()
-    {
-        SplendorGameUI ui = Ui;
-        if (ui.CurrentStatus is PickNobleOperateStatus)
-        {
-            foreach (NobleItem noble in ui.GetNobleArea().GetComponentsInChildren<NobleItem>().Where(n => ui.CurrentStatus is PickNobleOperateStatus))
-            {
-                Click(noble);
-            }
-            return;
-        }
-        if (ui.CurrentStatus is ReturnElementOperateStatus)
-        {
-            Click(ui.ResItems.Values.OrderByDescending(r => r.ElementNum).First().transform.Find("subBtn"));
-            return;
-        }
-        FoodCard buy = ui.FoodAreaDictionary.Values.SelectMany(row => row).Append(ui.GetStoreArea().GetCard(0))
-            .FirstOrDefault(c => c != null && ui.CanBuy(c));
-        List<FoodElementStack> stacks = ui.FoodElementStacks.Values.Where(s => s.FoodElementId != 6 && s.Elements.Count > 0)
-            .OrderByDescending(s => s.Elements.Count).ToList();
-        if (buy != null)
-        {
-            Click(buy);
-            Game.Do("click " + Oper + "foodOperArea/buyBtn");
-        }
-        else if (stacks.Count >= 3)
-        {
-            stacks.Take(3).ToList().ForEach(s => Click(s.Peek()));
-        }
-        else
-        {
-            Click(ui.FoodAreaDictionary[1].First(c => c != null));
-            Game.Do("click " + Oper + "foodOperArea/storeBtn");
-        }
-        Game.Do("click " + Oper + "confirmBtn");
-    }
-
     /// <summary>What the board shows: texts of the cards, the player and the others, the stacks' sizes and the cards' ids.</summary>
     private static string Board()
     {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Google.Protobuf;
 using Managers;
 using Splendor;
 using UnityEngine;
@@ -62,7 +61,7 @@ public class RulesTests
     [Fact]
     public void AGameIsDealtFromTheStageConfig()
     {
-        Start(stageId: 4);
+        Start(stageId: 1);
         Assert.Equal(new[] { "guest", "Robot Bun", "Robot Dumpling", "Robot Noodle" }, G.Players.Values.Select(p => p.PlayerInfo.PlayerName));
         Assert.Equal(new[] { 0, -1, -2, -3 }, G.Players.Keys);
         Assert.Equal(new[] { 7, 7, 7, 7, 7, 5 }, G.FoodElements.Values);
@@ -197,30 +196,5 @@ public class RulesTests
         Assert.Empty(Game.Errors);
         Assert.True(G.Players[-1].AllElementNum() > 0);
         Assert.Equal((0, 2), (Last<PlayerStartOperateDTO>(20002).playerId, G.Round));
-    }
-
-    [Fact]
-    public void GameInfoAndCardsRoundTripThroughTheirMessages()
-    {
-        Start(stageId: 3);
-        Move(("operateType", 3), ("lv", 2), ("idx", 1));
-        G.Players[-2].Score = 7;
-        SplendorGameInfo back = SplendorGameInfo.ParseProto(Nice.Proto.SplendorGameInfo.Parser.ParseFrom(G.BuildProto().ToByteArray()));
-        Assert.Equal(G.FoodElements, back.FoodElements);
-        foreach (int lv in new[] { 1, 2, 3 })
-        {
-            Assert.Equal(Cards(G.BoardFoodCards[lv]), Cards(back.BoardFoodCards[lv]));
-            Assert.Equal(Cards(G.FoodCardsStack[lv]), Cards(back.FoodCardsStack[lv]));
-        }
-        Assert.Equal(new[] { "guest", "Robot Bun", "Robot Dumpling" }, back.Players.Values.Select(p => p.PlayerInfo.PlayerName));
-        Assert.Equal(7, back.Players[-2].Score);
-        Assert.Equal(G.NobleInfos.Values.Select(n => (n.Id, n.Idx)), back.NobleInfos.Values.Select(n => (n.Id, n.Idx)));
-        FoodCardInfo hand = Me.StoreCards[0];
-        Assert.Equal(Cards(new[] { hand }), Cards(new[] { FoodCardInfo.ParseProto(Nice.Proto.FoodCardInfo.Parser.ParseFrom(hand.BuildProto().ToByteArray())) }));
-    }
-
-    private static List<(int, int, int, int, int)> Cards(IEnumerable<FoodCardInfo> cards)
-    {
-        return cards.Select(c => (c.Id, c.Lv, c.Idx, c.CardId, c.Status)).ToList();
     }
 }

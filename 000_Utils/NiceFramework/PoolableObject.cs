@@ -2,7 +2,10 @@ using UnityEngine;
 
 namespace NiceFramework
 {
-    /// <summary>An object kept in an ObjectPool: shown under its user's parent on Get, parked under the pool root on release.</summary>
+    /// <summary>
+    /// An object kept in an ObjectPool: shown under its user's parent on Get, parked under the pool
+    /// root on release.
+    /// </summary>
     public abstract class PoolableObject
     {
         protected readonly GameObject gameObject;
@@ -30,7 +33,9 @@ namespace NiceFramework
         }
     }
 
-    /// <summary>A pooled prefab instance, marked so that GameObjectManager returns it to its pool.</summary>
+    /// <summary>
+    /// A pooled prefab instance, marked so that GameObjectManager returns it to its pool.
+    /// </summary>
     public class GameObjectPoolableObject : PoolableObject
     {
         public GameObjectPoolableObject(string poolKey, GameObject go) : base(poolKey, go)
@@ -46,7 +51,9 @@ namespace NiceFramework
         }
     }
 
-    /// <summary>A pooled resource that the pool sweep releases once it is no longer in use.</summary>
+    /// <summary>
+    /// A pooled resource that the pool sweep releases once it is no longer in use.
+    /// </summary>
     public abstract class ResourcePoolableObject : PoolableObject
     {
         protected ResourcePoolableObject(string poolKey, GameObject go) : base(poolKey, go)
@@ -75,7 +82,10 @@ namespace NiceFramework
             return !source.isPlaying;
         }
 
-        /// <summary>ObjectPoolManager.GetAudio takes a source again without OnCreate, so it stays active when parked.</summary>
+        /// <summary>
+        /// ObjectPoolManager.GetAudio takes a source again without OnCreate, so it stays active
+        /// when parked.
+        /// </summary>
         public override void OnRelease(Transform poolRoot)
         {
             gameObject.transform.SetParent(poolRoot, false);

@@ -7,7 +7,10 @@ using UnityEngine.Events;
 
 namespace Util
 {
-    /// <summary>Local files: the downloaded copy under persistentDataPath, else the shipped one under streamingAssetsPath.</summary>
+    /// <summary>
+    /// Local files: the downloaded copy under persistentDataPath, else the shipped one under
+    /// streamingAssetsPath.
+    /// </summary>
     public static class FileUtil
     {
         public static string LocalDownloadFilePath(string dir, string fileName)
@@ -33,7 +36,9 @@ namespace Util
             yield break;
         }
 
-        /// <summary>The file:// URL of a file shipped under streamingAssetsPath.</summary>
+        /// <summary>
+        /// The file:// URL of a file shipped under streamingAssetsPath.
+        /// </summary>
         public static string GetWebRequestPath(string relativePath)
         {
             return new Uri(Path.GetFullPath(Path.Combine(Application.streamingAssetsPath, relativePath))).AbsoluteUri;

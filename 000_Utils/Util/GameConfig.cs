@@ -3,7 +3,9 @@ using System.Text.RegularExpressions;
 
 namespace Util
 {
-    /// <summary>Server addresses; SPLENDOR_SERVER_HOST, when set, replaces the IPv4 host in every address.</summary>
+    /// <summary>
+    /// Server addresses; SPLENDOR_SERVER_HOST, when set, replaces the IPv4 host in every address.
+    /// </summary>
     public static class GameConfig
     {
         private static string serverIp;

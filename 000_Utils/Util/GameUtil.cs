@@ -17,7 +17,9 @@ namespace Util
             return map;
         }
 
-        /// <summary>"k1:v1;k2:v2" to a map of trimmed strings, split at the first ':' of each pair.</summary>
+        /// <summary>
+        /// "k1:v1;k2:v2" to a map of trimmed strings, split at the first ':' of each pair.
+        /// </summary>
         public static Dictionary<string, object> StringToMap(string s)
         {
             Dictionary<string, object> map = new Dictionary<string, object>();
@@ -37,7 +39,9 @@ namespace Util
             return map;
         }
 
-        /// <summary>"#RRGGBB" or "#RRGGBBAA" ('#' optional) to a Color.</summary>
+        /// <summary>
+        /// "#RRGGBB" or "#RRGGBBAA" ('#' optional) to a Color.
+        /// </summary>
         public static Color HexToColor(string hex)
         {
             hex = hex.Trim().TrimStart('#');
@@ -59,7 +63,9 @@ namespace Util
             }
         }
 
-        /// <summary>Shows uis[idx] and hides the others.</summary>
+        /// <summary>
+        /// Shows uis[idx] and hides the others.
+        /// </summary>
         public static void ChangeSubUiVisable(GameObject[] uis, int idx)
         {
             for (int i = 0; i < uis.Length; i++)
@@ -68,7 +74,9 @@ namespace Util
             }
         }
 
-        /// <summary>Unix time in milliseconds.</summary>
+        /// <summary>
+        /// Unix time in milliseconds.
+        /// </summary>
         public static long CurrentTime()
         {
             return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();

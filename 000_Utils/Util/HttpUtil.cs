@@ -10,10 +10,13 @@ namespace Util
 {
     public static class HttpUtil
     {
-        /// <summary>GETs the text at url and calls cb(ok, text, payload).</summary>
+        /// <summary>
+        /// GETs the text at url and calls cb(ok, text, payload).
+        /// </summary>
         public static IEnumerator GetWebContent(string url, UnityAction<bool, string, Dictionary<string, object>> cb, Dictionary<string, object> payload)
         {
-            UnityWebRequest request = UnityWebRequest.Get(GameConfig.Local(url));
+            url = GameConfig.Local(url);
+            UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
             bool ok = request.result == UnityWebRequest.Result.Success;
             if (!ok)
@@ -23,10 +26,13 @@ namespace Util
             cb?.Invoke(ok, ok ? request.downloadHandler.text : request.error, payload);
         }
 
-        /// <summary>Downloads url to savePath, reporting progress 0..1, then calls finish(ok).</summary>
+        /// <summary>
+        /// Downloads url to savePath, reporting progress 0..1, then calls finish(ok).
+        /// </summary>
         public static IEnumerator DownloadFile(string url, string savePath, UnityAction<float> progress, UnityAction<bool> finish)
         {
-            UnityWebRequest request = UnityWebRequest.Get(GameConfig.Local(url));
+            url = GameConfig.Local(url);
+            UnityWebRequest request = UnityWebRequest.Get(url);
             var operation = request.SendWebRequest();
             while (!operation.isDone)
             {

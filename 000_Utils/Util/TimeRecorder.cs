@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace Util
 {
-    /// <summary>Named stopwatches whose checkpoints and totals go to the log.</summary>
+    /// <summary>
+    /// Named stopwatches whose checkpoints and totals go to the log.
+    /// </summary>
     public class TimeRecorder
     {
         private static readonly System.Diagnostics.Stopwatch sinceStart = System.Diagnostics.Stopwatch.StartNew();
@@ -49,7 +51,9 @@ namespace Util
             }
         }
 
-        /// <summary>Seconds since TimeRecorder was first used.</summary>
+        /// <summary>
+        /// Seconds since TimeRecorder was first used.
+        /// </summary>
         public static double GameStartTime()
         {
             return System.Math.Round(sinceStart.Elapsed.TotalSeconds, 3);

@@ -195,8 +195,7 @@ namespace Managers
         }
 
         /// <summary>
-        /// Returns the stored record, or the default (saved as the record) when there is none. The
-        /// bool's meaning is not known; every caller passes false.
+        /// Returns the stored record, or the default (saved as the record) when there is none.
         /// </summary>
         public T Load<T>(string name, Type type, MessageParser parser, T defaultValue, bool _) where T : IMessage
         {

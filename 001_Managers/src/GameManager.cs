@@ -186,7 +186,7 @@ namespace Managers
             }
 
             CreateManager(typeof(HotUpdateManager), true);
-            if (hotUpdate && net)
+            if (hotUpdate)
             {
                 CreateManager(typeof(ResourceUpdateManager), true);
                 CreateManager(typeof(JsonHotupdateManager), true);

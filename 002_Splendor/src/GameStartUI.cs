@@ -57,7 +57,9 @@ namespace Splendor
                 // fast reply still loads stage 103. Each click adds another listener.
                 EventManager.GetInst().ListenNetEvent(gameObject, 3003, EmptyNotify.Parser, (msg) => {
                     Managers.LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> {
-                        { "stageId", 103 }, { "gameType", GameType.LocalRobot }, { "gameRobotIds", new List<int> { 1 } }
+                        { "gameType", GameType.LocalRobot }, { "gameRobotIds", new List<int> { 1 } },
+                        { "stageId", 103
+                        }
                     });
                 });
                 Managers.NetManager.WriteProto((int)ProtoMessageID.StartGameReq, new StartGameReq());

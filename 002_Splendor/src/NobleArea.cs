@@ -23,7 +23,6 @@ namespace Splendor
                     {"nobleId", noble.Id},
                     {"nobleIdx", noble.Idx}
                 },true);
-                nobleItem.name = "NobleItem_" + noble.Idx;
                 // If two nobles share an index the later one replaces the earlier entry, while
                 // both items stay in the scene.
                 _nobleItems[noble.Idx] = nobleItem;

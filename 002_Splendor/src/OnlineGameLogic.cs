@@ -17,7 +17,7 @@ namespace Splendor {
             EventManager.GetInst().ListenNetEvent(listener, (int)ProtoMessageID.GameLogicBroadcastInfo,
                 GameLogicBroadcastInfo.Parser,
                 OnGameLogicBroadcast);
-            // For LocalSignal it tells the server it is ready and waits for broadcasts. Otherwise
+            // For an online game it tells the server it is ready and waits for broadcasts. Otherwise
             // it replays the supplied GameInfo to the UI right away and announces the current
             // operator.
             if (startType.GameType == GameType.Online

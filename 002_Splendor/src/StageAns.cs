@@ -15,7 +15,7 @@ namespace Splendor
 		private RobotSettingConfig robotConfig = new RobotSettingConfig();
 		private int gameCount = 20;
 		private List<GameObject> gameObjects = new List<GameObject>();
-		private int stageId = 1;
+		private int stageId = 4;
 
 		public void StartAns()
 		{

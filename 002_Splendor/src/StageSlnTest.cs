@@ -20,7 +20,7 @@ namespace Splendor
 		{
 			this.statusTxt = GameObject.Find("Canvas/StatusTxt").GetComponent<TMP_Text>();
 
-			StageAns stageAns = gameObject.AddComponent<StageAns>();
+			StageAns stageAns = new StageAns();
 			stageAns.StartAns();
 			EventManager.GetInst().ListenEvent(gameObject, 20026, (eventParam) => 
 			{

@@ -15,7 +15,7 @@ namespace Splendor
 
         /// <summary>
         /// Both buttons and the popup's own close event are wired here, so closing the popup any
-        /// way counts as skipping the guide.
+        /// way marks the guide finished.
         /// </summary>
         public override void Init0(Dictionary<string, object> param)
         {

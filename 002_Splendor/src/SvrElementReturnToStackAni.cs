@@ -52,8 +52,8 @@ namespace Splendor
             // Throws if the stack dictionary has no entry for this element id.
             FoodElementStack foodStack = ui.FoodElementStacks[_foodElementId];
             Vector2 size = foodStack.GetRectTransform().sizeDelta;
-            // The name ends in the element's index in its stack, as the other stacked elements do.
-            foodElement.name = "FoodElement_" + _foodElementId + '_' + foodStack.Elements.Count;
+            // The name always ends in 0, so several returned elements of one id share a name.
+            foodElement.name = "FoodElement_" + _foodElementId + '_' + 0;
             foodElement.transform.position = myFoodReturnPos;
             foodElement.ChangeSize(size.x, size.y);
             Vector2 topPos = foodStack.TopPos();

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the console start (options --port N, --operate-time MS).
+// Stand-in for the game's server: the console start (option --operate-time MS).
 using System;
 using System.Threading;
 
@@ -8,21 +8,16 @@ namespace GameServer
     {
         public static void Main(string[] args)
         {
-            int port = 8000;
             int operateTime = 30000;
             for (int i = 0; i + 1 < args.Length; i++)
             {
-                if (args[i] == "--port")
-                {
-                    port = int.Parse(args[i + 1]);
-                }
-                else if (args[i] == "--operate-time")
+                if (args[i] == "--operate-time")
                 {
                     operateTime = int.Parse(args[i + 1]);
                 }
             }
-            new Server(operateTime).Start(port);
-            Console.WriteLine("GameServer listening on 127.0.0.1:" + port);
+            new Server(operateTime).Start();
+            Console.WriteLine("GameServer listening on 127.0.0.1:8000");
             Thread.Sleep(Timeout.Infinite);
         }
     }

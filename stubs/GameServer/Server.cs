@@ -60,7 +60,7 @@ namespace GameServer
     /// </summary>
     public class Server
     {
-        public readonly object Sync = new object();
+        private readonly object Sync = new object();
         public int OperateTime;
         public string JsonDir;
         private readonly Dictionary<int, Player> players = new Dictionary<int, Player>();
@@ -68,7 +68,7 @@ namespace GameServer
         private readonly List<Player> queue = new List<Player>();
         private readonly List<Game> games = new List<Game>();
         private readonly List<Conn> conns = new List<Conn>();
-        public readonly List<GameReplayInfo> ReplayInfos = new List<GameReplayInfo>();
+        internal readonly List<GameReplayInfo> ReplayInfos = new List<GameReplayInfo>();
         public readonly Dictionary<int, GameReplay> Replays = new Dictionary<int, GameReplay>();
         private int nextPlayerId = 1001;
         private int nextGameId = 1;
@@ -76,10 +76,10 @@ namespace GameServer
         private TcpListener listener;
         private bool running;
 
-        public Server(int operateTime = 30000, string jsonDir = null)
+        public Server(int operateTime = 30000)
         {
             OperateTime = operateTime;
-            JsonDir = jsonDir ?? FindJsons();
+            JsonDir = FindJsons();
         }
 
         public void Start(int port = 8000)
