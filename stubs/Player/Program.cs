@@ -21,7 +21,7 @@ namespace Player
         private static readonly FieldInfo Callbacks = typeof(NetManager).GetField("callbacks", BindingFlags.Instance | BindingFlags.NonPublic);
 
         private const string Commands =
-            "commands: tree [path], click <path> [link], type <path> <text>, select <path> <index>, toggle <path>, slide <path> <value>, wait <seconds>, quit";
+            "commands: tree [path], click <path> [link], type <path> <text>, select <path> <index>, toggle <path>, wait <seconds>, quit";
 
         public static int Main(string[] args)
         {
@@ -109,13 +109,6 @@ namespace Player
                     if (toggle != null)
                     {
                         toggle.isOn = !toggle.isOn;
-                    }
-                    break;
-                case "slide":
-                    Slider slider = Reach<Slider>(path);
-                    if (slider != null && Number(arg, out float value))
-                    {
-                        slider.value = value;
                     }
                     break;
                 default:

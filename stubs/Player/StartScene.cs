@@ -18,10 +18,9 @@ namespace Player
         public bool HotUpdate;
         public GameEnv Env = GameEnv.test;
         public string Data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".splendor-player");
-        public string Assets;
 
         public const string Usage =
-            "usage: Player [--ctrl NAME] [--net] [--taptap] [--hot-update] [--env test|prod] [--data DIR] [--assets DIR]";
+            "usage: Player [--ctrl NAME] [--net] [--taptap] [--hot-update] [--env test|prod] [--data DIR]";
 
         /// <summary>Reads the command-line options; throws ArgumentException on a bad one.</summary>
         public static StartOptions Parse(string[] args)
@@ -44,7 +43,6 @@ namespace Player
                         o.Env = env == "prod" ? GameEnv.prod : GameEnv.test;
                         break;
                     case "--data": o.Data = Value(args, ref i); break;
-                    case "--assets": o.Assets = Value(args, ref i); break;
                     default: throw new ArgumentException("unknown option " + args[i]);
                 }
             }
@@ -81,7 +79,7 @@ namespace Player
         {
             Directory.CreateDirectory(o.Data);
             Application.persistentDataPath = o.Data;
-            Application.streamingAssetsPath = o.Assets ?? Path.Combine(RepositoryRoot(), "StreamingAssets");
+            Application.streamingAssetsPath = Path.Combine(RepositoryRoot(), "StreamingAssets");
             Engine.Install();
 
             GameObject canvas = Ui("Canvas", null);

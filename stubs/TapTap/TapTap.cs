@@ -11,41 +11,31 @@ namespace TapTap.Common
     public enum RegionType
     {
         CN,
-        IO
     }
 
     public class TapConfig
     {
-        internal string ClientID;
-        internal string ClientToken;
-        internal string ServerURL;
-        internal RegionType Region;
-
         public class Builder
         {
             private readonly TapConfig config = new TapConfig();
 
             public Builder ClientID(string clientId)
             {
-                config.ClientID = clientId;
                 return this;
             }
 
             public Builder ClientToken(string clientToken)
             {
-                config.ClientToken = clientToken;
                 return this;
             }
 
             public Builder ServerURL(string serverUrl)
             {
-                config.ServerURL = serverUrl;
                 return this;
             }
 
             public Builder RegionType(RegionType region)
             {
-                config.Region = region;
                 return this;
             }
 
@@ -61,11 +51,8 @@ namespace TapTap.Bootstrap
 {
     public static class TapBootstrap
     {
-        private static TapConfig config;
-
         public static void Init(TapConfig tapConfig)
         {
-            config = tapConfig;
         }
     }
 

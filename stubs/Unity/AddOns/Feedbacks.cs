@@ -55,7 +55,7 @@ namespace MoreMountains.Feedbacks
     {
         public enum EventTypes
         {
-            Play, Pause, Resume, Revert, Complete, SkipToTheEnd, RestoreInitialValues, Loop, Enable, Disable, InitializationComplete
+            Complete
         }
 
         public delegate void Delegate(MMFeedbacks source, EventTypes type);

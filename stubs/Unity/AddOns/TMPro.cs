@@ -37,7 +37,7 @@ namespace TMPro
                     {
                         links.Add(new TMP_LinkInfo(m.Groups[1].Value));
                     }
-                    m_textInfo = new TMP_TextInfo { linkInfo = links.ToArray(), linkCount = links.Count };
+                    m_textInfo = new TMP_TextInfo { linkInfo = links.ToArray() };
                 }
                 return m_textInfo;
             }
@@ -50,7 +50,6 @@ namespace TMPro
 
     public class TMP_TextInfo
     {
-        public int linkCount;
         public TMP_LinkInfo[] linkInfo;
     }
 
@@ -160,12 +159,6 @@ namespace TMPro
             {
                 options.Add(new OptionData(t));
             }
-        }
-
-        public void ClearOptions()
-        {
-            options.Clear();
-            m_Value = 0;
         }
     }
 }

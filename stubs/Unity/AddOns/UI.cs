@@ -67,23 +67,15 @@ namespace UnityEngine.UI
 
         private float m_Value;
 
-        public float minValue = 0f;
-        public float maxValue = 1f;
-        public bool wholeNumbers;
-
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
-        /// <summary>Clamped to minValue..maxValue (rounded with wholeNumbers); raises onValueChanged when it changes.</summary>
+        /// <summary>Raises onValueChanged when it changes.</summary>
         public float value
         {
             get => m_Value;
             set
             {
-                float v = Math.Clamp(value, minValue, maxValue);
-                if (wholeNumbers)
-                {
-                    v = MathF.Round(v);
-                }
+                float v = value;
                 if (v == m_Value)
                 {
                     return;

@@ -65,18 +65,6 @@ namespace UnityEngine
         public override bool keepWaiting => !predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal AsyncOperation()
@@ -84,7 +72,5 @@ namespace UnityEngine
         }
 
         public virtual bool isDone => true;
-
-        public virtual float progress => isDone ? 1f : 0f;
     }
 }

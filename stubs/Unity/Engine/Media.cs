@@ -54,17 +54,10 @@ namespace UnityEngine
             playing = true;
             playStart = Time.now;
         }
-
-        public void Stop()
-        {
-            playing = false;
-        }
     }
 
     public class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
-
         public bool interactable { get; set; } = true;
 
         public bool blocksRaycasts { get; set; } = true;

@@ -27,7 +27,6 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode
     {
         Single,
-        Additive
     }
 
     public static class SceneManager
@@ -96,8 +95,6 @@ namespace UnityEngine.Pool
             this.collectionCheck = collectionCheck;
             this.maxSize = maxSize;
         }
-
-        public int CountInactive => inactive.Count;
 
         public T Get()
         {

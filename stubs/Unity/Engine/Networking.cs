@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result
         {
@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
             Success,
             ConnectionError,
             ProtocolError,
-            DataProcessingError
         }
 
         private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
@@ -116,10 +115,6 @@ namespace UnityEngine.Networking
             }
             done = true;
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -132,8 +127,6 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; }
 
         public override bool isDone => webRequest.isDone;
-
-        public override float progress => webRequest.downloadProgress;
     }
 
     public class DownloadHandler

@@ -27,16 +27,6 @@ namespace UnityEngine
             return (T)Prefabs.Instantiate(original, parent);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Prefabs.Instantiate(original, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Prefabs.Instantiate(original, parent);
-        }
-
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object obj)
         {
@@ -194,19 +184,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> found = new List<T>();
-            foreach (Component c in components)
-            {
-                if (c is T t)
-                {
-                    found.Add(t);
-                }
-            }
-            return found.ToArray();
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
@@ -244,22 +221,6 @@ namespace UnityEngine
             {
                 Collect(child.gameObject, includeInactive, found);
             }
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive = false)
-        {
-            for (Transform t = rectTransform; t != null; t = t.parentT)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                {
-                    T found = t.gameObject.GetComponent<T>();
-                    if (found != null)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return default;
         }
 
         /// <summary>Active scene objects only: a name anywhere in the scene, or a path whose first part is a root.</summary>
@@ -346,37 +307,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() => owner.GetComponent<T>();
 
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-
-        public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
-
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
-
-        public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
     }
 
     public class Behaviour : Component
     {
-        internal bool enabledValue = true;
         internal bool awoken;
         internal bool enabledCalled;
-
-        public bool enabled
-        {
-            get => enabledValue;
-            set
-            {
-                if (enabledValue != value)
-                {
-                    enabledValue = value;
-                    Engine.EnabledChanged(this);
-                }
-            }
-        }
 
         /// <summary>True once OnEnable has run and until OnDisable.</summary>
         public bool isActiveAndEnabled => enabledCalled;
@@ -394,16 +333,6 @@ namespace UnityEngine
         {
             return Engine.StartCoroutine(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.StopCoroutine(routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
     }
 
     public class ScriptableObject : Object
@@ -419,7 +348,5 @@ namespace UnityEngine
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 }

@@ -521,7 +521,6 @@ namespace UnityEngine
             to.sizeDelta = from.sizeDelta;
             to.anchorMin = from.anchorMin;
             to.anchorMax = from.anchorMax;
-            to.pivot = from.pivot;
             foreach (Component c in source.components)
             {
                 if (c is Transform)
@@ -530,10 +529,6 @@ namespace UnityEngine
                 }
                 Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.Attach(clone);
-                if (c is Behaviour b)
-                {
-                    ((Behaviour)copy).enabledValue = b.enabledValue;
-                }
                 map[c] = copy;
             }
             foreach (Transform child in from.children)

@@ -46,14 +46,7 @@ namespace UnityEngine
     public enum SystemLanguage
     {
         ChineseSimplified,
-        ChineseTraditional,
         English,
-        French,
-        German,
-        Japanese,
-        Korean,
-        Spanish,
-        Unknown
     }
 
     public static class Application
@@ -93,7 +86,6 @@ namespace UnityEngine
         private sealed class Store
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -127,25 +119,11 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Current.Ints.TryGetValue(key, out int v) ? v : defaultValue;
 
-        public static float GetFloat(string key, float defaultValue = 0f) => Current.Floats.TryGetValue(key, out float v) ? v : defaultValue;
-
         public static string GetString(string key, string defaultValue = "") => Current.Strings.TryGetValue(key, out string v) ? v : defaultValue;
-
-        public static bool HasKey(string key)
-        {
-            Store s = Current;
-            return s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key) || s.Strings.ContainsKey(key);
-        }
 
         public static void SetInt(string key, int value)
         {
             Without(key).Ints[key] = value;
-            Save();
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Without(key).Floats[key] = value;
             Save();
         }
 
@@ -155,26 +133,12 @@ namespace UnityEngine
             Save();
         }
 
-        public static void DeleteKey(string key)
-        {
-            Without(key);
-            Save();
-        }
-
         private static Store Without(string key)
         {
             Store s = Current;
             s.Ints.Remove(key);
-            s.Floats.Remove(key);
             s.Strings.Remove(key);
             return s;
-        }
-
-        public static void DeleteAll()
-        {
-            store = new Store();
-            storePath = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-            Save();
         }
 
         public static void Save()

@@ -157,16 +157,6 @@ namespace StandIn
             }
         }
 
-        /// <summary>Runs as many frames as make up the given simulated seconds.</summary>
-        public static void RunFor(float seconds)
-        {
-            int frames = (int)Math.Ceiling(seconds / FrameTime - 1e-4);
-            for (int i = 0; i < frames; i++)
-            {
-                Frame();
-            }
-        }
-
         /// <summary>Destroys every scene object at once and clears all engine state; time starts again at 0.</summary>
         public static void Reset()
         {
@@ -279,23 +269,10 @@ namespace StandIn
                 b.awoken = true;
                 Send(b, m => m.Awake);
             }
-            if (b.enabledValue && !b.enabledCalled && !b.destroyed && b.gameObject.IsLive)
+            if (!b.enabledCalled && !b.destroyed && b.gameObject.IsLive)
             {
                 b.enabledCalled = true;
                 Send(b, m => m.OnEnable);
-            }
-        }
-
-        internal static void EnabledChanged(Behaviour b)
-        {
-            if (!b.enabledValue && b.enabledCalled)
-            {
-                b.enabledCalled = false;
-                Send(b, m => m.OnDisable);
-            }
-            else if (b.enabledValue && b.awoken && !b.destroyed && b.gameObject.IsLive)
-            {
-                Wake(b);
             }
         }
 

@@ -20,13 +20,6 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles { get; set; }
 
-        /// <summary>Stored as given; no rotation is applied.</summary>
-        public Vector3 eulerAngles
-        {
-            get => localEulerAngles;
-            set => localEulerAngles = value;
-        }
-
         /// <summary>World position: the parent's world position plus localPosition.</summary>
         public Vector3 position
         {
@@ -101,11 +94,6 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public int GetSiblingIndex()
-        {
-            return Siblings().IndexOf(gameObject);
-        }
-
         public void SetSiblingIndex(int index)
         {
             List<GameObject> siblings = Siblings();
@@ -161,9 +149,7 @@ namespace UnityEngine
 
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
-        /// <summary>Width and height are sizeDelta.</summary>
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        /// <summary>Width and height are sizeDelta, around a centred pivot.</summary>
+        public Rect rect => new Rect(-0.5f * sizeDelta.x, -0.5f * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 }

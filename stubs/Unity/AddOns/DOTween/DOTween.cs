@@ -9,12 +9,7 @@ namespace DG.Tweening
     {
         public static Sequence Sequence() => new Sequence();
 
-        public static int KillAll(bool complete = false) => TweenManager.KillWhere(t => true, complete);
-
         public static int Kill(object target, bool complete = false) => TweenManager.KillWhere(t => ReferenceEquals(t.target, target), complete);
-
-        /// <summary>Live top-level tweens, looping ones included.</summary>
-        public static int TotalPlayingTweens() => TweenManager.Active.Count;
 
         /// <summary>True when no tween with finite loops is live (infinite loops never settle and are ignored).</summary>
         public static bool IsSettled()

@@ -147,21 +147,5 @@ namespace DG.Tweening
     {
         /// <summary>Tweens play by themselves; this only returns the tween.</summary>
         public static T Play<T>(this T t) where T : Tween => t;
-
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (!t.Alive)
-            {
-                return;
-            }
-            if (complete)
-            {
-                t.ForceComplete();
-            }
-            else
-            {
-                t.Kill();
-            }
-        }
     }
 }

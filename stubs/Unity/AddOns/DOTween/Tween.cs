@@ -8,18 +8,17 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint
+        Linear, OutQuad
     }
 
     public enum LoopType
     {
-        Restart, Yoyo, Incremental
+        Restart, Yoyo
     }
 
     public enum RotateMode
     {
-        Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd
+        Fast, FastBeyond360
     }
 
     /// <summary>A tween or sequence; positions are seconds since it began playing, its delay included.</summary>
@@ -31,7 +30,6 @@ namespace DG.Tweening
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
-        internal Sequence parent;
         internal bool started;
         internal bool completed;
         internal bool killed;
@@ -84,26 +82,8 @@ namespace DG.Tweening
             {
                 case Ease.Linear:
                     return p;
-                case Ease.InSine:
-                    return 1 - MathF.Cos(p * MathF.PI / 2);
-                case Ease.OutSine:
-                    return MathF.Sin(p * MathF.PI / 2);
-                case Ease.InOutSine:
-                    return (1 - MathF.Cos(p * MathF.PI)) / 2;
-                case Ease.Unset:
-                    ease = Ease.OutQuad;
-                    break;
-            }
-            int index = ease - Ease.InQuad;
-            int power = 2 + index / 3;
-            switch (index % 3)
-            {
-                case 0:
-                    return MathF.Pow(p, power);
-                case 1:
-                    return 1 - MathF.Pow(1 - p, power);
                 default:
-                    return p < 0.5f ? MathF.Pow(2 * p, power) / 2 : 1 - MathF.Pow(2 - 2 * p, power) / 2;
+                    return 1 - MathF.Pow(1 - p, 2);
             }
         }
     }
@@ -137,7 +117,6 @@ namespace DG.Tweening
         internal void Insert(float position, Tween tween, bool setLast)
         {
             TweenManager.Remove(tween);
-            tween.parent = this;
             if (tween.loops < 0)
             {
                 tween.loops = 1;
@@ -261,14 +240,7 @@ namespace DG.Tweening.Core
             if (loops >= 0 && t >= duration * loops)
             {
                 bool atStart = loopType == LoopType.Yoyo && loops % 2 == 0;
-                if (loopType == LoopType.Incremental)
-                {
-                    setter(lerp(startValue, endValue, loops));
-                }
-                else
-                {
-                    setter(atStart ? startValue : endValue);
-                }
+                setter(atStart ? startValue : endValue);
                 Complete();
                 return;
             }
@@ -285,9 +257,6 @@ namespace DG.Tweening.Core
             {
                 case LoopType.Yoyo:
                     p = loop % 2 == 0 ? Evaluate(ease, frac) : Evaluate(ease, 1 - frac);
-                    break;
-                case LoopType.Incremental:
-                    p = loop + Evaluate(ease, frac);
                     break;
                 default:
                     p = Evaluate(ease, frac);
