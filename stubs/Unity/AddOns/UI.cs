@@ -75,13 +75,12 @@ namespace UnityEngine.UI
             get => m_Value;
             set
             {
-                float v = value;
-                if (v == m_Value)
+                if (value == m_Value)
                 {
                     return;
                 }
-                m_Value = v;
-                onValueChanged.Invoke(v);
+                m_Value = value;
+                onValueChanged.Invoke(value);
             }
         }
     }
