@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Google.Protobuf;
 using Managers;
@@ -40,7 +41,7 @@ public static class Game
     /// <summary>Boots with a fresh data folder (or the given one) and the given options (e.g. net) and runs until the game settles.</summary>
     public static string Boot(string ctrl = "MainMenuLoader", string data = null, StartOptions options = null)
     {
-        Engine.Reset();
+        Quit();
         Log.Clear();
         data ??= Path.Combine(DataRoot, Guid.NewGuid().ToString("N"));
         Engine.LogSink = line => Log.Add(line);
@@ -155,10 +156,13 @@ public static class Game
         Do("click " + Oper + "confirmBtn");
     }
 
-    /// <summary>Ends the program as quitting does (its socket closes) and lets its reader thread stop.</summary>
+    /// <summary>Ends the program as quitting does (its socket closes) and waits for its reader thread to end, so it cannot read the next start's socket.</summary>
     public static void Quit()
     {
+        NetManager net = GameManager.instance?.GetComponentInChildren<NetManager>(true);
+        Thread reader = net == null ? null : (Thread)typeof(NetManager).GetField("t1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(net);
         Engine.Reset();
+        reader?.Join();
         Thread.Sleep(100);
         NetUtil.newReconnect = NetUtil.newDisconnect = false;
     }
