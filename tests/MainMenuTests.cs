@@ -113,6 +113,13 @@ public class MainMenuTests
         Game.Do("click " + Menu + "settingsBtn");
         Assert.Equal(1, Game.Find(Settings + "language/dropdown").GetComponent<TMP_Dropdown>().value);
         Assert.Empty(Game.Errors);
+
+        // A saved language that no row names starts in language 1, and a term with no row reads as itself.
+        PlayerPrefs.SetString("language", "Klingon");
+        BootPastGuide(data);
+        Assert.Equal("Solo", Text(Menu + "soloBtn/txt"));
+        Assert.Equal("txt_none", LocalizationManager.GetString("txt_none"));
+        Assert.Empty(Game.Errors);
     }
 
     [Theory]

@@ -68,4 +68,32 @@ public class ManagersTests
         Assert.True(root.interactable);
         Assert.Empty(Game.Errors);
     }
+
+    [Fact]
+    public void ASoundsSourceGoesBackToItsPoolAfterEachPlay()
+    {
+        Game.Boot();
+        GameObject parent = new GameObject("parent");
+        for (int i = 0; i < 3; i++)
+        {
+            AudioManager.GetInst().PlaySoundByPath("gameaudios.ab", "PickElement", parent);
+            Game.Do("wait 4");
+        }
+        Assert.Empty(parent.GetComponentsInChildren<AudioSource>(true));
+        Assert.Single(ObjectPoolManager.GetInst().GetComponentsInChildren<AudioSource>(true));
+    }
+
+    [Fact]
+    public void LoadingTheSceneShownLoadsItAgain()
+    {
+        Game.Boot();
+        for (int i = 0; i < 2; i++)
+        {
+            Game.Log.Clear();
+            LoadSceneManager.GetInst().LoadScene("MainScene");
+            Game.Do("wait 1");
+            Assert.Contains("[SceneLoader] OnLoadFinish()...", Game.Log);
+        }
+        Assert.Empty(Game.Errors);
+    }
 }

@@ -21,7 +21,8 @@ namespace Managers
 
         public override void StartExecute()
         {
-            for (int i = 0; i < _coroutineCount; i++)
+            base.StartExecute();
+            for (int i = 1; i < _coroutineCount; i++)
             {
                 ExecuteNextTask();
             } 

@@ -18,6 +18,7 @@ namespace Managers
         /// must be paired with one ReleaseAb.
         /// </summary>
         private static Dictionary<string, int> assetRef = new Dictionary<string, int>();
+        private HashSet<string> loadingAbs = new HashSet<string>();
         private static List<GameObject> needDestroyGameObjects = new List<GameObject>();
 
         public static GameObjectManager GetInst()
@@ -36,8 +37,8 @@ namespace Managers
         public IEnumerator ReleaseAb(string assetPath)
         {
             // At zero the bundle is unloaded along with its loaded assets, and the dictionary slot
-            // is set to null so a later LoadAb reloads it. The path passed here is not lowercased
-            // the way LoadAb lowercases it.
+            // is set to null so a later LoadAb reloads it.
+            assetPath = assetPath.ToLower();
             if (--assetRef[assetPath] == 0)
             {
                 assets[assetPath].Unload(true);
@@ -67,15 +68,23 @@ namespace Managers
             // bundle.
             assetRef[assetPath]++;
 
+            // A bundle that another batch is loading is waited for, not loaded a second time.
+            while (loadingAbs.Contains(assetPath))
+            {
+                yield return null;
+            }
+
             if (!assets.ContainsKey(assetPath) || assets[assetPath] == null)
             {
                 assets[assetPath] = null;
+                loadingAbs.Add(assetPath);
                 string platformDir = "GameRess/Android";
                 string assetBundlePath = Util.FileUtil.LocalDownloadFilePath(platformDir, assetPath);
                 AssetBundleCreateRequest bundleLoadRequest = AssetBundle.LoadFromFileAsync(assetBundlePath);
                 yield return bundleLoadRequest;
 
                 assets[assetPath] = bundleLoadRequest.assetBundle;
+                loadingAbs.Remove(assetPath);
                 Util.LogUtil.Log($"ab {assetBundlePath}/{assetPath} load finish... ", "GameObjectManager");
             }
 
@@ -168,7 +177,9 @@ namespace Managers
         {
             try
             {
-                return GetAb(assetPath).LoadAssetAsync<Sprite>(prefabName).asset as Sprite;
+                // A name the bundle lacks loads null, which goes to the default image below.
+                return GetAb(assetPath).LoadAssetAsync<Sprite>(prefabName).asset as Sprite
+                       ?? throw new KeyNotFoundException(prefabName);
             }
             catch
             {
@@ -220,10 +231,13 @@ namespace Managers
             if (destroyChild)
             {
                 // Pooled children are returned to their pools individually before the parent is
-                // handled.
+                // handled; the object's own marker is left to the release below.
                 foreach (PoolGameObjectMarker marker in gameObject.GetComponentsInChildren<PoolGameObjectMarker>(true))
                 {
-                    DestroyGameObject(marker.gameObject);
+                    if (marker.gameObject != gameObject)
+                    {
+                        DestroyGameObject(marker.gameObject);
+                    }
                 }
             }
 
@@ -245,14 +259,14 @@ namespace Managers
         private int destroyCount = 10;
 
         /// <summary>
-        /// currentDestroyTime is never reset, so after the first second every frame destroys up to
-        /// 10 queued objects, newest first.
+        /// Once a second, destroys up to 10 queued objects, newest first.
         /// </summary>
         private void Update()
         {
             currentDestroyTime += Time.deltaTime;
             if (currentDestroyTime > destroyTime)
             {
+                currentDestroyTime = 0;
                 if (needDestroyGameObjects.Count > 0)
                 {
                     for (int i = needDestroyGameObjects.Count - 1, j = 0; i >= 0 && j < destroyCount; i--, j++)

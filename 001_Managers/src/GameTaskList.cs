@@ -17,6 +17,11 @@ namespace Managers
 
         public virtual void StartExecute()
         {
+            if (TaskListFinish())
+            {
+                TaskFinish();
+                return;
+            }
             ExecuteNextTask();
         }
 

@@ -25,9 +25,9 @@ namespace Managers
             {
                 init = Application.systemLanguage.ToString();
             }
-            // The language code must match a config row, since config.id is read right after
-            // without a null check.
-            LocalizationTypeConfig config = LocalizationTypeConfig.findOne(new Dictionary<string, object> { { "codeFull", init } });
+            // A language that no config row names falls back to the row with id 1.
+            LocalizationTypeConfig config = LocalizationTypeConfig.findOne(new Dictionary<string, object> { { "codeFull", init } })
+                                            ?? LocalizationTypeConfig.findById(1);
             currentTypeConfig = config;
             currentLanguage = config.id;
             InitializeFinish();
@@ -71,9 +71,8 @@ namespace Managers
             {
                 config = terms[term];
             }
-            // A term with no config row makes config null here, so this line would throw for
-            // unknown terms.
-            return config.value;
+            // A term with no config row gives the term itself.
+            return config != null ? config.value : term;
         }
 
         public static string GetString(string term)

@@ -182,7 +182,7 @@ namespace Managers
             // Clears the loop flag before disposing the client, so the reader thread ends after its
             // current pass (.NET has no Thread.Abort).
             NetUtil.gameOn = false;
-            NetUtil.client.Dispose();
+            NetUtil.client?.Dispose();
         }
     }
 }

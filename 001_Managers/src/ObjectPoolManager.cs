@@ -48,9 +48,10 @@ namespace Managers
 
             if (!poolDic.ContainsKey(key))
             {
-                // Stores a null pool, so Get on a key not yet created through another method
-                // throws.
-                poolDic[key] = null;
+                poolDic[key] = new ObjectPool<PoolableObject>(() =>
+                {
+                    return new GameObjectPoolableObject(key, GameObjectManager.DoCreateGameObjectInstance(assetPath, prefabName, null));
+                });
             }
             return (T)poolDic[key].Get();
         }
@@ -74,10 +75,13 @@ namespace Managers
             string key = BuildObjectKey(assetPath, prefabName, nameof(AudioSource));
             if (!poolDic.ContainsKey(key))
             {
+                // Only audio sources enter the sweep lists (pooled GameObjects must be released
+                // explicitly); each one taken, new or reused, enters them, so the sweep releases it
+                // again once it stops playing.
                 poolDic[key] = new ObjectPool<PoolableObject>(() =>
                 {
                     return CreateAudioSource(assetPath, prefabName, key);
-                });
+                }, obj => GetUseCache().Add((ResourcePoolableObject)obj));
             }
 
             AudioSource audioSource = poolDic[key].Get().GetHolder<AudioSource>();
@@ -89,9 +93,7 @@ namespace Managers
 
         public T CreateGameObjectInstance<T>(string assetPath, string prefabName, GameObject parent) where T : Behaviour
         {
-            // The key uses the AudioSource type name, so a prefab path shared with GetAudio maps
-            // to the same pool.
-            string key = BuildObjectKey(assetPath, prefabName, nameof(AudioSource));
+            string key = BuildObjectKey(assetPath, prefabName, nameof(GameObject));
             if (!poolDic.ContainsKey(key))
             {
                 poolDic[key] = new ObjectPool<PoolableObject>(() =>
@@ -118,9 +120,6 @@ namespace Managers
             AudioClip clip = AudioManager.GetInst().GetAudioClip(assetPath, prefabName);
             audioSource.clip = clip;
             AudioSourcePoolableObject poolAudioSource = new AudioSourcePoolableObject(poolKey, audioSource);
-            // Only audio sources enter the sweep lists; pooled GameObjects must be released
-            // explicitly.
-            GetUseCache().Add(poolAudioSource);
             return poolAudioSource;
         }
 

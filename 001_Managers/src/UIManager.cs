@@ -177,7 +177,7 @@ namespace Managers
                 popup.InitComponent();
                 basePopup.AddCloseEvent(() =>
                 {
-                    ClosePopup(basePopup, aniType);
+                    ClosePopup(basePopup, basePopup.AniType);
                 });
             }
             popup.Init(param);
