@@ -77,6 +77,21 @@ public class DevEntryTests
     }
 
     [Fact]
+    public void TheSelfPlayHarnessesPackedCountsKeepTheirNeighbours()
+    {
+        GameSlnInfo info = new GameSlnInfo();
+        info.SetElementNum(2, 3);
+        info.SetElementNum(1, 2);
+        info.SetPlayerFoodInfoNum(2, 3);
+        info.SetPlayerFoodInfoNum(1, 2);
+        info.SetElementStackNum(2, 3);
+        info.SetElementStackNum(1, 2);
+        Assert.Equal((2, 3), (info.GetElementNum(1), info.GetElementNum(2)));
+        Assert.Equal((2, 3), (info.GetPlayerFoodInfoNum(1), info.GetPlayerFoodInfoNum(2)));
+        Assert.Equal((2, 3), (info.GetElementStackNum(1), info.GetElementStackNum(2)));
+    }
+
+    [Fact]
     public void ReplayGameTestPlaysTheFirstSavedReplayToItsEnd()
     {
         string data = Game.Boot("ReplayGameTest");

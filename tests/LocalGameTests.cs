@@ -211,6 +211,27 @@ public class LocalGameTests
     }
 
     [Fact]
+    public void AReservedCardDealtFromThePoolIsPickedOncePerClick()
+    {
+        StartGame();
+        foreach (var kv in Card(1, 0).Food.RequireElements())
+        {
+            Me.FoodElements[kv.Key] = kv.Value;
+        }
+        Click(Card(1, 0));
+        Game.Do("click " + Oper + "foodOperArea/buyBtn");
+        Game.Do("click " + Oper + "confirmBtn");
+        Click(Card(1, 0));
+        Game.Do("click " + Oper + "foodOperArea/storeBtn");
+        Game.Do("click " + Oper + "confirmBtn");
+        int picks = 0;
+        EventManager.GetInst().ListenEvent(new GameObject("probe"), SplendorGameEvent.CliClickFoodCard, p => picks++);
+        Click(Ui.GetStoreArea().GetCard(0));
+        Assert.Equal(1, picks);
+        Assert.Empty(Game.Errors);
+    }
+
+    [Fact]
     public void ReservingGivesGoldAndStopsAtThreeCardsInHand()
     {
         StartGame();

@@ -90,6 +90,18 @@ public class OnlineGameTests : IDisposable
     }
 
     [Fact]
+    public void APlayerMadeMasterWhenTheMasterLeavesCanKickTheOthers()
+    {
+        Peer master = ReadyInRoomOf("11");
+        NewPeer().Call(ProtoMessageID.RoomCreateReq, new CreateRoomReq { Pwd = "11" });
+        Until(() => Shown(Room + "seats/seat2/infoArea"), 10);
+        master.Send(ProtoMessageID.RoomLeaveReq, new EmptyReq());
+        Until(() => Shown(Room + "startBtn"), 10);
+        Assert.True(Shown(Room + "seats/seat2/infoArea/kickBtn"));
+        Assert.False(Shown(Room + "seats/seat1/infoArea/kickBtn"));
+    }
+
+    [Fact]
     public void MatchIsConfirmedIntoAGameAfterARejectClosedItForThatPlayer()
     {
         // Matching started again handles the match once.

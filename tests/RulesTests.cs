@@ -191,10 +191,27 @@ public class RulesTests
                 Place(lv, i, 1 + i); // level-1 cards costing four each
             }
         }
+        GameObject.Find("Robot_-1").GetComponent<GameRobot>().ShowLog = true;
         Move(("isSkip", true));
         Game.Do("wait 1");
         Assert.Empty(Game.Errors);
+        Assert.DoesNotContain(Game.Log, l => l.Contains("NaN") || l.Contains("∞"));
         Assert.True(G.Players[-1].AllElementNum() > 0);
+        Assert.Equal((0, 2), (Last<PlayerStartOperateDTO>(20002).playerId, G.Round));
+    }
+
+    [Fact]
+    public void ARobotWithNoMovePassesItsTurn()
+    {
+        Start(robotsPlay: true);
+        for (int i = 0; i < 3; i++)
+        {
+            G.Players[-1].StoreCards[i] = new FoodCardInfo { CardId = 41, Lv = 2, Idx = i, Status = (int)FoodStatus.InHand };
+        }
+        G.FoodElements = new Dictionary<int, int> { { 1, 2 }, { 2, 2 }, { 3, 0 }, { 4, 0 }, { 5, 0 }, { 6, 5 } };
+        Move(("isSkip", true));
+        Game.Do("wait 1");
+        Assert.Empty(Game.Errors);
         Assert.Equal((0, 2), (Last<PlayerStartOperateDTO>(20002).playerId, G.Round));
     }
 }

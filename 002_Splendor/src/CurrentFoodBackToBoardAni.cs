@@ -37,13 +37,13 @@ namespace Splendor
                 {
                     foodCard.GetRectTransform().SetParent(slot.transform);
                     foodCard.GetRectTransform().SetAsLastSibling();
-                    // Only the FoodCard branch calls AniFinish; the destroy branch does not.
                     AniFinish();
                 });
             }
             else
             {
                 GameObjectManager.DestroyGameObject(foodCard.gameObject);
+                AniFinish();
             }
         }
     }

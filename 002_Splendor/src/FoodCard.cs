@@ -82,8 +82,8 @@ namespace Splendor
             transform.localScale = Vector3.zero;
 
             introPlayer.Initialization();
-            // A listener is added on every Init, so reinitialising the same card runs OnClick more
-            // than once per click.
+            // A pooled card is initialised again, so its listener is taken off before it is added.
+            GetComponent<Button>().onClick.RemoveListener(OnClick);
             GetComponent<Button>().onClick.AddListener(OnClick);
             elementColorImg_1.color = GameUtil.HexToColor(foodElement.borderColor);
         }

@@ -33,6 +33,7 @@ namespace Splendor
             foodElementConfig = FoodElementConfig.findById(FoodElementId);
             img.sprite = GameObjectManager.LoadSprite("splendor.ab", foodElementConfig.img);
             border.color= GameUtil.HexToColor(foodElementConfig.borderColor);
+            GetComponentInChildren<Button>().onClick.RemoveListener(OnClick);
             GetComponentInChildren<Button>().onClick.AddListener(OnClick);
         }
 

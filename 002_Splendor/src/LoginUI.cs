@@ -16,12 +16,11 @@ namespace Splendor
     {
         [SerializeField] private Button loginBtn;
         private string playerName;
-        public override void Init0(Dictionary<string, object> param)
+        public override async void Init0(Dictionary<string, object> param)
         {
             loginBtn.onClick.AddListener(StartLogin);
-            // Reading Result blocks the main thread until the platform reports whether the player
-            // is logged in.
-            if (IsLogined().Result)
+            // Awaited, not blocked on: the platform's answer comes back on the main thread.
+            if (await IsLogined())
             {
                 LoginFinish();
             }

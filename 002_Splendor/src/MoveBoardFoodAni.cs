@@ -88,8 +88,10 @@ namespace Splendor
                     {
                         Debug.Log(string.Format("[move food ani] {0}_{1} is null.", _lv, _idx));
                     }
-
-                    foodCard.transform.SetParent(ui.transform);
+                    else
+                    {
+                        foodCard.transform.SetParent(ui.transform);
+                    }
                 }
             }
 

@@ -164,8 +164,13 @@ namespace Splendor
                 if (masterId == playerId)
                 {
                     currentPlayerToMaster();
-                    // Kick rights are set only on the changed seat.
                     playerItems[idx].ChangeCanKick(masterId != changeInfo.PlayerInfo.PlayerInfo.PlayerId);
+                    // This player's own seat changed (e.g. made master): every other seat can be
+                    // kicked.
+                    for (int i = 0; changePlayerId == playerId && i < playerItems.Count; i++)
+                    {
+                        playerItems[i].ChangeCanKick(i != idx);
+                    }
                 }
             }
             else

@@ -64,9 +64,9 @@ namespace Splendor
                                     RobotConfit.ElementWeight);
             int num = gameAnalyze.ClosestReqElementsNums[elementId];
             // An element that no card needs keeps int.MaxValue here, so this part goes far
-            // negative for it.
+            // negative for it. When every smallest requirement is the same, the divisor is 1.
             var a=((float)(gameAnalyze.MaxClosestReqElementNum - num) / 1);
-            var b=((float) (gameAnalyze.MaxClosestReqElementNum - gameAnalyze.MinClosestReqElementNum));
+            var b=((float) Mathf.Max(1, gameAnalyze.MaxClosestReqElementNum - gameAnalyze.MinClosestReqElementNum));
             var cp = (float)a / b;
             cp *= RobotConfit.ClosestElementWeight;
 
@@ -265,8 +265,16 @@ namespace Splendor
                 Log(" -------------------------   ");
             }
             
-            // Throws if no move was generated, e.g. no buyable card, full reserve and fewer than
-            // three element types in the pool.
+            // With no move at all (no buyable card, full reserve and too few elements in the pool)
+            // the robot passes its turn.
+            if (operates.Count == 0)
+            {
+                this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
+                {
+                    {"isSkip", true},
+                });
+                return;
+            }
             RobotOperate op = operates[0];
             switch (op.OperateType)
             {

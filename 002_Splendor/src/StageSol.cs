@@ -192,55 +192,54 @@ namespace Splendor
 		public int ElementStackInfo { get; set; }
 
 		/// <summary>
-		/// Element ids start at 1, and the shift is 5 per id, but the mask is 6 bits wide, so each
-		/// field shares its top bit with the low bit of the next one.
+		/// Element ids start at 1, and each id has a 5-bit field, shifted by 5 per id.
 		/// </summary>
 		public int GetPlayerFoodInfoNum(int elementId)
 		{
 			int shifNum = (elementId - 1) * 5;
-			return (PlayerFoodInfo >> shifNum) & 0b111111;
+			return (PlayerFoodInfo >> shifNum) & 0b11111;
 		}
 
 		/// <summary>
-		/// Clearing with the 6-bit mask also clears the next field's lowest bit.
+		/// Only this element's 5-bit field is written; the neighbouring fields keep their bits.
 		/// </summary>
 		public void SetPlayerFoodInfoNum(int elementId, int elementNum)
 		{
 			int shifNum = (elementId - 1) * 5;
-			int flag = 0b111111 << shifNum;
+			int flag = 0b11111 << shifNum;
 			PlayerFoodInfo &= ~flag;
-			PlayerFoodInfo |= elementNum << shifNum;
+			PlayerFoodInfo |= (elementNum << shifNum) & flag;
 		}
 
 		public int GetElementStackNum(int elementId)
 		{
 			int shifNum = (elementId - 1) * 5;
-			return (ElementStackInfo >> shifNum) & 0b111111;
+			return (ElementStackInfo >> shifNum) & 0b11111;
 		}
 
 		public void SetElementStackNum(int elementId, int elementNum)
 		{
 			int shifNum = (elementId - 1) * 5;
-			int flag = 0b111111 << shifNum;
+			int flag = 0b11111 << shifNum;
 			ElementStackInfo &= ~flag;
-			ElementStackInfo |= elementNum << shifNum;
+			ElementStackInfo |= (elementNum << shifNum) & flag;
 		}
 
 		/// <summary>
-		/// Element id 1 reads bits 0 to 5, id 2 reads bits 5 to 10, and so on.
+		/// Element id 1 reads bits 0 to 4, id 2 reads bits 5 to 9, and so on.
 		/// </summary>
 		public int GetElementNum(int elementId)
 		{
 			int shifNum = (elementId - 1) * 5; // [0-30]
-			return (PlayerElementInfo >> shifNum) & 0b111111; // 0x3f 00111111 111111
+			return (PlayerElementInfo >> shifNum) & 0b11111; // 0x1f 00011111
 		}
 
 		public void SetElementNum(int elementId, int elementNum)
 		{
 			int shifNum = (elementId - 1) * 5; // [0-30]
-			int flag = 0b111111 << shifNum;
+			int flag = 0b11111 << shifNum;
 			PlayerElementInfo &= ~flag;
-			PlayerElementInfo |= elementNum << shifNum;
+			PlayerElementInfo |= (elementNum << shifNum) & flag;
 		}
 
 		/*
