@@ -52,8 +52,8 @@ namespace Splendor
             }
             else
             {
-                // No listener is added, so pressing a row that cannot replay does nothing.
-                replayBtn.ChangeStatus(BtnStatus.Highlight);
+                // No listener is added, and the button is shown disabled.
+                replayBtn.ChangeStatus(BtnStatus.Disable);
             }
 
             timeTxt.text = GameUtil.TimestampToStr(replayInfo.Timestamp);

@@ -101,7 +101,7 @@ namespace Splendor
             if (_isSelf)
             {
                 var res = (SplendorGameUI)Ui;
-                res.ResItems[elementId].SetElementNum(elementNum);
+                res.ResItems[elementId].ElementNum = elementNum;
                 return res.ResItems[elementId].GetElementNumTxt();
             }
             return ((SplendorGameUI)Ui).GetPlayerArea().GetPlayerInfoItem(_playerId).GetElementResItem(elementId)

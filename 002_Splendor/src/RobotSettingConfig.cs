@@ -52,10 +52,9 @@ namespace Splendor
             float storeWeight = StoreWeight / 10;
             result.StoreWeight = StoreWeight + Random.Range(-storeWeight, storeWeight);
 
-            // Unity's int Random.Range excludes the top bound, so the result is n-1 or n and never
-            // n+1.
-            result.StoreReqWeight = Random.Range(StoreReqWeight - 1, StoreReqWeight + 1);
-            result.MaxReqNum = Random.Range(MaxReqNum - 1, MaxReqNum + 1);
+            // Unity's int Random.Range excludes the top bound, so the result is n-1, n or n+1.
+            result.StoreReqWeight = Random.Range(StoreReqWeight - 1, StoreReqWeight + 2);
+            result.MaxReqNum = Random.Range(MaxReqNum - 1, MaxReqNum + 2);
             return result;
         }
 

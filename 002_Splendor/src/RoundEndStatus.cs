@@ -5,7 +5,7 @@ namespace Splendor {
 
         public override void Tick(LocalSplendorGameLogic logic) {
             // A hard cap means the game ends after round 50 even if nobody wins.
-            if (logic.Game.Round > 50) {
+            if (logic.Game.Round >= 50) {
                 logic.ChangeStatus(new GameEndStatus());
                 return;
             }

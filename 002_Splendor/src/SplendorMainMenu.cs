@@ -60,9 +60,9 @@ namespace Splendor
                 int num = Random.Range(1, eleImages.Count + 1);
                 for (int i = 0; i < num; ++i)
                 {
-                    // The exclusive upper bound also leaves out the last unpicked slot; with 4
-                    // images and i=0 only indexes 0 to 2 can be picked.
-                    int idx = Random.Range(0, eleImages.Count - 1 - i);
+                    // The upper bound is exclusive: with 4 images and i=0 indexes 0 to 3 can be
+                    // picked.
+                    int idx = Random.Range(0, eleImages.Count - i);
                     eleImages[idx].transform.DORotate(new Vector3(0, 0, Random.Range(90, 360)), 1f);
                     nextInterval += Random.Range(0, 5f);
                     

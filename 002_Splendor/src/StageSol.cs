@@ -46,9 +46,8 @@ namespace Splendor
 		{
 			Debug.Log("win rate: ");
 			// A robot needs strictly more wins than zero, or than the current best, to be chosen;
-			// on a tie the earlier key wins. With no wins at all bestPlayerId stays 0, and robots
-			// has no key 0.
-			int bestPlayerId = 0;
+			// on a tie the earlier key wins. With no wins at all robot 1 stays the best.
+			int bestPlayerId = 1;
 			int bestWineRate = 0;
 			Debug.Log($"---Gen {genCount} finisn ---");
 			foreach (var item in winRecord.Keys)
