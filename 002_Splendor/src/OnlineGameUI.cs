@@ -167,9 +167,12 @@ namespace Splendor
                     playerItems[idx].ChangeCanKick(masterId != changeInfo.PlayerInfo.PlayerInfo.PlayerId);
                     // This player's own seat changed (e.g. made master): every other seat can be
                     // kicked.
-                    for (int i = 0; changePlayerId == playerId && i < playerItems.Count; i++)
+                    if (changePlayerId == playerId)
                     {
-                        playerItems[i].ChangeCanKick(i != idx);
+                        for (int i = 0; i < playerItems.Count; i++)
+                        {
+                            playerItems[i].ChangeCanKick(i != idx);
+                        }
                     }
                 }
             }
