@@ -200,11 +200,13 @@ public class OnlineResumeTests : IDisposable
         Game.Do("wait 2");
         Game.Do("click " + G + "operateArea/Replay/nextBtn");
         Assert.Equal(new[] { 1, 1, 1, 0, 0, 0 }, Ui.ResItems.Values.Select(r => r.ElementNum));
-        for (int step = 0; step < 120 && Game.Find("UIRoot/EndPopup(Clone)") == null; step++)
+        int steps = 1;
+        for (; steps < 120 && Game.Find("UIRoot/EndPopup(Clone)") == null; steps++)
         {
             Game.Do("click " + G + "operateArea/Replay/nextBtn");
         }
         Assert.NotNull(Game.Find("UIRoot/EndPopup(Clone)"));
+        Assert.Equal(server.Replays.Values.Single().Operates.Max(s => s.StepId), steps);
         Assert.Empty(Game.Errors);
     }
 

@@ -280,7 +280,7 @@ namespace GameServer
             {
                 if (roundList.Count == 0)
                 {
-                    if (round > 50 || endRound)
+                    if (round >= 50 || endRound)
                     {
                         End();
                         return;
