@@ -5,11 +5,11 @@ namespace Managers
     /// </summary>
     public static class EventType
     {
-        public const int UIEvenet = GameEventType.UIEvent;
+        public const int UIEvent = GameEventType.UIEvent;
         public const int StartGame = GameEventType.LoginFinish;
         public const int ReleaseAbFinish = GameEventType.AbReleaseFinish;
-        public const int ManagerInit = GameEventType.ManagerPerLoadFinish;
-        public const int ManagerInit2 = GameEventType.ManagerLoadFinish;
+        public const int ManagerPreInitFinish = GameEventType.ManagerPerLoadFinish;
+        public const int ManagerInitFinish = GameEventType.ManagerLoadFinish;
         public const int NetEvent = GameEventType.ReceiveMsg;
         public const int ReconnectSucc = GameEventType.ReconnectSucc;
         public const int GuideFinish = GameEventType.GUIDE_FINISH;

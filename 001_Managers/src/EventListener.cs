@@ -95,7 +95,7 @@ namespace Managers
         /// dictionary.
         /// </summary>
         public ListenerInfo(EventListener listener, Dictionary<string, object> param, int waitCount = -1,
-            int priority = 100)
+            int priority = Configs.ExecutePriority.Normal)
         {
             Listener = listener;
             Param = param;

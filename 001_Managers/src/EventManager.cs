@@ -54,7 +54,7 @@ namespace Managers
             }
 
             param["uiEventType"] = uiEvenetType;
-            DispatchEvent((int) EventType.UIEvenet, param);
+            DispatchEvent(EventType.UIEvent, param);
         }
 
         public void DispatchNetEvent(int msgId, Dictionary<string, object> param)
@@ -65,7 +65,7 @@ namespace Managers
             }
 
             param["msgId"] = msgId;
-            DispatchEvent((int) EventType.NetEvent, param);
+            DispatchEvent(EventType.NetEvent, param);
         }
 
         public void DispatchPayloadEvent(int eventType, object obj)
@@ -158,7 +158,7 @@ namespace Managers
             param["uiEventType"] = uiEvenetType;
             // A waitCount of 0 makes the UI listener fire on the first matching event and every
             // one after it, because the count only moves further below zero.
-            ListenEvent(gameObj: gameObj, eventType: (int) EventType.UIEvenet, listener: listener, waitCount: 0, param: param);
+            ListenEvent(gameObj: gameObj, eventType: EventType.UIEvent, listener: listener, waitCount: 0, param: param);
         }
 
         public void ListenNetEvent(GameObject gameObj, int msgId, MessageParser parser, NetEventListenerCallback listener,
@@ -171,18 +171,18 @@ namespace Managers
 
             param["msgId"] = msgId;
             NetEventListener netListener = new NetEventListener(parser, listener);
-            ListenEvent(gameObj: gameObj, eventType: (int) EventType.NetEvent, listener: netListener, waitCount: 0, param: param);
+            ListenEvent(gameObj: gameObj, eventType: EventType.NetEvent, listener: netListener, waitCount: 0, param: param);
         }
 
 
         public void ListenEvent(MonoBehaviour gameObj, int eventType, EventListenerCallBack listener, int waitCount = -1,
-            Dictionary<string, object> param = null, int priority = 100)
+            Dictionary<string, object> param = null, int priority = Configs.ExecutePriority.Normal)
         {
             ListenEvent(gameObj.gameObject, eventType, listener, waitCount, param, priority);
         }
 
         public void ListenEvent(GameObject gameObj, int eventType, EventListenerCallBack listener, int waitCount = -1,
-            Dictionary<string, object> param = null, int priority = 100)
+            Dictionary<string, object> param = null, int priority = Configs.ExecutePriority.Normal)
         {
             EventListener _listener = new DictEventListener(listener);
             ListenEvent(gameObj, eventType, _listener, waitCount, param, priority);
@@ -196,7 +196,7 @@ namespace Managers
         }
 
         public void ListenEvent(GameObject gameObj, int eventType, EventListener listener, int waitCount = -1,
-            Dictionary<string, object> param = null, int priority = 100)
+            Dictionary<string, object> param = null, int priority = Configs.ExecutePriority.Normal)
         {
             if (!gameObjectIdMapper.ContainsKey(gameObj))
             {
@@ -274,19 +274,19 @@ namespace Managers
             }
 
             long objId = gameObjectIdMapper[gameObj];
-            if (!eventListeners.ContainsKey((int) EventType.NetEvent))
+            if (!eventListeners.ContainsKey(EventType.NetEvent))
             {
                 return;
             }
 
-            if (!eventListeners[(int) EventType.NetEvent].ContainsKey(objId))
+            if (!eventListeners[EventType.NetEvent].ContainsKey(objId))
             {
                 return;
             }
 
             // Only the net listeners whose msgId filter matches are removed. The object's
             // event-type bookkeeping is not touched, and an empty list is left in place.
-            List<ListenerInfo> infos = eventListeners[(int) EventType.NetEvent][objId];
+            List<ListenerInfo> infos = eventListeners[EventType.NetEvent][objId];
             foreach (var info in new List<ListenerInfo>(infos))
             {
                 if ((int) info.Param["msgId"] == eventType)

@@ -209,7 +209,7 @@ namespace Managers
         {
             // Base managers are pre-initialized before the loading UI starts, because UIManager is
             // itself one of these base managers.
-            ManagerPerInitTaskList task = new ManagerPerInitTaskList(new List<IManager>(baseManagerDic.Values), 10002,
+            ManagerPerInitTaskList task = new ManagerPerInitTaskList(new List<IManager>(baseManagerDic.Values), EventType.ManagerPreInitFinish,
                 BaseManagerInit);
             task.StartExecute();
         }
@@ -219,25 +219,25 @@ namespace Managers
             EventLoadingTask loadingTask =
                 new EventLoadingTask(new Dictionary<int, int>
                 {
-                    {10002, externManager.Count},
-                    {10003, externManager.Count + baseManagerDic.Count}
+                    {EventType.ManagerPreInitFinish, externManager.Count},
+                    {EventType.ManagerInitFinish, externManager.Count + baseManagerDic.Count}
                 });
             GameManager.GetUIManager().StartLoading(null, new List<LoadingTask>() {loadingTask}, "[loading]");
-            ManagerInitTaskList task = new ManagerInitTaskList(new List<IManager>(baseManagerDic.Values), 10003,
+            ManagerInitTaskList task = new ManagerInitTaskList(new List<IManager>(baseManagerDic.Values), EventType.ManagerInitFinish,
                 ExtraManagerPerInit);
             task.StartExecute();
         }
 
         public void ExtraManagerPerInit()
         {
-            ManagerPerInitTaskList task = new ManagerPerInitTaskList(new List<IManager>(managerDic.Values), 10002,
+            ManagerPerInitTaskList task = new ManagerPerInitTaskList(new List<IManager>(managerDic.Values), EventType.ManagerPreInitFinish,
                 ExtraManagerInit);
             task.StartExecute();
         }
 
         public void ExtraManagerInit()
         {
-            ManagerInitTaskList task = new ManagerInitTaskList(new List<IManager>(managerDic.Values), 10003, EnterGame);
+            ManagerInitTaskList task = new ManagerInitTaskList(new List<IManager>(managerDic.Values), EventType.ManagerInitFinish, EnterGame);
             task.StartExecute();
         }
 
@@ -266,7 +266,7 @@ namespace Managers
             Util.TimeRecorder.RecordEnd("GameLoader");
             // waitCount 0 means OnReconnectSucc runs on every reconnect, not just the first one.
             EventManager.GetInst()
-                .ListenEvent(this, (int) EventType.ReconnectSucc, OnReconnectSucc, 0);
+                .ListenEvent(this, EventType.ReconnectSucc, OnReconnectSucc, 0);
         }
 
         private void OnReconnectSucc(Dictionary<string, object> param)

@@ -50,7 +50,7 @@ namespace Managers
                 }
             }
 
-            GameManager.GetEventManager().DispatchEvent(107, null);
+            GameManager.GetEventManager().DispatchEvent(EventType.ReleaseAbFinish, null);
             Debug.Log("release ass num finish.");
         }
 

@@ -33,13 +33,13 @@ namespace Managers
         protected void PreInitializeFinish()
         {
             TimeRecorder.RecordEnd(this.GetType().Name+" PreInitialize");
-            GameManager.GetEventManager().DispatchEvent(EventType.ManagerInit);
+            GameManager.GetEventManager().DispatchEvent(EventType.ManagerPreInitFinish);
         }
         
         protected void InitializeFinish()
         {
             TimeRecorder.RecordEnd(this.GetType().Name+" Initialize");
-            GameManager.GetEventManager().DispatchEvent(EventType.ManagerInit2);
+            GameManager.GetEventManager().DispatchEvent(EventType.ManagerInitFinish);
         }
     }
 }

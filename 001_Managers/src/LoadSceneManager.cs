@@ -63,7 +63,7 @@ namespace Managers
             AbLoadingTask abTask = new AbLoadingTask(abList);
             
             Dictionary<int, int> dic = new Dictionary<int, int>();
-            dic[2001] = 1;
+            dic[GameEventType.AudioLoadFinish] = 1;
             EventLoadingTask eventTask = new EventLoadingTask(dic);
             eventTask.OnStart += () =>
             {
@@ -133,7 +133,7 @@ namespace Managers
                     toRelease.Add(curAb);
                 }
 
-                eventCounter[(int) EventType.ReleaseAbFinish] = toRelease.Count;
+                eventCounter[EventType.ReleaseAbFinish] = toRelease.Count;
                 Debug.Log($"release ass num {toRelease.Count}");
                 EventLoadingTask eventTask = new EventLoadingTask(eventCounter);
                 GameManager.GetUIManager().StartLoading((bool res) =>

@@ -120,7 +120,7 @@ namespace Managers
             else
             {
                 //网络连接断开
-                EventManager.GetInst().DispatchEvent(10008, null);
+                EventManager.GetInst().DispatchEvent(GameEventType.Offline, null);
                 if (failCallback != null)
                 {
                     failCallback();
@@ -151,15 +151,15 @@ namespace Managers
             while (true)
             {
                 // Flags are set by the network thread and cleared here, turning them into
-                // main-thread events 10008 (disconnect) and 10007 (reconnect).
+                // main-thread events Offline and ReconnectSucc.
                 if (NetUtil.newDisconnect)
                 {
-                    GameManager.GetEventManager().DispatchEvent(10008, null);
+                    GameManager.GetEventManager().DispatchEvent(GameEventType.Offline, null);
                     NetUtil.newDisconnect = false;
                 }
                 if (NetUtil.newReconnect)
                 {
-                    GameManager.GetEventManager().DispatchEvent(10007, null);
+                    GameManager.GetEventManager().DispatchEvent(EventType.ReconnectSucc, null);
                     NetUtil.newReconnect = false;
                 }
                 if (NetUtil.msgQueue != null && NetUtil.msgQueue.TryDequeue(out ServerMessage serverMessage))

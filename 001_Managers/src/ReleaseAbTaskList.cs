@@ -10,7 +10,7 @@ namespace Managers
         public ReleaseAbTaskList(List<string> taskList, UnityAction callback, int coroutineCount = 1)
             : base(taskList, callback, coroutineCount)
         {
-            EventManager.GetInst().ListenEvent(listener, 107, ReleaseFinish);
+            EventManager.GetInst().ListenEvent(listener, EventType.ReleaseAbFinish, ReleaseFinish);
         }
 
         protected override IEnumerator CoroutineExecute(string asset)

@@ -82,7 +82,7 @@ namespace Managers
             };
             System.Action<int, string> callback = (code, errorMsg) =>
             {
-                GameManager.GetEventManager().DispatchEvent(101,
+                GameManager.GetEventManager().DispatchEvent(GameEventType.AntiAddictionFinish,
                     GameUtil.Hash("code", code, "errorMsg", errorMsg));
             };
             AntiAddictionUIKit.Init(config, callback);
@@ -92,9 +92,9 @@ namespace Managers
 
         public void AntiAddiction(string userIdentifier, UnityAction callback)
         {
-            // Every callback result comes in through event 101; code 9002 restarts the check and
+            // Every callback result comes in through AntiAddictionFinish; code 9002 restarts the check and
             // registers another listener.
-            GameManager.GetEventManager().ListenEvent(gameObject, 101, delegate (Dictionary<string, object> param)
+            GameManager.GetEventManager().ListenEvent(gameObject, GameEventType.AntiAddictionFinish, delegate (Dictionary<string, object> param)
             {
                 Debug.Log("anti " + (param["code"]?.ToString()) + " " + param["errorMsg"]?.ToString());
                 if ((int)param["code"] == 9002)
@@ -103,7 +103,7 @@ namespace Managers
                     return;
                 }
                 callback();
-            }, -1, null, 100);
+            }, -1, null, Configs.ExecutePriority.Normal);
             AntiAddictionUIKit.Startup(userIdentifier, true);
         }
     }

@@ -207,7 +207,7 @@ namespace Managers
                 i.SetInteractable(false);
             }
             popupStack.Add(popup);
-            GameManager.GetEventManager().DispatchEvent(108, null);
+            GameManager.GetEventManager().DispatchEvent(GameEventType.PopupCreated, null);
             return popup;
         }
 
