@@ -160,7 +160,7 @@ public static class Game
     public static void Quit()
     {
         NetManager net = GameManager.instance?.GetComponentInChildren<NetManager>(true);
-        Thread reader = net == null ? null : (Thread)typeof(NetManager).GetField("t1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(net);
+        Thread reader = net == null ? null : (Thread)typeof(NetManager).GetField("receiveThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(net);
         Engine.Reset();
         reader?.Join();
         Thread.Sleep(100);

@@ -125,7 +125,7 @@ public class OnlineTests : IDisposable
         Thread reader = new Thread(() =>
         {
             NetUtil.InitNet();
-            NetUtil.StartRecevieMsg();
+            NetUtil.StartReceiveMsg();
         });
         try
         {

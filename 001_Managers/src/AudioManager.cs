@@ -146,7 +146,7 @@ public class AudioManager : IManager
         /// Stores a clip under the same "bundle/name" key that GetAudioClip looks up, replacing any
         /// earlier clip.
         /// </summary>
-        public void PutAudipClipToCache(string assetPath, string prefabName, AudioClip clip)
+        public void PutAudioClipToCache(string assetPath, string prefabName, AudioClip clip)
         {
             string clipName = BuildClipName(assetPath, prefabName);
             audioClipCache[clipName] = clip;
@@ -207,8 +207,8 @@ public class AudioManager : IManager
         /// </summary>
         public void PlaySoundByPath(string path, string name, GameObject parent)
         {
-            AudioSource clip = ObjectPoolManager.GetInst().GetAudio(path, name, parent);
-            clip?.Play();
+            AudioSource source = ObjectPoolManager.GetInst().GetAudio(path, name, parent);
+            source?.Play();
         }
      
 

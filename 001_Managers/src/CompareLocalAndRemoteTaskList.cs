@@ -44,7 +44,7 @@ namespace Managers
         {
             // If the server status file cannot be fetched, all checks are skipped and the list
             // finishes, so local files stay in use.
-            listener.StartCoroutine(Util.HttpUtil.GetWebContent(GameConfig.RES_SERVER + "/serverStatus.txt", (bool res, string contnet, Dictionary<string, object> payload) =>
+            listener.StartCoroutine(Util.HttpUtil.GetWebContent(GameConfig.RES_SERVER + "/serverStatus.txt", (bool res, string content, Dictionary<string, object> payload) =>
             {
                 if (res)
                 {

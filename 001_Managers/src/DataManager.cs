@@ -23,7 +23,7 @@ namespace Managers
         /// <summary>
         /// Parsed records from Load, keyed by file name.
         /// </summary>
-        private Dictionary<String, IMessage> loaclData = new Dictionary<string, IMessage>();
+        private Dictionary<String, IMessage> localData = new Dictionary<string, IMessage>();
 
         public const string CACHE_PLAYER_ID = "playerId";
         public const string CACHE_PLAYER_INFO = "playerInfo";
@@ -164,8 +164,8 @@ namespace Managers
                 try
                 {
                     var data = (T)parser.ParseFrom(file);
-                    loaclData[fileName] = data;
-                    outData = (T)data;
+                    localData[fileName] = data;
+                    outData = data;
                 }
                 catch (Exception ex)
                 {
@@ -230,8 +230,7 @@ namespace Managers
         public static bool HaveRecord(string name, Type type)
         {
             string fileName = type.Name + "_" + name + ".bin";
-            bool exist = File.Exists($"{Application.persistentDataPath}/{fileName}");
-            return exist;
+            return File.Exists($"{Application.persistentDataPath}/{fileName}");
         }
 
 

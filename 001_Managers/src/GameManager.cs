@@ -39,14 +39,12 @@ namespace Managers
             managerDic = new Dictionary<Type, IManager>();
             baseManagerDic = new Dictionary<Type, IManager>();
 
-            List<Type> tmpList = new List<Type>();
-            tmpList.Add(typeof(DataManager));
-            tmpList.Add(typeof(LoadSceneManager));
-            tmpList.Add(typeof(GuideManager));
-            tmpList.Add(typeof(AudioManager));
-            tmpList.Add(typeof(GlobalEventManager));
-
-            externManager = tmpList;
+            externManager = new List<Type>();
+            externManager.Add(typeof(DataManager));
+            externManager.Add(typeof(LoadSceneManager));
+            externManager.Add(typeof(GuideManager));
+            externManager.Add(typeof(AudioManager));
+            externManager.Add(typeof(GlobalEventManager));
         }
 
         private void Awake()

@@ -29,8 +29,7 @@ namespace Managers
         public override IEnumerator PreInitialize0()
         {
             yield return null;
-            GameObjectManager inst = GetInst();
-            inst.LoadAbs(new List<string>() {"base.ab"},
+            GetInst().LoadAbs(new List<string>() {"base.ab"},
                 () => { PreInitializeFinish(); });
         }
 
@@ -163,13 +162,13 @@ namespace Managers
             UnityAction<AudioClip> callback)
         {
             AssetBundle assetBundle = GetAb(assetPath);
-            AssetBundleRequest spriteRequest = assetBundle.LoadAssetAsync<AudioClip>(prefabName);
-            while (!spriteRequest.isDone)
+            AssetBundleRequest request = assetBundle.LoadAssetAsync<AudioClip>(prefabName);
+            while (!request.isDone)
             {
                 yield return 0;
             }
 
-            AudioClip res = spriteRequest.asset as AudioClip;
+            AudioClip res = request.asset as AudioClip;
             callback(res);
         }
 
@@ -226,7 +225,7 @@ namespace Managers
             // Tweens are killed and the object is deactivated straight away, so it stops acting
             // before it is pooled or destroyed later.
             gameObject.transform.DOKill();
-            gameObject.gameObject.SetActive(false);
+            gameObject.SetActive(false);
             EventManager.GetInst().UnlistenAllObjListener(gameObject);
             if (destroyChild)
             {

@@ -20,13 +20,13 @@ namespace Managers
                 // offset and sizeChange are "x|y" integer pairs, for example "10|-4". They are
                 // added to the position and size copied from the target. The position is set after
                 // the size, and the offset is applied before the size change.
-                string[] s = ((string)param["offset"]).Split('|');
-                rectTransform.anchoredPosition = new Vector2(rectTransform.anchoredPosition.x+int.Parse(s[0]), rectTransform.anchoredPosition.y+int.Parse(s[1]));
+                string[] offset = ((string)param["offset"]).Split('|');
+                rectTransform.anchoredPosition = new Vector2(rectTransform.anchoredPosition.x+int.Parse(offset[0]), rectTransform.anchoredPosition.y+int.Parse(offset[1]));
             }
             if (param.ContainsKey("sizeChange"))
             {
-                string[] s = ((string)param["sizeChange"]).Split('|');
-                rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x+int.Parse(s[0]), rectTransform.sizeDelta.y+int.Parse(s[1]));
+                string[] sizeChange = ((string)param["sizeChange"]).Split('|');
+                rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x+int.Parse(sizeChange[0]), rectTransform.sizeDelta.y+int.Parse(sizeChange[1]));
             }
         }
     }

@@ -32,17 +32,17 @@ namespace Managers
             handEff.Initialization();
             handEff.PlayFeedbacks();
             GameManager.GetUIManager().BlockClick();
-            target.GetComponentInChildren<Button>().onClick.AddListener(GuildClick);
+            target.GetComponentInChildren<Button>().onClick.AddListener(GuideClick);
             
         }
 
-        public void GuildClick()
+        public void GuideClick()
         {
-            Debug.Log("GuildClick()...");
+            Debug.Log("GuideClick()...");
             Destroy(target.gameObject.GetComponent<CanvasGroup>());
             GameManager.GetUIManager().ResetClick();
             GameManager.GetEventManager().DispatchEvent(EventType.GuideFinish, new Dictionary<string, object>{{"guideId",guideId}});
-            target.GetComponentInChildren<Button>(true).onClick.RemoveListener(GuildClick);
+            target.GetComponentInChildren<Button>(true).onClick.RemoveListener(GuideClick);
             Debug.Log("destroy guide()...");
             GameObjectManager.DestroyGameObject(gameObject);
         }

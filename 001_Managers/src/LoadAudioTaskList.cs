@@ -28,7 +28,7 @@ namespace Managers
             
             listener.StartCoroutine(GameObjectManager.LoadAudioClipAsync(assetPath, prefabName, (AudioClip audio) =>
             {
-                AudioManager.GetInst().PutAudipClipToCache(assetPath, prefabName, audio);
+                AudioManager.GetInst().PutAudioClipToCache(assetPath, prefabName, audio);
                 OneTaskFinish();
             }));
         }

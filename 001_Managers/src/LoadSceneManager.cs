@@ -52,8 +52,8 @@ namespace Managers
             currentScene = loadingScene;
             loadingScene = null;
             string[] abs = currentScene.abs.Split(";");
-            string[] gsArray =currentScene.poolAudios.Split(";");
-            List<string> poolAudios = new List<string>(gsArray);
+            string[] poolAudioNames =currentScene.poolAudios.Split(";");
+            List<string> poolAudios = new List<string>(poolAudioNames);
             List<string> abList = new List<string>();
             foreach (var ab in abs)
             {

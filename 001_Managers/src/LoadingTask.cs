@@ -38,8 +38,7 @@ namespace Managers
         }
         protected override void StartTask0()
         {
-            string fullSavePath = "";
-            fullSavePath = Path.Combine(Application.persistentDataPath, savePath);
+            string fullSavePath = Path.Combine(Application.persistentDataPath, savePath);
             GameManager.GetNetManager().StartDownload(url, fullSavePath,ProgressChange, DownloadFinish);
         }
 

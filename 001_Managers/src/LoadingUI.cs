@@ -23,7 +23,7 @@ namespace Managers
         private LoadingTask _task;
         private List<LoadingTask> tasks;
         private UnityAction<bool> finishCallback;
-        public void StartLaod(List<LoadingTask> tasks,UnityAction<bool> finishCallback,string context = "txt_loading", bool showProgress = true)
+        public void StartLoad(List<LoadingTask> tasks,UnityAction<bool> finishCallback,string context = "txt_loading", bool showProgress = true)
         {
             this.tasks = tasks;
 

@@ -20,13 +20,13 @@ namespace Managers
             yield return 0;
             // A saved choice wins over the device language; only an empty or missing preference
             // falls back to the system language name.
-            string init = PlayerPrefs.GetString("language");
-            if (string.IsNullOrEmpty(init))
+            string language = PlayerPrefs.GetString("language");
+            if (string.IsNullOrEmpty(language))
             {
-                init = Application.systemLanguage.ToString();
+                language = Application.systemLanguage.ToString();
             }
             // A language that no config row names falls back to the row with id 1.
-            LocalizationTypeConfig config = LocalizationTypeConfig.findOne(new Dictionary<string, object> { { "codeFull", init } })
+            LocalizationTypeConfig config = LocalizationTypeConfig.findOne(new Dictionary<string, object> { { "codeFull", language } })
                                             ?? LocalizationTypeConfig.findById(1);
             currentTypeConfig = config;
             currentLanguage = config.id;

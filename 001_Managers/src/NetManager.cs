@@ -59,14 +59,14 @@ namespace Managers
             StartCoroutine(Util.HttpUtil.DownloadFile(url, savePath, progressNotify, finishCallBack));
         }
 
-        Thread t1;
+        Thread receiveThread;
         public override IEnumerator PreInitialize0()
         {
             yield return 0;
             // The socket read loop blocks, so it runs on its own thread; PollData moves its
             // results to the main thread.
-            t1 = new Thread(ListenMsg);
-            t1.Start();
+            receiveThread = new Thread(ListenMsg);
+            receiveThread.Start();
             StartCoroutine(PollData());
             PreInitializeFinish();
         }
@@ -74,7 +74,7 @@ namespace Managers
         private void ListenMsg()
         {
             NetUtil.InitNet();
-            NetUtil.StartRecevieMsg();
+            NetUtil.StartReceiveMsg();
         }
 
         //注册消息监听

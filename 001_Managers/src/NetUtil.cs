@@ -33,7 +33,7 @@ namespace Managers
         /// Tracks whether the link was up, so a later reconnect pass can raise newDisconnect only
         /// on an up-to-down change.
         /// </summary>
-        public static bool connented = false;
+        public static bool wasConnected = false;
 
         public static bool newDisconnect = false;
 
@@ -52,7 +52,7 @@ namespace Managers
                 client?.Close();
                 client?.Dispose();
                 client = null;
-                connented = false;
+                wasConnected = false;
             }
         }
 
@@ -67,12 +67,12 @@ namespace Managers
                 client = new TcpClient();
                 client.Connect(IPAddress.Parse(GameConfig.SERVER_IP), 8000);
                 connected = true;
-                connented = true;
+                wasConnected = true;
                 Debug.Log("client.Connected = " + client.Connected);
             }
             catch
             {
-                connented = false;
+                wasConnected = false;
             }
 
 
@@ -89,7 +89,7 @@ namespace Managers
         /// <summary>
         /// Runs until gameOn is false; any failed read falls through to a reconnect attempt.
         /// </summary>
-        public static void StartRecevieMsg()
+        public static void StartReceiveMsg()
         {
             while (gameOn)
             {
@@ -136,12 +136,12 @@ namespace Managers
                             // Waits up to 10 seconds for the connect; on timeout client.Connected
                             // stays false and the loop retries.
                             client.BeginConnect(IPAddress.Parse(GameConfig.SERVER_IP), 8000, null, null).AsyncWaitHandle.WaitOne(10000);
-                            if (connented)
+                            if (wasConnected)
                             {
                                 newDisconnect = true;
                             }
-                            connented = client.Connected;
-                            if (connented)
+                            wasConnected = client.Connected;
+                            if (wasConnected)
                             {
                                 newReconnect = true;
                             }
@@ -154,7 +154,7 @@ namespace Managers
                 }
                 else
                 {
-                    connented = true;
+                    wasConnected = true;
                 }
             }
         }
@@ -202,8 +202,7 @@ namespace Managers
         {
             byte[] bytes = new byte[length];
             client.GetStream().Read(bytes, 0, length);
-            string str = Encoding.UTF8.GetString(bytes);
-            return str;
+            return Encoding.UTF8.GetString(bytes);
         }
 
         public static void ReadProto(int length)
@@ -215,11 +214,11 @@ namespace Managers
                 throw new InvalidDataException("message length " + length);
             }
             int msgId = ReadInt();
-            int msgSeq = ReadInt();
+            int seq = ReadInt();
             byte[] bytes = ReadBody(length - 4 - 4);
             ServerMessage serverMessage = new ServerMessage();
             serverMessage.MsgId = msgId;
-            serverMessage.MsgSeq = msgSeq;
+            serverMessage.MsgSeq = seq;
             serverMessage.MsgBody = bytes;
             msgQueue.Enqueue(serverMessage);
         }
@@ -257,7 +256,7 @@ namespace Managers
 
         public static int WriteProto(int msgId, byte[] data)
         {
-            if (!connented)
+            if (!wasConnected)
             {
                 return -1;
             }

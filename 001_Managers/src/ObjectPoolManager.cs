@@ -119,8 +119,7 @@ namespace Managers
             AudioSource audioSource = GameObjectManager.CreateGameObject("SourceContainer").AddComponent<AudioSource>();
             AudioClip clip = AudioManager.GetInst().GetAudioClip(assetPath, prefabName);
             audioSource.clip = clip;
-            AudioSourcePoolableObject poolAudioSource = new AudioSourcePoolableObject(poolKey, audioSource);
-            return poolAudioSource;
+            return new AudioSourcePoolableObject(poolKey, audioSource);
         }
 
         public static ObjectPoolManager GetInst()

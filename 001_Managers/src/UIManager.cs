@@ -21,7 +21,7 @@ namespace Managers
         private List<LoadingUI> loadingUis = new List<LoadingUI>();
         private int uiIdGen = 0;
         //相对于原型的scale
-        private Vector2 scalRadio;
+        private Vector2 scaleRatio;
 
 
         public override IEnumerator PreInitialize0()
@@ -46,7 +46,7 @@ namespace Managers
             pos.y /= Screen.height;
             anchorMax.x /= Screen.width;
             anchorMax.y /= Screen.height;
-            scalRadio = new Vector2(900/rect.size.x, 1600/rect.size.y);
+            scaleRatio = new Vector2(900/rect.size.x, 1600/rect.size.y);
             RectTransform rTransform = UIRoot.GetComponent<RectTransform>();
             rTransform.anchorMin = pos;
             rTransform.anchorMax = anchorMax;
@@ -55,7 +55,7 @@ namespace Managers
 
         public Vector2 SizeScale(Vector2 size)
         {
-            return new Vector2(size.x/scalRadio.x, size.y/scalRadio.y);
+            return new Vector2(size.x/scaleRatio.x, size.y/scaleRatio.y);
         }
         
         public void BlockClick()
@@ -86,7 +86,7 @@ namespace Managers
             loadingUi.gameObject.SetActive(true);
             loadingUi.transform.SetAsLastSibling();
             loadingUis.Add(loadingUi);
-            loadingUi.StartLaod(tasks, finishCallback, text, true);
+            loadingUi.StartLoad(tasks, finishCallback, text, true);
         }
 
         public void LoadingFinish(LoadingUI loadingUi)
@@ -202,9 +202,9 @@ namespace Managers
                 }
             }
    
-            foreach (var i in popupStack)
+            foreach (var openPopup in popupStack)
             {
-                i.SetInteractable(false);
+                openPopup.SetInteractable(false);
             }
             popupStack.Add(popup);
             GameManager.GetEventManager().DispatchEvent(GameEventType.PopupCreated, null);
