@@ -21,37 +21,37 @@ namespace Splendor
         public static AbstractDTO ParseFrom(int msgId, GameLogicBroadcastInfo info) {
             AbstractDTO dto = null;
             switch (msgId) {
-                case 20002:
+                case SplendorGameEvent.SvrPlayerStartOperate:
                     dto = new PlayerStartOperateDTO();
                     break;
-                case 20006:
+                case SplendorGameEvent.SvrPickEle:
                     dto = new PlayerPickEleDTO();
                     break;
-                case 20013:
+                case SplendorGameEvent.SvrBuyFoodFromBoard:
                     dto = new BuyFoodFromBoardDTO();
                     break;
-                case 20014:
+                case SplendorGameEvent.SvrStoreFoodFromBoard:
                     dto = new StoreFoodFromBoardDTO();
                     break;
-                case 20016:
+                case SplendorGameEvent.SvrPlayerReturnElement:
                     dto = new ReturnElementNotifyDTO();
                     break;
-                case 20018:
+                case SplendorGameEvent.SvrReturnElement:
                     dto = new ReturnElementDTO();
                     break;
-                case 20022:
+                case SplendorGameEvent.SvrStartPickNoble:
                     dto = new StartPickNobleDTO();
                     break;
-                case 20023:
+                case SplendorGameEvent.SvrPickNoble:
                     dto = new PickNobleDTO();
                     break;
-                case 20024:
+                case SplendorGameEvent.SvrGameEndRound:
                     dto = new GameEndRoundDTO();
                     break;
-                case 20025:
+                case SplendorGameEvent.SvrGameEnd:
                     dto = new GameEndDTO();
                     break;
-                case 20001:
+                case SplendorGameEvent.SvrGameStart:
                     dto = new GameInfoDTO();
                     break;
             }

@@ -55,7 +55,7 @@ namespace Splendor
         {
             LogUtil.Log("pick " + avatarPath, "AvatarPopup");
             // Event 1004 carries the chosen path, and the popup closes itself afterwards.
-            EventManager.GetInst().DispatchEvent(1004, new Dictionary<string, object> {
+            EventManager.GetInst().DispatchEvent(GameEventType.AvatarChanged, new Dictionary<string, object> {
                     { "avatarPath", avatarPath }
             });
             UIManager.GetInst().ClosePopup(this);

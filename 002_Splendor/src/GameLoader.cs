@@ -38,12 +38,12 @@ namespace Splendor
             {
                 PlayerInfo = playerInfo
             };
-            if (gameType == 1) {
+            if (gameType == GameType.LocalRobot) {
                 stageId = (int) param["stageId"];
                 gamePlayerInfos.Add(gamePlayerInfo);
 
                 gameRobotIds = (List<int>) param["gameRobotIds"];
-            }else if (gameType == 2) {
+            }else if (gameType == GameType.Online) {
                 List<Nice.Proto.GamePlayerInfo> playerInfosProto = (List<Nice.Proto.GamePlayerInfo>) param["playerInfos"];
                 foreach (var playerInfoProto in playerInfosProto) {
                     gamePlayerInfos.Add(Splendor.GamePlayerInfo.ParseProto(playerInfoProto));
@@ -55,10 +55,10 @@ namespace Splendor
                 };
                 // Online matches pick the stage that is marked online and fits the player count.
                 stageId = StageConfig.findOne(stageCond).id;
-            } else if (gameType == 3) {
+            } else if (gameType == GameType.Replay) {
                 replayId = (int) param["replayId"];
                 isOnline = (bool) param["isOnline"];
-            } else if (gameType == 4) {
+            } else if (gameType == GameType.Restore) {
                 gameInfo = (SplendorGameInfo) param["gameInfo"];
             }
             SplendorGameUI gameUI = UIManager.GetInst().CreateUI<SplendorGameUI>(new SplendorGameUICreator(), new Dictionary<string, object>()

@@ -55,7 +55,7 @@ namespace Splendor
             multiTwoBtn.onClick.AddListener(() => {
                 // The listener for net event 3003 is added before the start request is sent, so a
                 // fast reply still loads stage 103. Each click adds another listener.
-                EventManager.GetInst().ListenNetEvent(gameObject, 3003, EmptyNotify.Parser, (msg) => {
+                EventManager.GetInst().ListenNetEvent(gameObject, ProtoMessageID.StartNotify, EmptyNotify.Parser, (msg) => {
                     Managers.LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> {
                         { "gameType", GameType.LocalRobot }, { "gameRobotIds", new List<int> { 1 } },
                         { "stageId", 103

@@ -63,7 +63,7 @@ namespace Splendor
             StartMatch();
 
             // Going offline closes every popup, this one included.
-            EventManager.GetInst().ListenEvent(this, GameEventType.Offline, OnOffline, -1, null, 100);
+            EventManager.GetInst().ListenEvent(this, GameEventType.Offline, OnOffline, -1, null, Configs.ExecutePriority.Normal);
         }
 
         private void OnOffline(Dictionary<string, object> param)

@@ -39,7 +39,7 @@ namespace Splendor
                 if (ui.GameType != GameType.Replay)
                 {
                     // 移除已经存储的食物卡
-                    if (_foodStatus == 3)
+                    if (_foodStatus == FoodStatus.InHand)
                     {
                         ui.GetStoreArea().RemoveFood(_idx);
                     }
@@ -54,7 +54,7 @@ namespace Splendor
                 else
                 {
                     // 如果是查看存储区的食物卡片时的动画表现
-                    if (_foodStatus == 3)
+                    if (_foodStatus == FoodStatus.InHand)
                     {
                         // A reserved card is looked up by its store index. A board card is looked
                         // up by level and index.
@@ -72,7 +72,7 @@ namespace Splendor
             {
                 // 购买的是存储区的食物卡 其他选手的食物卡动效
 
-                if (_foodStatus == 3)
+                if (_foodStatus == FoodStatus.InHand)
                 {
                     // Another player's reserved card is not on screen, so nothing flies. Only the
                     // slot on that player's panel is hidden.
@@ -97,7 +97,7 @@ namespace Splendor
 
             // A buy from the reserve leaves the board untouched. A board buy clears the slot so a
             // new card can fill it.
-            if (_foodStatus != 3)
+            if (_foodStatus != FoodStatus.InHand)
             {
                 ui.ChangeFoodAreaDictionary(_lv, _idx, null);
             }

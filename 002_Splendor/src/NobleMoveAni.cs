@@ -14,7 +14,7 @@ namespace Splendor
         private bool _isSelf;
         private int _playerId;
         
-        public NobleMoveAni(SplendorGameUI ui, int nobleIdx, bool isSelf, int playerId) : base("NobleMoveAni", 1, ui)
+        public NobleMoveAni(SplendorGameUI ui, int nobleIdx, bool isSelf, int playerId) : base("NobleMoveAni", UIPriority.Animation, ui)
         {
             _nobleIdx = nobleIdx;
             _isSelf = isSelf;

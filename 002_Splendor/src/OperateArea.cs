@@ -37,26 +37,26 @@ namespace Splendor
             // Game type 3 is replay: only the Replay group shows, so the normal action buttons
             // stay hidden.
             int gameType = (int)param["gameType"];
-            Game.SetActive(gameType != 3);
-            Replay.SetActive(gameType == 3);
+            Game.SetActive(gameType != GameType.Replay);
+            Replay.SetActive(gameType == GameType.Replay);
             confirmBtn.onClick.AddListener(() =>
             {
-                EventManager.GetInst().DispatchEvent(20010);
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickConfirmOper);
             });
             cancelBtn.onClick.AddListener(() =>
             {
-                EventManager.GetInst().DispatchEvent(20009);
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickCancelOper);
             });
             storeBtn.AddClickListener(() => {
-                EventManager.GetInst().DispatchEvent(20011);
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickStoreOper);
                 });
             buyBtn.AddClickListener(() =>
             {
-                EventManager.GetInst().DispatchEvent(20012);
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickBuyOper);
             });
             replayNextBtn.AddClickListener(() =>
             {
-                EventManager.GetInst().DispatchEvent(20028);
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickReplayNext);
             });
             // Pre-fill with nulls so FoodElements and elePos have the same length and EmptyPos can
             // index both.

@@ -14,7 +14,7 @@ namespace Splendor
     /// </summary>
     public class PlayFoodIntroAni : UIAnimation
     {
-        public PlayFoodIntroAni(SplendorGameUI ui, Dictionary<string, object> param = null, UnityAction finishCallback = null)  : base("PlayFoodIntroAni", 1, ui, true, param, finishCallback)
+        public PlayFoodIntroAni(SplendorGameUI ui, Dictionary<string, object> param = null, UnityAction finishCallback = null)  : base("PlayFoodIntroAni", UIPriority.Animation, ui, true, param, finishCallback)
         {
         }
 

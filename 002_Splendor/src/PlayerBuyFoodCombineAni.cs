@@ -13,14 +13,14 @@ namespace Splendor
     {
         public PlayerBuyFoodCombineAni(SplendorGameUI ui, Dictionary<int, int> returnEle, int playerId, bool isSelf, int lv, int idx,
              int foodStatus, Dictionary<int, int> eleNums, Dictionary<int, int> foodNums,
-             int score, FoodCardInfo fillCard) : base(ui, 1)
+             int score, FoodCardInfo fillCard) : base(ui, UIPriority.Animation)
         {
             var time1Ani = new FoodElementToStackAni(ui, returnEle, playerId, isSelf);
             var time3Ani = new MoveBoardFoodAni(ui, playerId, isSelf, lv, idx, foodStatus);
 
             var resChangeAni = new ResChangeAni(ui, playerId, isSelf, eleNums, foodNums);
             
-            var time4 = new CombineUIAnimation(ui, 1);
+            var time4 = new CombineUIAnimation(ui, UIPriority.Animation);
             time4.AddSubAni(resChangeAni);
             time3Ani.SetNextAni(time4);
             

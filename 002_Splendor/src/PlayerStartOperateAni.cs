@@ -8,7 +8,7 @@ namespace Splendor
     /// </summary>
     public class PlayerStartOperateAni : UIAnimation
     {
-        public PlayerStartOperateAni(SplendorGameUI ui) : base("PlayerStartOperateAni", 1, ui, false)
+        public PlayerStartOperateAni(SplendorGameUI ui) : base("PlayerStartOperateAni", UIPriority.Animation, ui, false)
         {
         }
 

@@ -25,7 +25,7 @@ namespace Splendor
         {
             // The server is told about a refusal too, so the declined match is not offered again;
             // no reply is awaited before closing.
-            NetManager.WriteProto(3404, new TryReconnectReq
+            NetManager.WriteProto(ProtoMessageID.TryReconnectReq, new TryReconnectReq
             {
                 Reconnect = false
             });
@@ -37,7 +37,7 @@ namespace Splendor
         {
             // The popup stays open until the reply arrives; the scene switch in DoReconnect
             // replaces it.
-            NetManager.WriteProto(3404, new TryReconnectReq
+            NetManager.WriteProto(ProtoMessageID.TryReconnectReq, new TryReconnectReq
             {
                 Reconnect = true
             }, DoReconnect);

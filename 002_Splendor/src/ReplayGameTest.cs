@@ -23,7 +23,7 @@ namespace Splendor
                 LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>()
                 {
                     {"stageId", 0},
-                    {"gameType", 3},
+                    {"gameType", GameType.Replay},
                     {"replayId", repId},
                     {"isOnline", false}
                 });

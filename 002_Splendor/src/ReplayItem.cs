@@ -42,13 +42,13 @@ namespace Splendor
             }
 
             // GameType 1 is solo; every other value is shown as online.
-            gameTypeTxt.text = replayInfo.GameType == 1 ? LocalizationManager.GetString("item_solo") : LocalizationManager.GetString("item_online");
+            gameTypeTxt.text = replayInfo.GameType == GameType.LocalRobot ? LocalizationManager.GetString("item_solo") : LocalizationManager.GetString("item_online");
 
             if (replayInfo.CanReplay)
             {
                 // The online flag passed on is the same GameType test, so solo and online replays
                 // load differently.
-                replayBtn.AddClickListener(() => OnReplayBtnClick(replayInfo.ReplayId, replayInfo.GameType != 1));
+                replayBtn.AddClickListener(() => OnReplayBtnClick(replayInfo.ReplayId, replayInfo.GameType != GameType.LocalRobot));
             }
             else
             {

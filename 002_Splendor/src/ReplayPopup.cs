@@ -55,7 +55,7 @@ namespace Splendor
                 return;
             }
             
-            NetManager.WriteProto(3401, new ReplayRecordsReq(), ReplayRecordsCallback);
+            NetManager.WriteProto(ProtoMessageID.ReplayRecordsReq, new ReplayRecordsReq(), ReplayRecordsCallback);
         }
 
         private void ReplayRecordsCallback(ServerMessage serverMessage)

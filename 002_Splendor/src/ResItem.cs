@@ -48,7 +48,7 @@ namespace Splendor
                 subBtn.onClick.AddListener(() =>
                 {
                     EventManager.GetInst()
-                        .DispatchEvent(20017,
+                        .DispatchEvent(SplendorGameEvent.CliClickReturnElement,
                             new Dictionary<string, object> { { "foodElementId", elementId } });
                 });
                 SetSubBtnCanClick(false);

@@ -63,13 +63,13 @@ namespace Splendor
             
             // 20100 is raised by a seat's add button and 20101 by its kick button; both carry the
             // seat index.
-            EventManager.GetInst().ListenEvent(gameObject, 20100, eventParam =>
+            EventManager.GetInst().ListenEvent(gameObject, SplendorGameEvent.ClickAddPlayer, eventParam =>
             {
                 int index = (int)eventParam["idx"];
                 CreateRobot(index);
             });
 
-            EventManager.GetInst().ListenEvent(gameObject, 20101, eventParam =>
+            EventManager.GetInst().ListenEvent(gameObject, SplendorGameEvent.ClickKickPlayer, eventParam =>
             {
                 int index = (int)eventParam["idx"];
                 // The robot id stays in robotIds after a kick, so CreateRobot keeps excluding it.

@@ -43,7 +43,7 @@ namespace Splendor
         {
             kickBtn.onClick.AddListener(() =>
             {
-                EventManager.GetInst().DispatchEvent(20101, new Dictionary<string, object>
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.ClickKickPlayer, new Dictionary<string, object>
                 {
                     {"idx", idx}
                 });
@@ -51,7 +51,7 @@ namespace Splendor
 
             addBtn.onClick.AddListener(() =>
             {
-                EventManager.GetInst().DispatchEvent(20100, new Dictionary<string, object>
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.ClickAddPlayer, new Dictionary<string, object>
                 {
                     {"idx", idx}
                 });

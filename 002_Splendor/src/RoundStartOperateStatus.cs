@@ -27,7 +27,7 @@ namespace Splendor
             AddClickToElements(ui);
             AddClickToFoods(ui);
             ui.SetCanCancel(false);
-            EventManager.GetInst().DispatchEvent(1007, null);
+            EventManager.GetInst().DispatchEvent(GameEventType.PlayerStartOperate, null);
         }
 
         public override void Exit0(SplendorGameUI ui)

@@ -40,42 +40,42 @@ namespace Splendor
 			this.eventListener = new GameObject("GameInfoListener");
 			LoadSceneManager.GetInst().AddRoot(this.eventListener);
 			this.gamePlayerId = selfInfo.PlayerInfo.PlayerId;
-			EventManager.GetInst().ListenEvent(this.eventListener, 20027, new EventManager.EventListenerCallBack(this.OnCliClickBlindCard), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20007, new EventManager.EventListenerCallBack(this.OnClickFoodElement), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20008, new EventManager.EventListenerCallBack(this.OnClickFoodCard), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20009, new EventManager.EventListenerCallBack(this.OnCliClickCancelOper), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20011, new EventManager.EventListenerCallBack(this.OnCliClickStoreOper), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20012, new EventManager.EventListenerCallBack(this.OnCliClickBuyOper), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20010, new EventManager.EventListenerCallBack(this.OnCliClickConfirmOper), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20003, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, 100);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickBlindCard, new EventManager.EventListenerCallBack(this.OnCliClickBlindCard), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickFoodElement, new EventManager.EventListenerCallBack(this.OnClickFoodElement), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickFoodCard, new EventManager.EventListenerCallBack(this.OnClickFoodCard), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickCancelOper, new EventManager.EventListenerCallBack(this.OnCliClickCancelOper), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickStoreOper, new EventManager.EventListenerCallBack(this.OnCliClickStoreOper), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickBuyOper, new EventManager.EventListenerCallBack(this.OnCliClickBuyOper), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickConfirmOper, new EventManager.EventListenerCallBack(this.OnCliClickConfirmOper), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliPickEle, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, ExecutePriority.Normal);
 			// Picking elements (20003), picking or storing a food card (20004), returning an
 			// element, choosing a noble and replay stepping all go through OnPlayerOperator, which
 			// stamps the current step id.
-			EventManager.GetInst().ListenEvent(this.eventListener, 20004, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20017, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20021, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20028, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20020, new EventManager.EventListenerCallBack(this.OnRobOperate), -1, null, 100);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20001, new EventManager.PayloadEventListenerCallBack(this.OnGameInit), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20002, new EventManager.PayloadEventListenerCallBack(this.OnSvrPlayerStartOperate), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20006, new EventManager.PayloadEventListenerCallBack(this.OnSvrPlayerPickEle), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20013, new EventManager.PayloadEventListenerCallBack(this.OnSvrBuyFoodFromBoard), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20014, new EventManager.PayloadEventListenerCallBack(this.OnSvrStoreFoodFromBoard), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20016, new EventManager.PayloadEventListenerCallBack(this.OnSvrReturnElementNotify), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20018, new EventManager.PayloadEventListenerCallBack(this.OnSvrReturnElement), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20022, new EventManager.PayloadEventListenerCallBack(this.OnSvrStartPickNoble), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20023, new EventManager.PayloadEventListenerCallBack(this.OnSvrPickNoble), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20024, new EventManager.PayloadEventListenerCallBack(this.OnSvrGameEndRoung), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, 20025, new EventManager.PayloadEventListenerCallBack(this.OnSvrGameEnd), -1, null);
-			EventManager.GetInst().ListenNetEvent(this.eventListener, 3006, SkipNotify.Parser, new EventManager.NetEventListenerCallback(this.OnSvrSkip), null);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20029, delegate(Dictionary<string, object> param)
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliPickFood, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickReturnElement, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickNoble, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliClickReplayNext, new EventManager.EventListenerCallBack(this.OnPlayerOperator), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.RobOperate, new EventManager.EventListenerCallBack(this.OnRobOperate), -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrGameStart, new EventManager.PayloadEventListenerCallBack(this.OnGameInit), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrPlayerStartOperate, new EventManager.PayloadEventListenerCallBack(this.OnSvrPlayerStartOperate), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrPickEle, new EventManager.PayloadEventListenerCallBack(this.OnSvrPlayerPickEle), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrBuyFoodFromBoard, new EventManager.PayloadEventListenerCallBack(this.OnSvrBuyFoodFromBoard), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrStoreFoodFromBoard, new EventManager.PayloadEventListenerCallBack(this.OnSvrStoreFoodFromBoard), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrPlayerReturnElement, new EventManager.PayloadEventListenerCallBack(this.OnSvrReturnElementNotify), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrReturnElement, new EventManager.PayloadEventListenerCallBack(this.OnSvrReturnElement), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrStartPickNoble, new EventManager.PayloadEventListenerCallBack(this.OnSvrStartPickNoble), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrPickNoble, new EventManager.PayloadEventListenerCallBack(this.OnSvrPickNoble), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrGameEndRound, new EventManager.PayloadEventListenerCallBack(this.OnSvrGameEndRoung), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrGameEnd, new EventManager.PayloadEventListenerCallBack(this.OnSvrGameEnd), -1, null);
+			EventManager.GetInst().ListenNetEvent(this.eventListener, ProtoMessageID.SkipNotify, SkipNotify.Parser, new EventManager.NetEventListenerCallback(this.OnSvrSkip), null);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliExitGameUi, delegate(Dictionary<string, object> param)
 			{
 				GameObjectManager.DestroyGameObject(this.eventListener, false);
-			}, -1, null, 100);
-			EventManager.GetInst().ListenEvent(this.eventListener, 20200, delegate(Dictionary<string, object> param)
+			}, -1, null, ExecutePriority.Normal);
+			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.DebugSaveGame, delegate(Dictionary<string, object> param)
 			{
 				this.SaveRep();
-			}, -1, null, 100);
+			}, -1, null, ExecutePriority.Normal);
 			SplendorGameInfo gameInfo = new SplendorGameInfo
 			{
 				StageId = startType.StageId,
@@ -84,26 +84,26 @@ namespace Splendor
 			// 1 runs a local game, 2 and 4 an online game, and 3 a replay; only the online types
 			// listen for offline, reconnect and broadcast-id events.
 			this.gameType = startType.GameType;
-			if (startType.GameType == 1)
+			if (startType.GameType == GameType.LocalRobot)
 			{
 				this.logic = new LocalSplendorGameLogic();
 			}
-			else if (startType.GameType == 2 || startType.GameType == 4)
+			else if (startType.GameType == GameType.Online || startType.GameType == GameType.Restore)
 			{
-				EventManager.GetInst().ListenEvent(this.eventListener, 10008, new EventManager.EventListenerCallBack(this.OnOffline), -1, null, 100);
-				EventManager.GetInst().ListenEvent(this.eventListener, 10007, new EventManager.EventListenerCallBack(this.OnReconnectSucc), -1, null, 100);
-				EventManager.GetInst().ListenEvent(this.eventListener, 20031, new EventManager.EventListenerCallBack(this.OnBroadcastIdChange), -1, null, 100);
+				EventManager.GetInst().ListenEvent(this.eventListener, GameEventType.Offline, new EventManager.EventListenerCallBack(this.OnOffline), -1, null, ExecutePriority.Normal);
+				EventManager.GetInst().ListenEvent(this.eventListener, GameEventType.ReconnectSucc, new EventManager.EventListenerCallBack(this.OnReconnectSucc), -1, null, ExecutePriority.Normal);
+				EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.SvrBroadcastIdChange, new EventManager.EventListenerCallBack(this.OnBroadcastIdChange), -1, null, ExecutePriority.Normal);
 				this.logic = new OnlineGameLogic();
 				// Type 4 starts from a game state supplied by startType instead of a fresh one,
 				// and keeps its step id so the first move is sent with the correct step.
-				if (startType.GameType == 4)
+				if (startType.GameType == GameType.Restore)
 				{
 					gameInfo = startType.GameInfo;
 					this.operateStepId = startType.GameInfo.StepId;
 					selfInfo = gameInfo.Players[this.gamePlayerId];
 				}
 			}
-			else if (startType.GameType == 3)
+			else if (startType.GameType == GameType.Replay)
 			{
 				this.logic = new ReplayGameLogic();
 			}
@@ -349,7 +349,7 @@ namespace Splendor
 				{
 					list.Add(current.FoodElementId);
 				}
-				EventManager.GetInst().DispatchEvent(20003, new Dictionary<string, object>
+				EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliPickEle, new Dictionary<string, object>
 				{
 					{
 						"foodElementIds",
@@ -364,7 +364,7 @@ namespace Splendor
 			else if (num == 2)
 			{
 				FoodCard foodCard = (FoodCard)this.ui.UIPayload["FoodCard"];
-				EventManager.GetInst().DispatchEvent(20004, new Dictionary<string, object>
+				EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliPickFood, new Dictionary<string, object>
 				{
 					{
 						"lv",
@@ -387,7 +387,7 @@ namespace Splendor
 			else if (num == 3)
 			{
 				BoardCard boardCard = (BoardCard)this.ui.UIPayload["FoodCard"];
-				EventManager.GetInst().DispatchEvent(20004, new Dictionary<string, object>
+				EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliPickFood, new Dictionary<string, object>
 				{
 					{
 						"lv",
@@ -454,7 +454,7 @@ namespace Splendor
 			bool value2 = true;
 			// A card cannot be reserved when its status is 3 or when the store area already holds
 			// 3 cards.
-			if (foodCard.Food.Status == 3 || this.ui.GetStoreArea().StoreCount() == 3)
+			if (foodCard.Food.Status == FoodStatus.InHand || this.ui.GetStoreArea().StoreCount() == 3)
 			{
 				value2 = false;
 			}
@@ -562,7 +562,7 @@ namespace Splendor
 			UIManager.GetInst().ClosePopup(null, PopupAniType.None);
 			ReconnectGameReq reconnectGameReq = new ReconnectGameReq();
 			reconnectGameReq.BroadcastId = this.broadcastId;
-			NetManager.WriteProto(3405, reconnectGameReq, new NetManager.MsgListener(this.OnReconnectGame), null);
+			NetManager.WriteProto(ProtoMessageID.ReconnectGameReq, reconnectGameReq, new NetManager.MsgListener(this.OnReconnectGame), null);
 		}
 
 		private void OnReconnectGame(ServerMessage msg)

@@ -131,11 +131,11 @@ namespace Splendor
             var playerInfo = (PlayerInfo)DataManager.GetInst().FindCacheData("playerInfo");
             avatar.sprite = GameObjectManager.LoadSprite("avatar.ab", playerInfo.Avatar);
             //监听消息
-            GlobalEventManager.GetInst().ListenNetEvent(3101, RoomInfoNotify.Parser);
+            GlobalEventManager.GetInst().ListenNetEvent(ProtoMessageID.RoomInfoNotify, RoomInfoNotify.Parser);
             EventManager.GetInst()
-                .ListenEvent(gameObject, 1005, StartWaitDialog, -1, null, 100);
+                .ListenEvent(gameObject, GameEventType.WaitDialogStart, StartWaitDialog, -1, null, ExecutePriority.Normal);
             EventManager.GetInst()
-                .ListenEvent(gameObject, 1006, EndWaitDialog, -1, null, 100);
+                .ListenEvent(gameObject, GameEventType.WaitDialogEnd, EndWaitDialog, -1, null, ExecutePriority.Normal);
             EventManager.GetInst().AddChangeSceneClearListener(gameObject);
         }
 
@@ -185,7 +185,7 @@ namespace Splendor
         /// </summary>
         public void ChangeOperateStatus(UiOperateStatus status)
         {
-            if (GameType == 3)
+            if (GameType == Splendor.GameType.Replay)
             {
                 return;
             }
@@ -297,7 +297,7 @@ namespace Splendor
             // before either Init runs.
             playerArea.Init(param);
             nobleArea.Init(param);
-            EventManager.GetInst().DispatchEvent(20030);
+            EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliGameLoadFinish);
             // Unpauses animations so the intro animation queued above can play.
             ChangeIsPauseAni(false);
         }
@@ -452,7 +452,7 @@ namespace Splendor
 
         public void ChangeShowStartOperateTip(bool isShow)
         {
-            if (GameType != 3)
+            if (GameType != Splendor.GameType.Replay)
             {
                 operatingTxt.gameObject.SetActive(isShow);
                 operatingBg.gameObject.SetActive(isShow);
@@ -464,7 +464,7 @@ namespace Splendor
         /// </summary>
         public void StartSelfTimer(int time)
         {
-            if (GameType != 2)
+            if (GameType != Splendor.GameType.Online)
             {
                 return;
             }
@@ -482,7 +482,7 @@ namespace Splendor
 
         public void StartOtherTimer(int playerId, int time)
         {
-            if (GameType != 2)
+            if (GameType != Splendor.GameType.Online)
             {
                 return;
             }

@@ -182,7 +182,7 @@ namespace Splendor
                         PlayerName = playerInfoData.PlayerName,
                         Avatar = playerInfoData.Avatar
                     };
-                    NetManager.WriteProto(3301, changeReq);
+                    NetManager.WriteProto(ProtoMessageID.ChangePlayerInfoReq, changeReq);
                     DataManager.GetInst().SetLocalData("needSyncPlayerInfo", "0");
                 }
             }
@@ -268,7 +268,7 @@ namespace Splendor
         {
             if (NetManager.Connected())
             {
-                NetManager.WriteProto(3403, new EmptyReq(), msg =>
+                NetManager.WriteProto(ProtoMessageID.MainMenuInfoReq, new EmptyReq(), msg =>
                 {
                     var playerInfoResp = MainMenuInfoResp.Parser.ParseFrom(msg.MsgBody);
                     if (playerInfoResp.InGame)
@@ -290,10 +290,10 @@ namespace Splendor
         private void EnterOldRoom()
         {
             // remove listener
-            GlobalEventManager.GetInst().UnlistenNetEvent(3101);
+            GlobalEventManager.GetInst().UnlistenNetEvent(ProtoMessageID.RoomInfoNotify);
             // The listener is removed first so no further 3101 notices queue while the
             // already-collected ones are read.
-            var roomInfos = GlobalEventManager.GetInst().PollNetEvent(3101);
+            var roomInfos = GlobalEventManager.GetInst().PollNetEvent(ProtoMessageID.RoomInfoNotify);
             if (roomInfos != null && roomInfos.Count > 0)
             {
                 var roomInfoNotify = roomInfos[0] as RoomInfoNotify;

@@ -26,7 +26,7 @@ namespace Splendor
 			DataManager.GetInst().PutCacheData("playerId", 1);
 			// Operations raised through event 20020 go to the current game logic, which is
 			// replaced on each new game.
-			EventManager.GetInst().ListenEvent(ansGameObj, 20020, (param) =>
+			EventManager.GetInst().ListenEvent(ansGameObj, SplendorGameEvent.RobOperate, (param) =>
 			{
 				logic.PlayerOperator(param);
 			});
@@ -35,7 +35,7 @@ namespace Splendor
 
 			// Event 20025 ends a game: its objects are cleared, and the next game starts until
 			// restCount reaches zero.
-			EventManager.GetInst().ListenPayloadEvent(ansGameObj, 20025, (obj) =>
+			EventManager.GetInst().ListenPayloadEvent(ansGameObj, SplendorGameEvent.SvrGameEnd, (obj) =>
 			{
 				Clear();
 				useRound += logic.Game.Round;

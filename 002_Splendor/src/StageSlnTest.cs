@@ -22,7 +22,7 @@ namespace Splendor
 
 			StageAns stageAns = new StageAns();
 			stageAns.StartAns();
-			EventManager.GetInst().ListenEvent(gameObject, 20026, (eventParam) => 
+			EventManager.GetInst().ListenEvent(gameObject, SplendorGameEvent.SvrGameStatusChange, (eventParam) => 
 			{
 				string gameStatusName = (string)eventParam["gameStatusName"];
 				statusTxt.text = gameStatusName;

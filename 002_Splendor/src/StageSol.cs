@@ -28,7 +28,7 @@ namespace Splendor
 			GameObject ansGameObj = new GameObject("listener");
 
 			DataManager.GetInst().PutCacheData("playerId", 1);
-			EventManager.GetInst().ListenEvent(ansGameObj, 20020, (param) =>
+			EventManager.GetInst().ListenEvent(ansGameObj, SplendorGameEvent.RobOperate, (param) =>
 			{
 				logic.PlayerOperator(param);
 			});

@@ -33,7 +33,7 @@ namespace Splendor
             // The practice match is played against a single robot, id 4, on stage 6.
             var gameRobotIds = new List<int> { 4 };
             DataManager.GetInst().SetLocalData("guideFinish", "1");
-            LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", 6 }, { "gameType", 1 }, { "gameRobotIds", gameRobotIds } });
+            LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object> { { "stageId", 6 }, { "gameType", GameType.LocalRobot }, { "gameRobotIds", gameRobotIds } });
         }
 
         /// <summary>

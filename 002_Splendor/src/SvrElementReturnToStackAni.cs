@@ -18,7 +18,7 @@ namespace Splendor
         private int _foodElementId;
 
         public SvrElementReturnToStackAni(bool isSelf, int playerId, int foodElementId, SplendorGameUI ui): 
-            base("SvrElementReturnToStackAni", 1, ui)
+            base("SvrElementReturnToStackAni", UIPriority.Animation, ui)
         {
             this._isSelf = isSelf;
             this._playerId = playerId;

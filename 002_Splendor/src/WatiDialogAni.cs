@@ -16,7 +16,7 @@ namespace Splendor
     {
 
         public WatiDialogAni(SplendorGameUI ui): 
-            base(ui, 1, true)
+            base(ui, UIPriority.Animation, true)
         {
 
         }
