@@ -58,7 +58,7 @@ namespace Splendor
                 if (canClick)
                 {
                     // Sends only the level; which card comes from the deck is not known here.
-                    EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.CliClickBlindCard, new (){
+                    EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickBlindCard, new (){
                         {"lv", lv}
                     });
                 }

@@ -13,7 +13,7 @@ namespace Splendor
         {
             EventManager.GetInst().DispatchPayloadEvent(msgId, info);
             //广播一个事件 通知播放完成一个广播
-            EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.SvrBroadcastIdChange, new Dictionary<string, object>()
+            EventManager.GetInst().DispatchEvent(SplendorGameEvent.SvrBroadcastIdChange, new Dictionary<string, object>()
             {
                 { "broadcastId", broadcastId }
             });

@@ -19,8 +19,8 @@ namespace Splendor
             var ui = GetUi<SplendorGameUI>();
             // Param must hold both keys "changeEle" and "changeFood", or the lookup throws; either
             // value may be null to skip it.
-            var eleChange = (Dictionary<int, int>) ((Dictionary<string, object>)Param)["changeEle"];
-            var foodChange = (Dictionary<int, int>) ((Dictionary<string, object>)Param)["changeFood"];
+            var eleChange = (Dictionary<int, int>) Param["changeEle"];
+            var foodChange = (Dictionary<int, int>) Param["changeFood"];
             if (eleChange != null)
                 foreach (var resId in eleChange.Keys)
                 {

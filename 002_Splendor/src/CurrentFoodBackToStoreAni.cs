@@ -21,7 +21,7 @@ namespace Splendor
             var foodCard = (FoodCard)Ui.UIPayload["FoodCard"];
             foodCard.CancelOperate();
             // Param must hold "toPos" as a Vector2.
-            var pos = (Vector2)((Dictionary<string, object>) Param)["toPos"];
+            var pos = (Vector2)Param["toPos"];
             // The card is removed from the operate area before the tween so that area does not
             // count it.
             Ui.GetOperateArea().ElementReturn(foodCard);

@@ -20,7 +20,7 @@ namespace Splendor
             var Ui = GetUi<SplendorGameUI>();
             // Param must hold "foodElement"; the element is lifted to the UI root so it draws
             // above other areas in flight.
-            var foodElement = (FoodElement) ((Dictionary<string, object>) Param)["foodElement"];
+            var foodElement = (FoodElement) Param["foodElement"];
             foodElement.GetRectTransform().SetParent(Ui.transform);
             foodElement.GetRectTransform().SetAsLastSibling();
             var pos = (Vector2)Ui.GetOperateArea().NewElementPos(foodElement);

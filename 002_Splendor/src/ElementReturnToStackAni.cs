@@ -21,8 +21,8 @@ namespace Splendor
             var Ui = GetUi<SplendorGameUI>();
             // toPos is in the stack's local space, because DOLocalMove runs after reparenting to
             // the stack.
-            var pos = (Vector2)((Dictionary<string, object>) Param)["toPos"];
-            var foodElement = (FoodElement) ((Dictionary<string, object>) Param)["foodElement"];
+            var pos = (Vector2)Param["toPos"];
+            var foodElement = (FoodElement) Param["foodElement"];
             var elementStack = Ui.FoodElementStacks[foodElement.FoodElementId];
             foodElement.GetRectTransform().SetParent(Ui.transform);
             foodElement.GetRectTransform().SetAsLastSibling();

@@ -23,7 +23,7 @@ namespace Splendor
             {
                 // Times the exit and scene load together.
                 TimeRecorder.CreateRecord("EndPopup");
-                EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.CliExitGameUi);
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliExitGameUi);
                 LoadSceneManager.GetInst().LoadScene("MainScene");
                 TimeRecorder.RecordEnd("EndPopup");
             });
@@ -78,7 +78,7 @@ namespace Splendor
             bodyRect.sizeDelta = new Vector2(bodyRect.sizeDelta.x, contentRect.rect.height + 100);
 
             // The task reward is only granted for first place, and never for a watched replay.
-            if (PlayerRank == 0 && gameType != (int) GameType.Replay)
+            if (PlayerRank == 0 && gameType != GameType.Replay)
             {
                 GlobalEventManager.GetInst().PushLocalEvent(GlobalEventType.addExp, new (){
                     {"exp", 10}

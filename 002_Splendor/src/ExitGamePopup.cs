@@ -29,8 +29,8 @@ namespace Splendor
             {
                 // The exit message goes first, then local listeners are told, then the scene
                 // changes.
-                NetManager.WriteProto((int)ProtoMessageID.CltSvrExitGame, new EmptyReq());
-                EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.CliExitGameUi);
+                NetManager.WriteProto(ProtoMessageID.CltSvrExitGame, new EmptyReq());
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliExitGameUi);
                 LoadSceneManager.GetInst().LoadScene("MainScene");
             });
         }

@@ -125,7 +125,7 @@ namespace Splendor
         /// </summary>
         public override void ToStore(int storeIdx)
         {
-            Food.Status = (int)FoodStatus.InHand;
+            Food.Status = FoodStatus.InHand;
             Food.SetIdx(storeIdx);
         }
 
@@ -145,7 +145,7 @@ namespace Splendor
                 // Marked selected before the event goes out, so handlers already see the new
                 // status.
                 this.FoodCardStatus = Splendor.FoodCardStatus.Selected;
-                EventManager.GetInst().DispatchEvent((int) SplendorGameEvent.CliClickFoodCard, new ()
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickFoodCard, new ()
                 {
                     {"foodCard", this}
                 });
@@ -167,8 +167,8 @@ namespace Splendor
         /// </summary>
         public void PlaySelected(bool bigger)
         {
-            float bigSize = Food.Status == (int) FoodStatus.InHand ? 0.8f : 1.1f;
-            float smallSize = Food.Status == (int) FoodStatus.InHand ? 0.7f : 1.0f;
+            float bigSize = Food.Status == FoodStatus.InHand ? 0.8f : 1.1f;
+            float smallSize = Food.Status == FoodStatus.InHand ? 0.7f : 1.0f;
 
             bigSize *= NormalSize();
             smallSize *= NormalSize();
@@ -201,7 +201,7 @@ namespace Splendor
             }
 
             target.DOKill();
-            if (Food.Status == (int)FoodStatus.InHand)
+            if (Food.Status == FoodStatus.InHand)
             {
                 // A stored card rests at half size; this has to match the scale other code gives
                 // stored cards.

@@ -74,7 +74,7 @@ namespace Splendor
             if (foodElementConfig.canOperate && canClick)
             {
                 AudioManager.GetInst().PlaySoundByPath("gameaudios.ab", "PickElement", gameObject);
-                EventManager.GetInst().DispatchEvent((int) SplendorGameEvent.CliClickFoodElement, new (){
+                EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickFoodElement, new (){
                     {"foodElement", this}
                 });
             }

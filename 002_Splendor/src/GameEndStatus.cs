@@ -38,7 +38,7 @@ namespace Splendor
             };
             // Replay is saved with ranks before players are told the game ended.
             logic.SaveRep(false, rankDict);
-            logic.BroadcastGameNotify((int)SplendorGameEvent.SvrGameEnd, msg);
+            logic.BroadcastGameNotify(SplendorGameEvent.SvrGameEnd, msg);
         }
     }
 }

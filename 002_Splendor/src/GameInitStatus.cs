@@ -16,7 +16,7 @@ namespace Splendor
             // Snapshot is taken after setup so a replay starts from the dealt state.
             logic.replay.initStatus =  logic.Game.BuildProto();
             GameInfoDTO gameinfo = new GameInfoDTO() { gameInfo = logic.Game };
-            logic.BroadcastGameNotify((int)SplendorGameEvent.SvrGameStart, gameinfo);
+            logic.BroadcastGameNotify(SplendorGameEvent.SvrGameStart, gameinfo);
         }
 
         public override void Tick(LocalSplendorGameLogic logic)

@@ -33,7 +33,7 @@ namespace Splendor
 
         public override void Init0(Dictionary<string, object> param)
         {
-            NetManager.WriteProto((int) ProtoMessageID.TapLoginReq, new TapLoginReq());
+            NetManager.WriteProto(ProtoMessageID.TapLoginReq, new TapLoginReq());
             areas = new GameObject[3];
             areas[0] = btns;
             areas[1] = singleArea;
@@ -62,7 +62,7 @@ namespace Splendor
                         }
                     });
                 });
-                Managers.NetManager.WriteProto((int)ProtoMessageID.StartGameReq, new StartGameReq());
+                Managers.NetManager.WriteProto(ProtoMessageID.StartGameReq, new StartGameReq());
             });
         }
 

@@ -89,7 +89,7 @@ namespace Splendor {
                 nobleIdx = nobleIdx,
                 score = player.Score
             };
-            BroadcastGameNotify((int)SplendorGameEvent.SvrPickNoble, dto);
+            BroadcastGameNotify(SplendorGameEvent.SvrPickNoble, dto);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Splendor {
                     // Only winType 1 sets GAME_END. RoundEndStatus reads this flag, so the game
                     // stops only after the current round finishes.
                     Payloads[LogicPayloads.GAME_END] = true;
-                    BroadcastGameNotify((int)SplendorGameEvent.SvrGameEndRound, new GameEndRoundDTO());
+                    BroadcastGameNotify(SplendorGameEvent.SvrGameEndRound, new GameEndRoundDTO());
                     return true;
                 }
 
@@ -169,7 +169,7 @@ namespace Splendor {
             Log($"logic playerId {playerId} change to {status.GetType()}");
             currentStatus?.Exit(this);
             status.Enter(this);
-            EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.SvrGameStatusChange, new Dictionary<string, object>() {
+            EventManager.GetInst().DispatchEvent(SplendorGameEvent.SvrGameStatusChange, new Dictionary<string, object>() {
                 { "gameStatusName", status.GetType().Name }
             });
             currentStatus = status;
@@ -250,7 +250,7 @@ namespace Splendor {
             var newCard = new FoodCardInfo();
             newCard.CardId = storeCard.CardId;
             newCard.Lv = storeCard.Lv;
-            newCard.Status = (int)FoodStatus.InHand;
+            newCard.Status = FoodStatus.InHand;
             newCard.Idx = storeIdx;
             player.StoreCards[storeIdx] = newCard;
 
@@ -272,7 +272,7 @@ namespace Splendor {
             dto.eleNums = eleNums;
             dto.storeIdx = storeIdx;
 
-            BroadcastGameNotify((int)SplendorGameEvent.SvrStoreFoodFromBoard, dto);
+            BroadcastGameNotify(SplendorGameEvent.SvrStoreFoodFromBoard, dto);
         }
 
         int EmptyStoreIdx(GamePlayerInfo playerInfo) {
@@ -292,7 +292,7 @@ namespace Splendor {
             var player = Game.Players[playerId];
             // Any status other than InHand is treated as a board purchase at lv/idx. InHand uses
             // idx as the key into StoreCards.
-            if (foodStatus != (int)FoodStatus.InHand) {
+            if (foodStatus != FoodStatus.InHand) {
                 buyCard = Game.BoardFoodCards[lv][idx];
                 Game.BoardFoodCards[lv][idx] = null;
             }
@@ -347,7 +347,7 @@ namespace Splendor {
             //补牌
             FoodCardInfo fillCard = null;
             // Only board purchases refill a slot. Buying from hand leaves fillCard null.
-            if (foodStatus != (int)FoodStatus.InHand) {
+            if (foodStatus != FoodStatus.InHand) {
                 fillCard = FillCardToBoardNotify(lv, idx);
             }
             var dto = new BuyFoodFromBoardDTO();
@@ -365,7 +365,7 @@ namespace Splendor {
                 dto.score = player.Score;
             }
 
-            BroadcastGameNotify((int)SplendorGameEvent.SvrBuyFoodFromBoard, dto);
+            BroadcastGameNotify(SplendorGameEvent.SvrBuyFoodFromBoard, dto);
             CheckEnd(playerId);
         }
 

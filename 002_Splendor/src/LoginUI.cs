@@ -85,7 +85,7 @@ namespace Splendor
             int guestPlayerId = DataManager.GetInst().GetLocalDataInt("guestPlayerId");
             if (NetManager.Connected())
             {
-                NetManager.WriteProto((int)ProtoMessageID.TapLoginReq, new TapLoginReq {                 
+                NetManager.WriteProto(ProtoMessageID.TapLoginReq, new TapLoginReq {                 
                     PlayerId = guestPlayerId,
                     Name = playerName
                 }, (msg) => {
@@ -112,7 +112,7 @@ namespace Splendor
                 GuideId = 0
             };
             UIManager.GetInst().CloseUI(UIOutroType.Move);
-            var playerInfo = (Nice.Proto.PlayerInfo)DataManager.GetInst().Load(
+            var playerInfo = DataManager.GetInst().Load(
                 "0", 
                 typeof(Nice.Proto.PlayerInfo), 
                 Nice.Proto.PlayerInfo.Parser, 

@@ -26,7 +26,7 @@ namespace Splendor
                 Exp = 0,
                 GuideId = 0
             };
-            var playerInfo = (Nice.Proto.PlayerInfo)DataManager.GetInst().Load(
+            var playerInfo = DataManager.GetInst().Load(
                 "0",
                 typeof(Nice.Proto.PlayerInfo),
                 Nice.Proto.PlayerInfo.Parser,

@@ -104,7 +104,7 @@ namespace Splendor
         /// </summary>
         public void CloseMatchPopup()
         {
-            NetManager.WriteProto((int)ProtoMessageID.StartMatchReq, new StartMatchReq()
+            NetManager.WriteProto(ProtoMessageID.StartMatchReq, new StartMatchReq()
             {
                 Operate = 2
             });
@@ -117,7 +117,7 @@ namespace Splendor
         /// </summary>
         public void CancelMatch()
         {
-            NetManager.WriteProto((int)ProtoMessageID.StartMatchReq, new StartMatchReq()
+            NetManager.WriteProto(ProtoMessageID.StartMatchReq, new StartMatchReq()
             {
                 Operate = 2
             }, msg =>
@@ -165,8 +165,8 @@ namespace Splendor
         /// </summary>
         public void ShowMatching()
         {
-            EventManager.GetInst().UnlistenNetEvent(gameObject, (int)ProtoMessageID.MatchedNotify);
-            EventManager.GetInst().ListenNetEvent(gameObject, (int)ProtoMessageID.MatchedNotify,
+            EventManager.GetInst().UnlistenNetEvent(gameObject, ProtoMessageID.MatchedNotify);
+            EventManager.GetInst().ListenNetEvent(gameObject, ProtoMessageID.MatchedNotify,
                 MatchedNotify.Parser,
                 OnMatched);
             rectTransform.DOSizeDelta(new Vector2(600, 400), 0.5f).OnComplete(() =>
@@ -216,7 +216,7 @@ namespace Splendor
                 }
             }
 
-            NetManager.WriteProto((int)ProtoMessageID.StartMatchReq,
+            NetManager.WriteProto(ProtoMessageID.StartMatchReq,
                 new StartMatchReq()
                 {
                     PlayerNumMask = playerNumMask,
@@ -256,8 +256,8 @@ namespace Splendor
             status = MatchPopupStatus.matched;
             // Confirm notifications are listened for only after a match, since they carry a player
             // id that must already have a row.
-            EventManager.GetInst().UnlistenNetEvent(gameObject, (int)ProtoMessageID.MatchedConfirmNotify);
-            EventManager.GetInst().ListenNetEvent(gameObject, (int)ProtoMessageID.MatchedConfirmNotify,
+            EventManager.GetInst().UnlistenNetEvent(gameObject, ProtoMessageID.MatchedConfirmNotify);
+            EventManager.GetInst().ListenNetEvent(gameObject, ProtoMessageID.MatchedConfirmNotify,
                 MatchedConfirmNotify.Parser,
                 OnPlayerConfirmChange);
             rectTransform.DOSizeDelta(new Vector2(600, 600), 0.5f).OnComplete(() =>
@@ -310,7 +310,7 @@ namespace Splendor
             // Start listener is registered before the confirm is sent, so a fast reply is not
             // missed.
             EventManager.GetInst().ListenNetEvent(gameObject,
-                (int)ProtoMessageID.StartGameNotify, StartGameNotify.Parser,
+                ProtoMessageID.StartGameNotify, StartGameNotify.Parser,
                 msg =>
                 {
                     UIManager.GetInst().CloseAllPopup();
@@ -321,10 +321,10 @@ namespace Splendor
                     LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>()
                     {
                         { "playerInfos", playerList },
-                        { "gameType", (int)GameType.Online },
+                        { "gameType", GameType.Online },
                     });
                 });
-            NetManager.WriteProto((int)ProtoMessageID.MatchedConfirmReq, new MatchedConfirmReq
+            NetManager.WriteProto(ProtoMessageID.MatchedConfirmReq, new MatchedConfirmReq
             {
                 Operate = (int)MatchedConfirmOperate.confirm,
                 MatcherGourpId = matcherGroupId
@@ -335,7 +335,7 @@ namespace Splendor
         {
             // Decline animation plays while the request is sent, without waiting for a reply.
             PlayAni(new RejectMatch(this));
-            NetManager.WriteProto((int)ProtoMessageID.MatchedConfirmReq, new MatchedConfirmReq
+            NetManager.WriteProto(ProtoMessageID.MatchedConfirmReq, new MatchedConfirmReq
             {
                 Operate = (int)MatchedConfirmOperate.reject,
                 MatcherGourpId = matcherGroupId

@@ -69,7 +69,7 @@ namespace Splendor
             {
                 if (CanClick)
                 {
-                    EventManager.GetInst().DispatchEvent((int)SplendorGameEvent.CliClickNoble, new (){
+                    EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliClickNoble, new (){
                         {"nobleIdx", NobleIdx}
                     });
                 }

@@ -14,7 +14,7 @@ namespace Splendor {
 
         public override void InitGame(GameStartType startType, SplendorGameInfo splendorGame, GamePlayerInfo selfInfo) {
             listener = new GameObject("OnlineGameLogic");
-            EventManager.GetInst().ListenNetEvent(listener, (int)ProtoMessageID.GameLogicBroadcastInfo,
+            EventManager.GetInst().ListenNetEvent(listener, ProtoMessageID.GameLogicBroadcastInfo,
                 GameLogicBroadcastInfo.Parser,
                 OnGameLogicBroadcast);
             // For an online game it tells the server it is ready and waits for broadcasts. Otherwise
@@ -22,19 +22,19 @@ namespace Splendor {
             // operator.
             if (startType.GameType == GameType.Online
                 ) {
-                NetManager.WriteProto((int)ProtoMessageID.GameStartReady, new EmptyReq());
+                NetManager.WriteProto(ProtoMessageID.GameStartReady, new EmptyReq());
             }
             else {
                 GameInfoDTO gameInfoDto = new GameInfoDTO { gameInfo = startType.GameInfo };
-                BroadcastGameNotify((int)SplendorGameEvent.SvrGameStart, gameInfoDto);
+                BroadcastGameNotify(SplendorGameEvent.SvrGameStart, gameInfoDto);
                 PlayerStartOperateDTO operate = new PlayerStartOperateDTO() {
                     playerId = startType.GameInfo.OperatePlayerId
                 };
-                BroadcastGameNotify((int)SplendorGameEvent.SvrPlayerStartOperate, operate);
+                BroadcastGameNotify(SplendorGameEvent.SvrPlayerStartOperate, operate);
             }
 
             // Destroying the listener object on module quit is how the net listener is dropped.
-            EventManager.GetInst().ListenEvent(listener, (int)SplendorGameEvent.CliExitGameUi, (msg) => {
+            EventManager.GetInst().ListenEvent(listener, SplendorGameEvent.CliExitGameUi, (msg) => {
                     GameObjectManager.DestroyGameObject(listener);
                 }
             );
@@ -53,7 +53,7 @@ namespace Splendor {
 
         public override void PlayerOperator(Dictionary<string, object> param) {
             var operateDto = SplendorGameUtil.ParsePlayerOperateFromMap(param);
-            NetManager.WriteProto((int)ProtoMessageID.PlayerOperateReq, operateDto);
+            NetManager.WriteProto(ProtoMessageID.PlayerOperateReq, operateDto);
         }
     }
 }

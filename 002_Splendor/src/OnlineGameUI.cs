@@ -27,7 +27,7 @@ namespace Splendor
             backBtn.onClick.AddListener(() =>
             {
                 // The leave request is sent without waiting for a reply before the lobby closes.
-                NetManager.WriteProto((int)ProtoMessageID.RoomLeaveReq, new EmptyReq());
+                NetManager.WriteProto(ProtoMessageID.RoomLeaveReq, new EmptyReq());
                 UIManager.GetInst().CloseUI(UIOutroType.None);
             });
             readyBtn.AddClickListener(ChangeReady);
@@ -76,15 +76,15 @@ namespace Splendor
             EventManager.GetInst().ListenEvent(gameObject, SplendorGameEvent.ClickKickPlayer, kickParam =>
             {
                 int idx = (int)kickParam["idx"];
-                NetManager.WriteProto((int)ProtoMessageID.RoomKickReq, new RoomKickReq()
+                NetManager.WriteProto(ProtoMessageID.RoomKickReq, new RoomKickReq()
                 {
                     Idx = idx
                 });
             });
 
             EventManager.GetInst().ListenNetEvent(gameObject,
-                (int)ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, PlayerInfoChange);
-            EventManager.GetInst().ListenNetEvent(gameObject, (int)ProtoMessageID.StartGameNotify, StartGameNotify.Parser,
+                ProtoMessageID.RoomChangeInfoNotify, RoomChangeInfo.Parser, PlayerInfoChange);
+            EventManager.GetInst().ListenNetEvent(gameObject, ProtoMessageID.StartGameNotify, StartGameNotify.Parser,
                 EnterGame);
         }
 
@@ -96,7 +96,7 @@ namespace Splendor
             LoadSceneManager.GetInst().LoadScene("GameScene", new Dictionary<string, object>()
             {
                 { "playerInfos", playerList },
-                { "gameType", (int)GameType.Online },
+                { "gameType", GameType.Online },
             });
         }
 
@@ -105,7 +105,7 @@ namespace Splendor
             ready = !ready;
             // Label flips with local state before the server confirms.
             readyBtn.ChangeTxt(ready ? "取消准备" : "准备");
-            NetManager.WriteProto((int)ProtoMessageID.RoomReadyReq, new RoomReadyReq()
+            NetManager.WriteProto(ProtoMessageID.RoomReadyReq, new RoomReadyReq()
             {
                 Ready = ready,
             });
@@ -196,7 +196,7 @@ namespace Splendor
 
         private void StartGame()
         {
-            NetManager.WriteProto((int)ProtoMessageID.StartGameReq, new StartGameReq());
+            NetManager.WriteProto(ProtoMessageID.StartGameReq, new StartGameReq());
         }
     }
 }

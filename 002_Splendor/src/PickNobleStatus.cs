@@ -13,7 +13,7 @@ namespace Splendor {
             StartPickNobleDTO dto = new StartPickNobleDTO();
             dto.playerId = playerId;
             dto.nobles = opts;
-            logic.BroadcastGameNotify((int)SplendorGameEvent.SvrStartPickNoble, dto);
+            logic.BroadcastGameNotify(SplendorGameEvent.SvrStartPickNoble, dto);
         }
 
         public override void PlayerOperator(LocalSplendorGameLogic logic, Dictionary<string, object> param) {

@@ -74,7 +74,7 @@ namespace Splendor
                 Avatar = playerInfo.Avatar
             };
             // If the send returns false, a local flag marks the profile for a later sync.
-            if (!NetManager.WriteProto((int)ProtoMessageID.ChangePlayerInfoReq, req))
+            if (!NetManager.WriteProto(ProtoMessageID.ChangePlayerInfoReq, req))
             {
                 DataManager.GetInst()
                     .SetLocalData(DataManager.LOCAL_NEED_SYNC_PLAYER_INFO, "1");

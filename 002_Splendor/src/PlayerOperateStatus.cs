@@ -24,7 +24,7 @@ namespace Splendor {
             PlayerStartOperateDTO operate = new PlayerStartOperateDTO() {
                 playerId = playerId
             };
-            logic.BroadcastGameNotify((int)SplendorGameEvent.SvrPlayerStartOperate, operate);
+            logic.BroadcastGameNotify(SplendorGameEvent.SvrPlayerStartOperate, operate);
         }
 
         public override void PlayerOperator(LocalSplendorGameLogic logic, Dictionary<string, object> param) {
@@ -47,7 +47,7 @@ namespace Splendor {
                 }
 
                 dto.playerId = playerId;
-                logic.BroadcastGameNotify((int)SplendorGameEvent.SvrPickEle, dto);
+                logic.BroadcastGameNotify(SplendorGameEvent.SvrPickEle, dto);
             }
             else if (operateType == 2) {
                 //先尝试在牌面购买

@@ -28,7 +28,7 @@ namespace Splendor
 
         private void CreateOnloneRoom()
         {
-            NetManager.WriteProto((int)ProtoMessageID.RoomCreateReq, new CreateRoomReq()
+            NetManager.WriteProto(ProtoMessageID.RoomCreateReq, new CreateRoomReq()
             {
                 Pwd = pwdInput.text
             }, msg =>

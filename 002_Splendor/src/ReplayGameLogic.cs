@@ -20,7 +20,7 @@ namespace Splendor {
         public override void InitGame(GameStartType startType, SplendorGameInfo splendorGame, GamePlayerInfo selfInfo) {
             int repId = startType.ReplayId;
             if (startType.isOnline) {//在线回放  
-                NetManager.WriteProto((int)ProtoMessageID.ReplayInfoReq, new ReplayInfoReq {
+                NetManager.WriteProto(ProtoMessageID.ReplayInfoReq, new ReplayInfoReq {
                     ReplayId = repId
                 }, (msg) => {
                     ReplayInfoResp resp = ReplayInfoResp.Parser.ParseFrom(msg.MsgBody);
@@ -47,7 +47,7 @@ namespace Splendor {
             // The config must be reattached from StageId, because rule checks such as CheckEnd
             // read Game.Config.
             Game.Config = Configs.StageConfig.findById(gameReplay.InitStatus.StageId);
-            BroadcastGameNotify((int)SplendorGameEvent.SvrGameStart, gameInfoDto);
+            BroadcastGameNotify(SplendorGameEvent.SvrGameStart, gameInfoDto);
             ChangeStatus(new RoundStartStatus());
         }
 

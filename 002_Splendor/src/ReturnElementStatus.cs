@@ -7,7 +7,7 @@ namespace Splendor {
             int playerId = (int)logic.Payloads[LogicPayloads.OPERATE_PLAYER_ID];
             ReturnElementNotifyDTO dto = new ReturnElementNotifyDTO();
             dto.playerId = playerId;
-            logic.BroadcastGameNotify((int)SplendorGameEvent.SvrPlayerReturnElement, dto);
+            logic.BroadcastGameNotify(SplendorGameEvent.SvrPlayerReturnElement, dto);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Splendor {
             dto.foodElementId = foodElementId;
             dto.playerId = playerId;
             dto.eleNums = eleNums;
-            logic.BroadcastGameNotify((int)SplendorGameEvent.SvrReturnElement, dto);
+            logic.BroadcastGameNotify(SplendorGameEvent.SvrReturnElement, dto);
             if (playerInfo.AllElementNum() > 10) {
                 logic.ChangeStatus(new ReturnElementStatus());
                 return;

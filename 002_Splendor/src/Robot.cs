@@ -77,12 +77,12 @@ namespace Splendor
         /// </summary>
         public void Init(int robotId, SplendorGameInfo gameInfo)
         {
-            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)SplendorGameEvent.SvrPlayerStartOperate,
+            EventManager.GetInst().ListenPayloadEvent(gameObject, SplendorGameEvent.SvrPlayerStartOperate,
                 OnOperate);
-            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)SplendorGameEvent.SvrPlayerReturnElement,
+            EventManager.GetInst().ListenPayloadEvent(gameObject, SplendorGameEvent.SvrPlayerReturnElement,
                 OnReturnElement);
             
-            EventManager.GetInst().ListenPayloadEvent(gameObject, (int)SplendorGameEvent.SvrStartPickNoble,
+            EventManager.GetInst().ListenPayloadEvent(gameObject, SplendorGameEvent.SvrStartPickNoble,
                 OnStartPickNoble);
             this.gameInfo = gameInfo;
             this.playerInfo = gameInfo.Players[robotId];
@@ -99,7 +99,7 @@ namespace Splendor
             // Noble choice is uniformly random among the offered ones; an empty list throws.
             var noble = ls[UnityEngine.Random.Range(0, ls.Count)];
             
-            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
+            this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"nobleIdx", noble},
             });
@@ -159,7 +159,7 @@ namespace Splendor
                     cons["foodStatus"] = int.Parse(foodStatus2);
                 }
                 
-                DispatchEvent((int)SplendorGameEvent.RobOperate, cons);
+                DispatchEvent(SplendorGameEvent.RobOperate, cons);
                 return;
 
             }
@@ -269,7 +269,7 @@ namespace Splendor
             // the robot passes its turn.
             if (operates.Count == 0)
             {
-                this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
+                this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
                 {
                     {"isSkip", true},
                 });
@@ -286,7 +286,7 @@ namespace Splendor
                         
                         // Buying is sent with operateType 2; the robot's own internal codes differ
                         // from the event's codes.
-                        this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
+                        this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
                         {
                             {"lv", op.Lv},
                             {"idx", op.Idx},
@@ -325,7 +325,7 @@ namespace Splendor
                 }
             }
             Log("robot ReturnElement.");
-            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
+            this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"foodElementId", num},
             });
@@ -333,7 +333,7 @@ namespace Splendor
 
         private void StoreFood(int lv, int idx)
         {
-            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
+            this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"lv", lv},
                 {"idx", idx},
@@ -342,7 +342,7 @@ namespace Splendor
         }
         private void TakeElement(List<int> foodElementIds)
         {
-            this.DispatchEvent((int)SplendorGameEvent.RobOperate, new Dictionary<string, object>()
+            this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
                 {"foodElementIds", foodElementIds},
                 {"operateType", 1},

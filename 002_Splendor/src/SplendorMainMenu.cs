@@ -191,7 +191,7 @@ namespace Splendor
             ShowExpInfo(playerInfoData.Lv, playerInfoData.Exp);
 
             // listen event
-            EventManager.GetInst().ListenEvent(gameObject, (int) GameEventType.PlayerNameChanged, eventParam =>
+            EventManager.GetInst().ListenEvent(gameObject, GameEventType.PlayerNameChanged, eventParam =>
             {
                 string name = (string) eventParam["playerName"];
                 nameTxt.text = name;
@@ -218,9 +218,9 @@ namespace Splendor
             }
             
             // listen connect to server
-            EventManager.GetInst().ListenEvent(this, (int) GameEventType.ReconnectSucc, OnReconnectToServer);
+            EventManager.GetInst().ListenEvent(this, GameEventType.ReconnectSucc, OnReconnectToServer);
             // Online button visibility follows connection changes after load.
-            EventManager.GetInst().ListenEvent(this, (int) GameEventType.Offline, OnOffline);
+            EventManager.GetInst().ListenEvent(this, GameEventType.Offline, OnOffline);
         }
 
         private void PollExp()

@@ -68,7 +68,7 @@ namespace Splendor
             foodElement.transform.SetAsLastSibling();
             // Kills any running tween on this transform so the new move owns the position.
             foodElement.transform.DOKill();
-            foodElement.transform.DOLocalMove((Vector3)topPos, 0.5f)
+            foodElement.transform.DOLocalMove(topPos, 0.5f)
                 .OnComplete(()=>{
                 LogUtil.Log($"finish Pos {foodElement.transform.localPosition}", LogModules.FoodElement);
                 // Restores sibling order to list order in case other pushes reordered children
