@@ -24,15 +24,12 @@ namespace Splendor
         public override void PlayAni0()
         {
             var ui = GetUi<SplendorGameUI>();
-            var nobleIdx = _nobleIdx;
-            var isSelf = _isSelf;
-            var playerId = _playerId;
-            var endPos = isSelf
+            var endPos = _isSelf
                 ? (Vector2)(ui.GetMyResContent().transform.position)
-                : (Vector2)(ui.GetPlayerArea().PlayerPos(playerId));
+                : (Vector2)(ui.GetPlayerArea().PlayerPos(_playerId));
             // The tile is taken from the noble area by index and reparented to the root, so it
             // leaves the area's layout.
-            var nobleItem = ui.GetNobleArea().NobleItems[nobleIdx];
+            var nobleItem = ui.GetNobleArea().NobleItems[_nobleIdx];
             nobleItem.transform.SetParent(ui.transform);
             nobleItem.transform.DOMove(endPos, 0.5f).OnComplete(() =>
             {

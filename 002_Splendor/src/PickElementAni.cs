@@ -13,13 +13,13 @@ namespace Splendor
     {
         private int _playerId;
         private bool _isSelf;
-        private List<int> _foodElements;
+        private List<int> _foodElementIds;
 
         public PickElementAni(SplendorGameUI ui, bool isSelf, List<int> foodElementIds, int playerId) 
             : base(ui)
         {
             _isSelf = isSelf;
-            _foodElements = foodElementIds;
+            _foodElementIds = foodElementIds;
             _playerId = playerId;
         }
 
@@ -52,7 +52,7 @@ namespace Splendor
             else
             {
                 elements = new List<FoodElement>();
-                foreach (var elementId in _foodElements)
+                foreach (var elementId in _foodElementIds)
                 {
                     // Replays and other players pop tokens from the board stacks by id, so every
                     // listed id needs a token left on its stack.

@@ -9,17 +9,17 @@ namespace Splendor {
     public class PickNobleStatus : GameStatus {
         public override void Enter(LocalSplendorGameLogic logic) {
             int playerId = (int)logic.Payloads[LogicPayloads.OPERATE_PLAYER_ID];
-            var opts = (List<int>)logic.Payloads[LogicPayloads.PICK_NOBLES];
+            var nobleIdxs = (List<int>)logic.Payloads[LogicPayloads.PICK_NOBLES];
             StartPickNobleDTO dto = new StartPickNobleDTO();
             dto.playerId = playerId;
-            dto.nobles = opts;
+            dto.nobles = nobleIdxs;
             logic.BroadcastGameNotify(SplendorGameEvent.SvrStartPickNoble, dto);
         }
 
         public override void PlayerOperator(LocalSplendorGameLogic logic, Dictionary<string, object> param) {
             int playerId = (int)logic.Payloads[LogicPayloads.OPERATE_PLAYER_ID];
-            int opt = (int)param["nobleIdx"];
-            logic.PickNoble(playerId, opt);
+            int nobleIdx = (int)param["nobleIdx"];
+            logic.PickNoble(playerId, nobleIdx);
             // After the pick, the next player's turn starts. Only one noble is taken per turn,
             // even if several qualified.
             logic.ChangeStatus(new PlayerOperateStatus());

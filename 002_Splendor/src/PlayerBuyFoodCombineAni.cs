@@ -15,31 +15,31 @@ namespace Splendor
              int foodStatus, Dictionary<int, int> eleNums, Dictionary<int, int> foodNums,
              int score, FoodCardInfo fillCard) : base(ui, UIPriority.Animation)
         {
-            var time1Ani = new FoodElementToStackAni(ui, returnEle, playerId, isSelf);
-            var time3Ani = new MoveBoardFoodAni(ui, playerId, isSelf, lv, idx, foodStatus);
+            var returnEleAni = new FoodElementToStackAni(ui, returnEle, playerId, isSelf);
+            var moveFoodAni = new MoveBoardFoodAni(ui, playerId, isSelf, lv, idx, foodStatus);
 
             var resChangeAni = new ResChangeAni(ui, playerId, isSelf, eleNums, foodNums);
             
-            var time4 = new CombineUIAnimation(ui, UIPriority.Animation);
-            time4.AddSubAni(resChangeAni);
-            time3Ani.SetNextAni(time4);
+            var resAndScoreAni = new CombineUIAnimation(ui, UIPriority.Animation);
+            resAndScoreAni.AddSubAni(resChangeAni);
+            moveFoodAni.SetNextAni(resAndScoreAni);
             
 
             // A score of zero or less adds no score animation.
             if (score > 0)
             {
-                var time7ang = new ChangeScoreAni(ui, playerId, isSelf, score);
-                time4.AddSubAni(time7ang);
+                var changeScoreAni = new ChangeScoreAni(ui, playerId, isSelf, score);
+                resAndScoreAni.AddSubAni(changeScoreAni);
             }
 
             if (fillCard != null)
             {
-                var time6Ani = new CreateNewFoodAni(ui, fillCard);
-                time4.SetNextAni(time6Ani);
+                var newFoodAni = new CreateNewFoodAni(ui, fillCard);
+                resAndScoreAni.SetNextAni(newFoodAni);
             }
 
-            AddSubAni(time3Ani);
-            AddSubAni(time1Ani);
+            AddSubAni(moveFoodAni);
+            AddSubAni(returnEleAni);
         }
     }
 }

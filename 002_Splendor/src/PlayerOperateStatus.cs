@@ -38,9 +38,9 @@ namespace Splendor {
             int operateType = (int)param["operateType"];
             if (operateType == 1) {
                 //取珠宝
-                var elementId = (List<int>)param["foodElementIds"];
+                var foodElementIds = (List<int>)param["foodElementIds"];
                 var dto = new PlayerPickEleDTO();
-                foreach (var id in elementId) {
+                foreach (var id in foodElementIds) {
                     int newNum = logic.AddElementToPlayer(playerId, id);
                     dto.eleNums[id] = newNum;
                     dto.foodElementIds.Add(id);

@@ -13,8 +13,8 @@ namespace Splendor
     {
         private int _playerId;
         private bool _isSelf;
-        private Dictionary<int, int> _foodElements;
-        private Dictionary<int, int> _foods;
+        private Dictionary<int, int> _eleNums;
+        private Dictionary<int, int> _foodNums;
         
 
         public ResChangeAni(SplendorGameUI ui, int playerId, bool isSelf, Dictionary<int, int> eleNums, Dictionary<int, int> foodNums
@@ -22,29 +22,29 @@ namespace Splendor
         {
             _playerId = playerId;
             _isSelf = isSelf;
-            _foodElements = eleNums;
-            _foods = foodNums;
+            _eleNums = eleNums;
+            _foodNums = foodNums;
         }
 
         public override void PlayAni0()
         {
             var needScaleAni = false;
-            if (_foods != null)
+            if (_foodNums != null)
             {
-                foreach(var foodEleId in _foods.Keys)
+                foreach(var foodEleId in _foodNums.Keys)
                 {
                     // For the player's own items, GetFoodTxt also writes the number through
                     // SetFoodNum before the text is compared.
-                    var txt = GetFoodTxt(foodEleId, _foods[foodEleId]);
+                    var txt = GetFoodTxt(foodEleId, _foodNums[foodEleId]);
                     // Values that did not change get no pop.
-                    if (!txt.text.Equals(_foods[foodEleId].ToString()))
+                    if (!txt.text.Equals(_foodNums[foodEleId].ToString()))
                     {
                         Sequence seq = DOTween.Sequence();
                         seq.Append(txt.transform.DOScale(new UnityEngine.Vector3(1.5f, 1.5f, 1), 0.2f).OnComplete(() =>
                         {
                             // The number is swapped at full size, so the change shows while the
                             // text is enlarged.
-                            txt.text = _foods[foodEleId].ToString();
+                            txt.text = _foodNums[foodEleId].ToString();
                         }));
                         seq.Append(txt.transform.DOScale(new UnityEngine.Vector3(1, 1, 1), 0.2f));
                         seq.Play();
@@ -53,17 +53,17 @@ namespace Splendor
                 }
             }
 
-            if (_foodElements != null)
+            if (_eleNums != null)
             {
-                foreach (var elementId in _foodElements.Keys)
+                foreach (var elementId in _eleNums.Keys)
                 {
-                    var txt = GetElementTxt(elementId, _foodElements[elementId]);
-                    if (!txt.text.Equals(_foodElements[elementId].ToString()))
+                    var txt = GetElementTxt(elementId, _eleNums[elementId]);
+                    if (!txt.text.Equals(_eleNums[elementId].ToString()))
                     {
                         Sequence seq = DOTween.Sequence();
                         seq.Append(txt.transform.DOScale(new UnityEngine.Vector3(1.5f, 1.5f, 1), 0.2f).OnComplete(() =>
                         {
-                            txt.text = _foodElements[elementId].ToString();
+                            txt.text = _eleNums[elementId].ToString();
                         }));
                         seq.Append(txt.transform.DOScale(new UnityEngine.Vector3(1, 1, 1), 0.2f));
                         seq.Play();
@@ -100,21 +100,21 @@ namespace Splendor
         {
             if (_isSelf)
             {
-                var res = (SplendorGameUI)Ui;
-                res.ResItems[elementId].ElementNum = elementNum;
-                return res.ResItems[elementId].GetElementNumTxt();
+                var ui = (SplendorGameUI)Ui;
+                ui.ResItems[elementId].ElementNum = elementNum;
+                return ui.ResItems[elementId].GetElementNumTxt();
             }
             return ((SplendorGameUI)Ui).GetPlayerArea().GetPlayerInfoItem(_playerId).GetElementResItem(elementId)
                 .GetElementNumTxt();
         }
         
-        TMP_Text GetFoodTxt(int elementId, int elementNum)
+        TMP_Text GetFoodTxt(int elementId, int foodNum)
         {
             if (_isSelf)
             {
-                var res = (SplendorGameUI)Ui;
-                res.ResItems[elementId].SetFoodNum(elementNum, false);
-                return res.ResItems[elementId].GetFoodNumTxt();
+                var ui = (SplendorGameUI)Ui;
+                ui.ResItems[elementId].SetFoodNum(foodNum, false);
+                return ui.ResItems[elementId].GetFoodNumTxt();
             }
             return ((SplendorGameUI)Ui).GetPlayerArea().GetPlayerInfoItem(_playerId).GetElementResItem(elementId)
                 .GetFoodNumTxt();

@@ -48,9 +48,9 @@ namespace Splendor
         protected float CalcCardElementScore(int elementId, RobotAnalyze gameAnalyze)
         {
             var num=gameAnalyze.ReqElementsNum[elementId];
-            var a2 = ((float) (gameAnalyze.MaxCardReqElementNum - num) * RobotConfit.CardElementWeight);
-            var b2 = ((float)(gameAnalyze.MaxCardReqElementNum - gameAnalyze.MinCardReqElementNum));
-            return a2 / b2;
+            var weightedGap = ((float) (gameAnalyze.MaxCardReqElementNum - num) * RobotConfit.CardElementWeight);
+            var reqNumRange = ((float)(gameAnalyze.MaxCardReqElementNum - gameAnalyze.MinCardReqElementNum));
+            return weightedGap / reqNumRange;
         }
         
         /// <summary>
@@ -65,12 +65,12 @@ namespace Splendor
             int num = gameAnalyze.ClosestReqElementsNums[elementId];
             // An element that no card needs keeps int.MaxValue here, so this part goes far
             // negative for it. When every smallest requirement is the same, the divisor is 1.
-            var a=((float)(gameAnalyze.MaxClosestReqElementNum - num) / 1);
-            var b=((float) Mathf.Max(1, gameAnalyze.MaxClosestReqElementNum - gameAnalyze.MinClosestReqElementNum));
-            var cp = (float)a / b;
-            cp *= RobotConfit.ClosestElementWeight;
+            var closestGap=((float)(gameAnalyze.MaxClosestReqElementNum - num) / 1);
+            var closestRange=((float) Mathf.Max(1, gameAnalyze.MaxClosestReqElementNum - gameAnalyze.MinClosestReqElementNum));
+            var closestScore = closestGap / closestRange;
+            closestScore *= RobotConfit.ClosestElementWeight;
 
-            return (percent+cp);
+            return (percent+closestScore);
         }
         /// <summary>
         /// Must run before any turn event arrives, since the handlers read gameInfo and playerInfo.
@@ -95,13 +95,13 @@ namespace Splendor
             // Every robot receives every broadcast; only the one whose player id matches acts.
             if (dto.playerId != playerInfo.PlayerInfo.PlayerId)
                 return;
-            var ls = dto.nobles;
+            var nobleIdxs = dto.nobles;
             // Noble choice is uniformly random among the offered ones; an empty list throws.
-            var noble = ls[UnityEngine.Random.Range(0, ls.Count)];
+            var nobleIdx = nobleIdxs[UnityEngine.Random.Range(0, nobleIdxs.Count)];
             
             this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
-                {"nobleIdx", noble},
+                {"nobleIdx", nobleIdx},
             });
         }
 
@@ -117,49 +117,43 @@ namespace Splendor
             var guideRobotOperateConfig = GuideRobotOperateConfig.findOne(guideParam);
             if (guideRobotOperateConfig != null)
             {
-                string param2 = guideRobotOperateConfig.param;
-            
                 // Config values come back as strings; the keys below are parsed to the types the
                 // receiver expects, and a non-numeric value throws FormatException.
-                var cons = Util.GameUtil.StringToMap(param2);
+                var guideOperate = Util.GameUtil.StringToMap(guideRobotOperateConfig.param);
                
-                if (cons.ContainsKey("foodElementIds"))
+                if (guideOperate.ContainsKey("foodElementIds"))
                 {
-                    var foodElementIdsList = (cons["foodElementIds"] as string)!;
+                    var foodElementIdsText = (guideOperate["foodElementIds"] as string)!;
                     var eleIds=new List<int>();
                     // Tutorial element ids are written separated by "|", e.g. "1|1" or "2|3|4".
-                    foreach (var a in foodElementIdsList.Split("|"))
+                    foreach (var idText in foodElementIdsText.Split("|"))
                     {
-                        eleIds.Add(int.Parse(a));
+                        eleIds.Add(int.Parse(idText));
                     }
-                    cons["foodElementIds"] = eleIds;
+                    guideOperate["foodElementIds"] = eleIds;
                 }
 
-                if (cons.ContainsKey("operateType"))
+                if (guideOperate.ContainsKey("operateType"))
                 {
-                    var sw = cons["operateType"].ToString()!;
-                    cons["operateType"] = int.Parse(sw);
+                    guideOperate["operateType"] = int.Parse(guideOperate["operateType"].ToString()!);
                 }
 
-                if (cons.ContainsKey("lv"))
+                if (guideOperate.ContainsKey("lv"))
                 {
-                    var lv2= cons["lv"].ToString()!;
-                    cons["lv"] = int.Parse(lv2);
+                    guideOperate["lv"] = int.Parse(guideOperate["lv"].ToString()!);
                 }
 
-                if (cons.ContainsKey("idx"))
+                if (guideOperate.ContainsKey("idx"))
                 {
-                    var idx2= cons["idx"].ToString()!;
-                    cons["idx"] = int.Parse(idx2);
+                    guideOperate["idx"] = int.Parse(guideOperate["idx"].ToString()!);
                 }
 
-                if (cons.ContainsKey("foodStatus"))
+                if (guideOperate.ContainsKey("foodStatus"))
                 {
-                    var foodStatus2= cons["foodStatus"].ToString()!;
-                    cons["foodStatus"] = int.Parse(foodStatus2);
+                    guideOperate["foodStatus"] = int.Parse(guideOperate["foodStatus"].ToString()!);
                 }
                 
-                DispatchEvent(SplendorGameEvent.RobOperate, cons);
+                DispatchEvent(SplendorGameEvent.RobOperate, guideOperate);
                 return;
 
             }
@@ -177,27 +171,27 @@ namespace Splendor
                     float score = CalcFoodScore(food, gameAnalyze);
                     if (playerInfo.CanBuy(food))
                     {
-                        var ps = new RobotOperate();
-                        ps.OperateType = 1;
-                        ps.Lv = food.Lv;
-                        ps.Idx = food.Idx;
-                        ps.Score = score;
-                        ps.FoodStatus = food.Status;
-                        ps.FoodCardId = food.CardId;
-                        operates.Add(ps);
+                        var operate = new RobotOperate();
+                        operate.OperateType = 1;
+                        operate.Lv = food.Lv;
+                        operate.Idx = food.Idx;
+                        operate.Score = score;
+                        operate.FoodStatus = food.Status;
+                        operate.FoodCardId = food.CardId;
+                        operates.Add(operate);
                     }
 
                     // Reserving is offered only while fewer than three cards are held in reserve,
                     // and only for cards not already reserved.
                     if (playerInfo.StoreCards.Count<3 && food.Status != FoodStatus.InHand)
                     {
-                        var ps = new RobotOperate();
-                        ps.OperateType = 2;
-                        ps.Lv = food.Lv;
-                        ps.Idx = food.Idx;
-                        ps.Score = score*RobotConfit.StoreWeight;
-                        ps.FoodStatus = food.Status;
-                        operates.Add(ps);
+                        var operate = new RobotOperate();
+                        operate.OperateType = 2;
+                        operate.Lv = food.Lv;
+                        operate.Idx = food.Idx;
+                        operate.Score = score*RobotConfit.StoreWeight;
+                        operate.FoodStatus = food.Status;
+                        operates.Add(operate);
                     }
                 }
                 List<int> eleIdsNotZero = new List<int>();
@@ -214,18 +208,18 @@ namespace Splendor
                     // pool, e.g. at least 3.
                     if (gameInfo.FoodElements[i] > 2)
                     {
-                        var ps = new RobotOperate();
-                        ps.Score = eleScore*2;
+                        var operate = new RobotOperate();
+                        operate.Score = eleScore*2;
                         // With more than 8 tokens held, the double take is scored 0 rather than
                         // removed, so it can still be chosen if nothing scores higher.
                         if (playerInfo.AllElementNum() > 8)
                         {
-                            ps.Score = 0;
+                            operate.Score = 0;
                         }
-                        ps.OperateType = 3;
-                        ps.FoodElementIds.Add(i);
-                        ps.FoodElementIds.Add(i);
-                        operates.Add(ps);
+                        operate.OperateType = 3;
+                        operate.FoodElementIds.Add(i);
+                        operate.FoodElementIds.Add(i);
+                        operates.Add(operate);
                     }
                 }
 
@@ -233,21 +227,21 @@ namespace Splendor
                 // three best scored.
                 if (eleIdsNotZero.Count > 2)
                 {
-                    var ps = new RobotOperate();
-                    ps.OperateType = 3;
-                    ps.FoodElementIds.Add(eleIdsNotZero[0]);
-                    ps.FoodElementIds.Add(eleIdsNotZero[1]);
-                    ps.FoodElementIds.Add(eleIdsNotZero[2]);
-                    ps.Score += eleScores[eleIdsNotZero[0]];
-                    ps.Score += eleScores[eleIdsNotZero[1]];
-                    ps.Score += eleScores[eleIdsNotZero[2]];
+                    var operate = new RobotOperate();
+                    operate.OperateType = 3;
+                    operate.FoodElementIds.Add(eleIdsNotZero[0]);
+                    operate.FoodElementIds.Add(eleIdsNotZero[1]);
+                    operate.FoodElementIds.Add(eleIdsNotZero[2]);
+                    operate.Score += eleScores[eleIdsNotZero[0]];
+                    operate.Score += eleScores[eleIdsNotZero[1]];
+                    operate.Score += eleScores[eleIdsNotZero[2]];
                     
                     // Limit is 7 here instead of 8 because this move adds three tokens, not two.
                     if (playerInfo.AllElementNum() > 7)
                     {
-                        ps.Score = 0;
+                        operate.Score = 0;
                     }
-                    operates.Add(ps);
+                    operates.Add(operate);
                 }
 
                 // Sorted by score descending, so operates[0] is the best move.
@@ -314,20 +308,20 @@ namespace Splendor
             if (dto.playerId != playerInfo.PlayerInfo.PlayerId)
                 return;
 
-            int num = 0;
+            int foodElementId = 0;
             // Returns one token of the lowest held element id; if none is held, 0 is sent.
             for (int i = 1; i <= 6; i++)
             {
                 if (playerInfo.FoodElements[i] > 0)
                 {
-                    num = i;
+                    foodElementId = i;
                     break;
                 }
             }
             Log("robot ReturnElement.");
             this.DispatchEvent(SplendorGameEvent.RobOperate, new Dictionary<string, object>()
             {
-                {"foodElementId", num},
+                {"foodElementId", foodElementId},
             });
         }
 

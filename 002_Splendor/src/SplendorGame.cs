@@ -190,11 +190,11 @@ namespace Splendor
 			int nobleIdx = pickNobleDTO.nobleIdx;
 			int score = pickNobleDTO.score;
 			bool isSelf = playerId == this.gamePlayerId;
-			NobleMoveAni noblemoveAni = new NobleMoveAni(this.ui, nobleIdx, isSelf, playerId);
+			NobleMoveAni nobleMoveAni = new NobleMoveAni(this.ui, nobleIdx, isSelf, playerId);
 			ChangeScoreAni changeScoreAni = new ChangeScoreAni(this.ui, playerId, isSelf, score);
 			// The score only changes after the noble has moved to the player's area.
-			noblemoveAni.SetNextAni(changeScoreAni);
-			this.ui.PlayAni(noblemoveAni);
+			nobleMoveAni.SetNextAni(changeScoreAni);
+			this.ui.PlayAni(nobleMoveAni);
 		}
 
 		private void OnSvrStartPickNoble(object obj)
@@ -226,9 +226,9 @@ namespace Splendor
 			{
 				this.ui.ChangeOperateStatus(new WaitOtherPlayerOperateStatus());
 				this.ui.ChangeSelfRes(eleNums, null);
-				foreach (KeyValuePair<int, int> current in eleNums)
+				foreach (KeyValuePair<int, int> eleNum in eleNums)
 				{
-					this.selfInfo.FoodElements[current.Key] = current.Value;
+					this.selfInfo.FoodElements[eleNum.Key] = eleNum.Value;
 				}
 			}
 			else
@@ -270,9 +270,9 @@ namespace Splendor
 			// in the UI.
 			if (playerId == this.gamePlayerId)
 			{
-				foreach (KeyValuePair<int, int> current in returnEle)
+				foreach (KeyValuePair<int, int> eleNum in returnEle)
 				{
-					this.selfInfo.FoodElements[current.Key] = current.Value;
+					this.selfInfo.FoodElements[eleNum.Key] = eleNum.Value;
 				}
 			}
 		}
@@ -286,22 +286,22 @@ namespace Splendor
 			// made during the animation already sees the new totals.
 			if (playerId == this.gamePlayerId)
 			{
-				foreach (KeyValuePair<int, int> current in buyFoodFromBoardDTO.eleNums)
+				foreach (KeyValuePair<int, int> eleNum in buyFoodFromBoardDTO.eleNums)
 				{
-					this.selfInfo.FoodElements[current.Key] = current.Value;
+					this.selfInfo.FoodElements[eleNum.Key] = eleNum.Value;
 				}
-				foreach (KeyValuePair<int, int> current2 in buyFoodFromBoardDTO.foodNums)
+				foreach (KeyValuePair<int, int> foodNum in buyFoodFromBoardDTO.foodNums)
 				{
-					this.selfInfo.BuyFoodCards[current2.Key] = current2.Value;
+					this.selfInfo.BuyFoodCards[foodNum.Key] = foodNum.Value;
 				}
 			}
 			// Copies so the queued animation keeps its own values even if the message's
 			// dictionaries are changed later.
 			Dictionary<int, int> returnEle = new Dictionary<int, int>(buyFoodFromBoardDTO.returnEle);
-			Dictionary<int, int> EleNums = new Dictionary<int, int>(buyFoodFromBoardDTO.eleNums);
-			Dictionary<int, int> FoodNums = new Dictionary<int, int>(buyFoodFromBoardDTO.foodNums);
+			Dictionary<int, int> eleNums = new Dictionary<int, int>(buyFoodFromBoardDTO.eleNums);
+			Dictionary<int, int> foodNums = new Dictionary<int, int>(buyFoodFromBoardDTO.foodNums);
 			bool isSelf = this.IsSelf(playerId);
-			this.ui.PlayAni(new PlayerBuyFoodCombineAni(this.ui, returnEle, playerId, isSelf, buyFoodFromBoardDTO.lv, buyFoodFromBoardDTO.idx, buyFoodFromBoardDTO.foodStatus, EleNums, FoodNums, buyFoodFromBoardDTO.score, buyFoodFromBoardDTO.fillCard));
+			this.ui.PlayAni(new PlayerBuyFoodCombineAni(this.ui, returnEle, playerId, isSelf, buyFoodFromBoardDTO.lv, buyFoodFromBoardDTO.idx, buyFoodFromBoardDTO.foodStatus, eleNums, foodNums, buyFoodFromBoardDTO.score, buyFoodFromBoardDTO.fillCard));
 		}
 
 		public void OnCliClickBuyOper(Dictionary<string, object> param)
@@ -340,28 +340,28 @@ namespace Splendor
 			AudioManager.GetInst().PlaySoundByPath("gameaudios.ab", "Confirm", this.eventListener);
 			// 1 = take elements, 2 = buy a card, 3 = reserve a card; any other value sends nothing
 			// but still stops the timer.
-			int num = (int)this.ui.UIPayload["OperateType"];
-			if (num == 1)
+			int operateType = (int)this.ui.UIPayload["OperateType"];
+			if (operateType == 1)
 			{
-				List<int> list = new List<int>();
-				List<FoodElement> list2 = (List<FoodElement>)this.ui.UIPayload["FoodElements"];
-				foreach (FoodElement current in list2)
+				List<int> foodElementIds = new List<int>();
+				List<FoodElement> selectedElements = (List<FoodElement>)this.ui.UIPayload["FoodElements"];
+				foreach (FoodElement element in selectedElements)
 				{
-					list.Add(current.FoodElementId);
+					foodElementIds.Add(element.FoodElementId);
 				}
 				EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliPickEle, new Dictionary<string, object>
 				{
 					{
 						"foodElementIds",
-						list
+						foodElementIds
 					},
 					{
 						"operateType",
-						num
+						operateType
 					}
 				});
 			}
-			else if (num == 2)
+			else if (operateType == 2)
 			{
 				FoodCard foodCard = (FoodCard)this.ui.UIPayload["FoodCard"];
 				EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliPickFood, new Dictionary<string, object>
@@ -376,7 +376,7 @@ namespace Splendor
 					},
 					{
 						"operateType",
-						num
+						operateType
 					},
 					{
 						"foodStatus",
@@ -384,7 +384,7 @@ namespace Splendor
 					}
 				});
 			}
-			else if (num == 3)
+			else if (operateType == 3)
 			{
 				BoardCard boardCard = (BoardCard)this.ui.UIPayload["FoodCard"];
 				EventManager.GetInst().DispatchEvent(SplendorGameEvent.CliPickFood, new Dictionary<string, object>
@@ -399,7 +399,7 @@ namespace Splendor
 					},
 					{
 						"operateType",
-						num
+						operateType
 					}
 				});
 			}
@@ -423,43 +423,42 @@ namespace Splendor
 			// cost "1,3;2,2", one owned type-1 card, one element 1, no element 2 and three element
 			// 6. Type 1 needs 3-1=2, has 1, so one wildcard is used. Type 2 needs 2, has 0, so two
 			// wildcards are used. That is affordable.
-			bool value = true;
+			bool canBuy = true;
 			FoodConfig foodConfig = FoodConfig.findById(foodCard.Food.CardId);
-			string[] array = foodConfig.requireFoodElements.Split(";", System.StringSplitOptions.None);
-			int num = (!this.selfInfo.FoodElements.ContainsKey(6)) ? 0 : this.selfInfo.FoodElements[6];
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			string[] costEntries = foodConfig.requireFoodElements.Split(";", System.StringSplitOptions.None);
+			int wildcardCount = (!this.selfInfo.FoodElements.ContainsKey(6)) ? 0 : this.selfInfo.FoodElements[6];
+			for (int i = 0; i < costEntries.Length; i++)
 			{
-				string text = array2[i];
-				string[] array3 = text.Split(",", System.StringSplitOptions.None);
-				int key = int.Parse(array3[0]);
-				int num2 = int.Parse(array3[1]);
-				int num3 = (!this.selfInfo.FoodElements.ContainsKey(key)) ? 0 : this.selfInfo.FoodElements[key];
-				int num4 = this.selfInfo.FoodNum(key);
-				// Owned cards give a permanent discount; if they exceed the cost, num2 goes
+				string costEntry = costEntries[i];
+				string[] parts = costEntry.Split(",", System.StringSplitOptions.None);
+				int elementId = int.Parse(parts[0]);
+				int need = int.Parse(parts[1]);
+				int owned = (!this.selfInfo.FoodElements.ContainsKey(elementId)) ? 0 : this.selfInfo.FoodElements[elementId];
+				int cardDiscount = this.selfInfo.FoodNum(elementId);
+				// Owned cards give a permanent discount; if they exceed the cost, need goes
 				// negative and that element needs nothing.
-				num2 = num2 - num4;
-				if (num3 < num2)
+				need = need - cardDiscount;
+				if (owned < need)
 				{
-					if (num < num2 - num3)
+					if (wildcardCount < need - owned)
 					{
-						value = false;
+						canBuy = false;
 						break;
 					}
 					// Wildcards are spent across the cost entries in order, so one pool is shared
 					// by every shortfall.
-					num -= num2 - num3;
+					wildcardCount -= need - owned;
 				}
 			}
-			bool value2 = true;
+			bool canStore = true;
 			// A card cannot be reserved when its status is 3 or when the store area already holds
 			// 3 cards.
 			if (foodCard.Food.Status == FoodStatus.InHand || this.ui.GetStoreArea().StoreCount() == 3)
 			{
-				value2 = false;
+				canStore = false;
 			}
-			param["canBuy"] = value;
-			param["canStore"] = value2;
+			param["canBuy"] = canBuy;
+			param["canStore"] = canStore;
 			param["operateType"] = 2;
 			this.ui.CurrentStatus.AddOperate(this.ui, param);
 		}
@@ -533,9 +532,9 @@ namespace Splendor
 			if (this.gamePlayerId == playerId)
 			{
 				Dictionary<int, int> eleNums = playerPickEleDTO.eleNums;
-				foreach (KeyValuePair<int, int> current in eleNums)
+				foreach (KeyValuePair<int, int> eleNum in eleNums)
 				{
-					this.selfInfo.FoodElements[current.Key] = current.Value;
+					this.selfInfo.FoodElements[eleNum.Key] = eleNum.Value;
 				}
 				this.ui.PlaySelfConfirmAni();
 			}
@@ -543,8 +542,7 @@ namespace Splendor
 
 		public void OnPlayerOperator(Dictionary<string, object> param)
 		{
-			int value = this.operateStepId;
-			param["stepId"] = value;
+			param["stepId"] = this.operateStepId;
 			// The UI is locked into waiting before the move is sent, so a second click cannot
 			// submit a duplicate move.
 			this.ui.ChangeOperateStatus(new WaitOtherPlayerOperateStatus());
@@ -570,21 +568,20 @@ namespace Splendor
 			// Missed broadcasts are replayed in the order received, and broadcastId ends at the
 			// last id in the list. An empty list leaves it unchanged.
 			ReconnectGameResp reconnectGameResp = ReconnectGameResp.Parser.ParseFrom(msg.MsgBody);
-			int num = this.broadcastId;
-			foreach (GameLogicBroadcastInfo current in reconnectGameResp.BroadcastList)
+			int lastBroadcastId = this.broadcastId;
+			foreach (GameLogicBroadcastInfo broadcast in reconnectGameResp.BroadcastList)
 			{
-				num = current.BroadcastId;
-				int msgId = current.MsgId;
-				object info = AbstractDTO.ParseFrom(msgId, current);
-				this.logic.BroadcastGameNotify(msgId, info, current.BroadcastId);
+				lastBroadcastId = broadcast.BroadcastId;
+				int msgId = broadcast.MsgId;
+				object info = AbstractDTO.ParseFrom(msgId, broadcast);
+				this.logic.BroadcastGameNotify(msgId, info, broadcast.BroadcastId);
 			}
-			this.broadcastId = num;
+			this.broadcastId = lastBroadcastId;
 		}
 
 		private void OnBroadcastIdChange(Dictionary<string, object> param)
 		{
-			int num = (int)param["broadcastId"];
-			this.broadcastId = num;
+			this.broadcastId = (int)param["broadcastId"];
 		}
 	}
 }

@@ -112,9 +112,9 @@ namespace Splendor
             {
                 var infoProto = proto.BoardFoodCards[lv];
                 List<FoodCardInfo> list = new List<FoodCardInfo>();
-                foreach (var inf in infoProto.Infos)
+                foreach (var cardProto in infoProto.Infos)
                 {
-                    list.Add(FoodCardInfo.ParseProto(inf));
+                    list.Add(FoodCardInfo.ParseProto(cardProto));
                 }
                 info.BoardFoodCards[lv] = list;
             }
@@ -124,22 +124,22 @@ namespace Splendor
             {
                 var infoProto = proto.FoodCardsStack[lv];
                 List<FoodCardInfo> list = new List<FoodCardInfo>();
-                foreach (var inf in infoProto.Infos)
+                foreach (var cardProto in infoProto.Infos)
                 {
-                    list.Add(FoodCardInfo.ParseProto(inf));
+                    list.Add(FoodCardInfo.ParseProto(cardProto));
                 }
                 info.FoodCardsStack[lv] = list;
             }
 
             info.Players = new Dictionary<int, GamePlayerInfo>();
-            foreach (var info1 in proto.Players)
+            foreach (var player in proto.Players)
             {
-                info.Players[info1.Key] = GamePlayerInfo.ParseProto(info1.Value);
+                info.Players[player.Key] = GamePlayerInfo.ParseProto(player.Value);
             }
 
             info.NobleInfos = new Dictionary<int, NobleInfo>();
-            foreach (var info1 in proto.NobleInfos) {
-                info.NobleInfos[info1.Key] = NobleInfo.ParseProto(info1.Value);
+            foreach (var noble in proto.NobleInfos) {
+                info.NobleInfos[noble.Key] = NobleInfo.ParseProto(noble.Value);
             }
 
             info.operateTime = proto.OperateTime;

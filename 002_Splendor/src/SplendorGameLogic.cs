@@ -48,10 +48,10 @@ namespace Splendor
 			// Assigns the same state object by reference; later changes to it also change the
 			// built message.
 			gameReplay.InitStatus = this.initStatus;
-			foreach (GameReplayStep current in this.operates)
+			foreach (GameReplayStep step in this.operates)
 			{
 				// Steps are written in list order, and replay depends on that order.
-				gameReplay.Operates.Add(current.BuildProto());
+				gameReplay.Operates.Add(step.BuildProto());
 			}
 			return gameReplay;
 		}
@@ -61,9 +61,9 @@ namespace Splendor
 			GameReplay gameReplay = new GameReplay();
 			gameReplay.ReplayId = proto.ReplayId;
 			gameReplay.initStatus = proto.InitStatus;
-			foreach (Nice.Proto.GameReplayStep current in proto.Operates)
+			foreach (Nice.Proto.GameReplayStep step in proto.Operates)
 			{
-				gameReplay.operates.Add(GameReplayStep.ParseProto(current));
+				gameReplay.operates.Add(GameReplayStep.ParseProto(step));
 			}
 			return gameReplay;
 		}

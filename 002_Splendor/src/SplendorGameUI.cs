@@ -237,10 +237,10 @@ namespace Splendor
                 // Card Idx must be 0 to 3 to match the four slots.
                 foreach (var foodCardInfo in boardFoodCards[lv])
                 {
-                    var card = FoodSlotDictionary[lv][foodCardInfo.Idx];
+                    var slot = FoodSlotDictionary[lv][foodCardInfo.Idx];
                     var foodCard = UIManager.GetInst().CreateUIItem<FoodCard>("splendor.ab"
                         , nameof(FoodCard)
-                        , card
+                        , slot
                         , new Dictionary<string, object> { { "foodCardInfo", foodCardInfo } }
                         , true);
                     foodCard.name = "FoodCard_" + foodCardInfo.Id;
@@ -268,9 +268,9 @@ namespace Splendor
                 ResItems[id] = res;
             }
 
-            foreach (var t in blindStoreCards)
+            foreach (var blindStoreCard in blindStoreCards)
             {
-                t.Init(new Dictionary<string, object> { { "lv", t.GetLv() } });
+                blindStoreCard.Init(new Dictionary<string, object> { { "lv", blindStoreCard.GetLv() } });
             }
 
             honeyNumTxt.text = "0";

@@ -83,8 +83,7 @@ namespace Splendor
 			Nice.Proto.PlayerOperate operate = new Nice.Proto.PlayerOperate();
 			if (param.ContainsKey("operateType"))
 			{
-				int operateType = (int)param["operateType"];
-				operate.OperateType = operateType;
+				operate.OperateType = (int)param["operateType"];
 			}
             if (param.ContainsKey("foodElementIds"))
             {
@@ -94,43 +93,35 @@ namespace Splendor
             }
             if (param.ContainsKey("lv"))
             {
-                int lv = (int)param["lv"];
-                operate.Lv = lv;
+                operate.Lv = (int)param["lv"];
             }
             if (param.ContainsKey("idx"))
             {
-                int idx = (int)param["idx"];
-                operate.Idx = idx;
+                operate.Idx = (int)param["idx"];
             }
             if (param.ContainsKey("foodStatus"))
             {
-                int foodStatus = (int)param["foodStatus"];
-                operate.FoodStatus = foodStatus;
+                operate.FoodStatus = (int)param["foodStatus"];
             }
             if (param.ContainsKey("elementId"))
             {
-                int elementId = (int)param["elementId"];
-                operate.ElementId = elementId;
+                operate.ElementId = (int)param["elementId"];
             }
             if (param.ContainsKey("nobleIdx"))
             {
-                int nobleIdx = (int)param["nobleIdx"];
-                operate.NobleIdx = nobleIdx;
+                operate.NobleIdx = (int)param["nobleIdx"];
             }
             if (param.ContainsKey("isSkip"))
             {
-                bool isSkip = (bool)param["isSkip"];
-                operate.IsSkip = isSkip;
+                operate.IsSkip = (bool)param["isSkip"];
             }
             if (param.ContainsKey("stepId"))
             {
-                int stepId = (int)param["stepId"];
-                operate.StepId = stepId;
+                operate.StepId = (int)param["stepId"];
             }
             if (param.ContainsKey("foodElementId"))
             {
-                int foodElementId = (int)param["foodElementId"];
-                operate.FoodElementId = foodElementId;
+                operate.FoodElementId = (int)param["foodElementId"];
             }
             return operate;
         }

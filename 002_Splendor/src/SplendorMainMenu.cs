@@ -57,8 +57,8 @@ namespace Splendor
             {
                 // Spins between 1 and all of the images, each chosen image swapped to the end so
                 // it is not picked again this round.
-                int num = Random.Range(1, eleImages.Count + 1);
-                for (int i = 0; i < num; ++i)
+                int spinCount = Random.Range(1, eleImages.Count + 1);
+                for (int i = 0; i < spinCount; ++i)
                 {
                     // The upper bound is exclusive: with 4 images and i=0 indexes 0 to 3 can be
                     // picked.

@@ -48,14 +48,14 @@ namespace Splendor
 			// A robot needs strictly more wins than zero, or than the current best, to be chosen;
 			// on a tie the earlier key wins. With no wins at all robot 1 stays the best.
 			int bestPlayerId = 1;
-			int bestWineRate = 0;
+			int bestWinCount = 0;
 			Debug.Log($"---Gen {genCount} finisn ---");
 			foreach (var item in winRecord.Keys)
 			{
-				if (winRecord[item] > bestWineRate)
+				if (winRecord[item] > bestWinCount)
 				{
 					bestPlayerId = item;
-					bestWineRate = winRecord[item];
+					bestWinCount = winRecord[item];
 				}
 				// For example, 13 wins out of 20 games gives a win rate of 0.65.
 				Debug.Log($"player {item} win rate [{winRecord[item] * 1.0f / gameCount}]");
