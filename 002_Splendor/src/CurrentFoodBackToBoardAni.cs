@@ -19,16 +19,16 @@ namespace Splendor
         }
         public override void PlayAni0()
         {
-            var Ui = GetUi<SplendorGameUI>();
+            var ui = GetUi<SplendorGameUI>();
             // Payload key "FoodCard" must hold a BoardCard.
-            var foodCard = (BoardCard)Ui.UIPayload["FoodCard"];
+            var foodCard = (BoardCard)ui.UIPayload["FoodCard"];
             if (foodCard is FoodCard)
             {
                 // The card is reparented to the UI root and drawn last so it stays on top while
                 // crossing other areas.
-                foodCard.GetRectTransform().SetParent(Ui.transform);
+                foodCard.GetRectTransform().SetParent(ui.transform);
                 foodCard.GetRectTransform().SetAsLastSibling();
-                var slot = Ui.FoodSlotDictionary[foodCard.GetLv()][foodCard.GetIdx()];
+                var slot = ui.FoodSlotDictionary[foodCard.GetLv()][foodCard.GetIdx()];
                 // The world position is read before the move because the tween targets world
                 // space.
                 var pos = (Vector2)slot.transform.position;

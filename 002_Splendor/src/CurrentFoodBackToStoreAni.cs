@@ -17,18 +17,18 @@ namespace Splendor
         }
         public override void PlayAni0()
         {
-            var Ui = GetUi<SplendorGameUI>();
-            var foodCard = (FoodCard)Ui.UIPayload["FoodCard"];
+            var ui = GetUi<SplendorGameUI>();
+            var foodCard = (FoodCard)ui.UIPayload["FoodCard"];
             foodCard.CancelOperate();
             // Param must hold "toPos" as a Vector2.
             var pos = (Vector2)Param["toPos"];
             // The card is removed from the operate area before the tween so that area does not
             // count it.
-            Ui.GetOperateArea().ElementReturn(foodCard);
+            ui.GetOperateArea().ElementReturn(foodCard);
 
             foodCard.transform.DOMove(pos, 1f).OnComplete(() =>
             {
-                foodCard.GetRectTransform().SetParent(Ui.GetStoreArea().transform);
+                foodCard.GetRectTransform().SetParent(ui.GetStoreArea().transform);
                 foodCard.GetRectTransform().SetAsLastSibling();
                 AniFinish();
             });

@@ -18,21 +18,21 @@ namespace Splendor
         }
         public override void PlayAni0()
         {
-            var Ui = GetUi<SplendorGameUI>();
-            var foodCard = (BoardCard)Ui.UIPayload["FoodCard"];
+            var ui = GetUi<SplendorGameUI>();
+            var foodCard = (BoardCard)ui.UIPayload["FoodCard"];
             foodCard.CancelOperate();
-            foodCard.GetRectTransform().SetParent(Ui.transform);
+            foodCard.GetRectTransform().SetParent(ui.transform);
             foodCard.GetRectTransform().SetAsLastSibling();
             // The target position is taken before the food operate panel is hidden, so it reflects
             // the layout at that moment.
-            var pos = (Vector2)Ui.GetOperateArea().NewElementPos(foodCard);
-            Ui.GetOperateArea().HideFoodOperArea();
+            var pos = (Vector2)ui.GetOperateArea().NewElementPos(foodCard);
+            ui.GetOperateArea().HideFoodOperArea();
             foodCard.transform.DOScale(new Vector3(0.5f, 0.5f, 1f), 1f);
             foodCard.transform.DOMove(pos, 1f).OnComplete(() =>
             {
                 // Only on arrival is the card parented to the operate area, keeping it on top
                 // during the flight.
-                foodCard.GetRectTransform().SetParent(Ui.GetOperateArea().transform);
+                foodCard.GetRectTransform().SetParent(ui.GetOperateArea().transform);
                 foodCard.GetRectTransform().SetAsLastSibling();
                 AniFinish();
             });

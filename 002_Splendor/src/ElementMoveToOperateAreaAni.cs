@@ -17,16 +17,16 @@ namespace Splendor
         }
         public override void PlayAni0()
         {
-            var Ui = GetUi<SplendorGameUI>();
+            var ui = GetUi<SplendorGameUI>();
             // Param must hold "foodElement"; the element is lifted to the UI root so it draws
             // above other areas in flight.
             var foodElement = (FoodElement) Param["foodElement"];
-            foodElement.GetRectTransform().SetParent(Ui.transform);
+            foodElement.GetRectTransform().SetParent(ui.transform);
             foodElement.GetRectTransform().SetAsLastSibling();
-            var pos = (Vector2)Ui.GetOperateArea().NewElementPos(foodElement);
+            var pos = (Vector2)ui.GetOperateArea().NewElementPos(foodElement);
             foodElement.transform.DOMove(pos, 1f).OnComplete(() =>
             {
-                foodElement.GetRectTransform().SetParent(Ui.GetOperateArea().transform);
+                foodElement.GetRectTransform().SetParent(ui.GetOperateArea().transform);
                 foodElement.GetRectTransform().SetAsLastSibling();
                 AniFinish();
             });

@@ -18,20 +18,20 @@ namespace Splendor
         }
         public override void PlayAni0()
         {
-            var Ui = GetUi<SplendorGameUI>();
+            var ui = GetUi<SplendorGameUI>();
             // toPos is in the stack's local space, because DOLocalMove runs after reparenting to
             // the stack.
             var pos = (Vector2)Param["toPos"];
             var foodElement = (FoodElement) Param["foodElement"];
-            var elementStack = Ui.FoodElementStacks[foodElement.FoodElementId];
-            foodElement.GetRectTransform().SetParent(Ui.transform);
+            var elementStack = ui.FoodElementStacks[foodElement.FoodElementId];
+            foodElement.GetRectTransform().SetParent(ui.transform);
             foodElement.GetRectTransform().SetAsLastSibling();
             Debug.Log("foodElement " + foodElement.name +" back to "+pos);
             // CurrentPos marks the element as in flight toward pos; it is cleared once the move
             // completes.
             foodElement.CurrentPos = new Tuple2<float, float>(pos.x, pos.y);
             // Counts refresh before the tween, so the numbers change before the element arrives.
-            Ui.ChangeElementNumTxt();
+            ui.ChangeElementNumTxt();
             foodElement.GetRectTransform().SetParent(elementStack.transform);
             foodElement.transform.DOLocalMove(pos, 1f).OnComplete(() =>
             {

@@ -62,7 +62,6 @@ namespace Splendor
         
         public void LoadElement(int num)
         {
-            Vector2 a = GetRectTransform().sizeDelta;
 
 
             for (int i = 0; i < num; i++)

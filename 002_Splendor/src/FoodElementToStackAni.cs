@@ -25,17 +25,17 @@ namespace Splendor
         }
         public override void PlayAni0()
         {
-            var Ui = GetUi<SplendorGameUI>();
+            var ui = GetUi<SplendorGameUI>();
             Vector3 pos;
             var delay = 0f;
             if (_isSelf)
             {
-                pos = Ui.GetMyResContent().transform.position;
+                pos = ui.GetMyResContent().transform.position;
             } else
             {
                 // Other players' tokens start at that player's area position; own tokens start at
                 // the own resource panel.
-                pos = Ui.GetPlayerArea().PlayerPos(_playerId);
+                pos = ui.GetPlayerArea().PlayerPos(_playerId);
             }
 
             foreach (var elementId in _foodElements.Keys)
@@ -43,9 +43,9 @@ namespace Splendor
                 // A count of zero or less for an id spawns nothing for that id.
                 for (var i = 0;i<_foodElements[elementId];++i)
                 {
-                    var elementStack = Ui.FoodElementStacks[elementId];
+                    var elementStack = ui.FoodElementStacks[elementId];
                     var foodElement = UIManager.GetInst().CreateUIItem<FoodElement>(
-                        "splendor.ab", "FoodElement", Ui.gameObject, new()
+                        "splendor.ab", "FoodElement", ui.gameObject, new()
                         {
                             {"foodElementId", elementId}
                         }
@@ -86,7 +86,7 @@ namespace Splendor
             }
             // The wait covers the last token's delay plus the 0.5 s move, such as 0.8 s for three
             // tokens.
-            Ui.WaitSubAniFinish(0.5f+delay, this);
+            ui.WaitSubAniFinish(0.5f+delay, this);
         }
     }
 }

@@ -34,8 +34,8 @@ namespace Splendor
 
         /// <summary>
         /// Replay path. No card is held in UIPayload, so the card is taken from the board or built
-        /// from the blind deck here. ani carries the card to the middle. ani1 waits 1 s and then
-        /// flies it to the store slot at half scale. ani1 is appended to ani, so the flight starts
+        /// from the blind deck here. ani carries the card to the middle. flyAni waits 1 s and then
+        /// flies it to the store slot at half scale. flyAni is appended to ani, so the flight starts
         /// after the move to the middle.
         /// </summary>
         private void SelfStoreCardReplay()
@@ -43,34 +43,34 @@ namespace Splendor
             var ui = GetUi<SplendorGameUI>();
             BoardCard foodCard = null;
             Sequence ani = DOTween.Sequence();
-            Sequence ani1 = DOTween.Sequence();
+            Sequence flyAni = DOTween.Sequence();
             // A blind draw has no board card, so a fresh BlindCard item is created at this level's
             // blind deck.
             if (_idx == -1)
             {
-                var items = UIManager.GetInst().CreateUIItem<BlindStoreCard>("splendor.ab", "BlindCard",
+                var blindCard = UIManager.GetInst().CreateUIItem<BlindStoreCard>("splendor.ab", "BlindCard",
                     ui.GetOperateArea().gameObject, new Dictionary<string, object>()
                     {
                         { "lv", _lv },
                     });
-                var newCard = ui.GetBlindSoreCard(_lv);
-                items.transform.position = newCard.transform.position;
+                var deckCard = ui.GetBlindStoreCard(_lv);
+                blindCard.transform.position = deckCard.transform.position;
                 // This one-second pause lets the revealed face be seen in the middle before the
                 // card flies on.
-                ani1.AppendInterval(1);
+                flyAni.AppendInterval(1);
 
-                items.ChangeFoodCardInfo(new FoodCardInfo()
+                blindCard.ChangeFoodCardInfo(new FoodCardInfo()
                 {
                     CardId = _blindCardId
                 });
-                items.transform.DOScale(new Vector3(1, 1, 1), 0.4f);
+                blindCard.transform.DOScale(new Vector3(1, 1, 1), 0.4f);
                 
-                ani.Append(items.transform.DOMove(ui.middle.transform.position,0.5f));
-                foodCard = items;
+                ani.Append(blindCard.transform.DOMove(ui.middle.transform.position,0.5f));
+                foodCard = blindCard;
             }
             else
             {
-                ani1.AppendInterval(1);
+                flyAni.AppendInterval(1);
                 foodCard = ui.FoodAreaDictionary[_lv][_idx];
                 // Clear the board slot at once, so later lookups of this level and index find no
                 // card.
@@ -83,15 +83,15 @@ namespace Splendor
             // it from its old layout.
             foodCard.transform.SetParent(ui.transform);
             var storeTarget = (Vector2)ui.GetStoreArea().TransByIdx(_storeIdx, foodCard.GetFoodCard()).transform.position;
-            ani1.Append(foodCard.transform.DOMove(storeTarget, 0.5f).OnComplete(() =>
+            flyAni.Append(foodCard.transform.DOMove(storeTarget, 0.5f).OnComplete(() =>
             {
                 // The card joins the store area only once it lands. AniFinish is tied to this
                 // callback, so the animation ends on arrival.
                 foodCard.transform.SetParent(ui.GetStoreArea().transform);
                 AniFinish();
             }));
-            ani1.Join(foodCard.transform.DOScale(new Vector2(0.5f, 0.5f), 0.5f));
-            ani.Append(ani1);
+            flyAni.Join(foodCard.transform.DOScale(new Vector2(0.5f, 0.5f), 0.5f));
+            ani.Append(flyAni);
         }
 
         /// <summary>
@@ -108,10 +108,10 @@ namespace Splendor
             foodCard.transform.DOKill();
             (foodCard.GetRectTransform()).SetParent(Ui.transform);
             foodCard.GetRectTransform().SetAsLastSibling();
-            Sequence ani1 = DOTween.Sequence();
+            Sequence flyAni = DOTween.Sequence();
             if (_idx == -1)
             {
-                ani1.AppendInterval(1);
+                flyAni.AppendInterval(1);
                 // On a blind draw the payload card must have been created as a BlindStoreCard, as
                 // PickBlindStoreCardAni does.
                 var blindStoreCard = (BlindStoreCard)foodCard;
@@ -133,13 +133,13 @@ namespace Splendor
             // ToStore runs before the store target is read on the next line.
             foodCard.ToStore(_storeIdx);
             var storeTarget = (Vector2)ui.GetStoreArea().TransByIdx(_storeIdx, foodCard.GetFoodCard()).transform.position;
-            ani1.Append(foodCard.transform.DOMove(storeTarget, 0.5f).OnComplete(() =>
+            flyAni.Append(foodCard.transform.DOMove(storeTarget, 0.5f).OnComplete(() =>
             {
                 foodCard.transform.SetParent(ui.GetStoreArea().transform);
                 AniFinish();
             }));
-            ani1.Join(foodCard.transform.DOScale(new Vector2(0.5f, 0.5f), 0.5f));
-            ani.Append(ani1);
+            flyAni.Join(foodCard.transform.DOScale(new Vector2(0.5f, 0.5f), 0.5f));
+            ani.Append(flyAni);
             ani.Play();
         }
 
@@ -152,7 +152,7 @@ namespace Splendor
             var ui = GetUi<SplendorGameUI>();
             BoardCard foodCard = null;
             Sequence ani = DOTween.Sequence();
-            Sequence ani1 = DOTween.Sequence();
+            Sequence flyAni = DOTween.Sequence();
             // Other players get no one-second reveal on a blind draw, because the card face is
             // never changed.
             if (_idx == -1)
@@ -162,13 +162,13 @@ namespace Splendor
                     ui.GetOperateArea().gameObject, new Dictionary<string, object>()
                     {
                         { "lv", _lv },
-                    }); ;
-                var newCard = ui.GetBlindSoreCard(_lv);
-                foodCard.transform.position = newCard.transform.position;
+                    });
+                var deckCard = ui.GetBlindStoreCard(_lv);
+                foodCard.transform.position = deckCard.transform.position;
             }
             else
             {
-                ani1.AppendInterval(1);
+                flyAni.AppendInterval(1);
                 foodCard = ui.FoodAreaDictionary[_lv][_idx];
                 ui.ChangeFoodAreaDictionary(_lv, _idx, null);
                 foodCard.transform.DOScale(new Vector3(1, 1, 1), 0.4f);
@@ -177,13 +177,13 @@ namespace Splendor
             
             foodCard.transform.SetParent(ui.transform);
             var storeTarget = (Vector2)ui.GetPlayerArea().PlayerPos(_playerId);
-            ani1.Append(foodCard.transform.DOMove(storeTarget, 0.5f).OnComplete(()=>
+            flyAni.Append(foodCard.transform.DOMove(storeTarget, 0.5f).OnComplete(()=>
             {
                 foodCard.transform.SetParent(ui.GetStoreArea().transform);
                 AniFinish();
             }));
-            ani1.Join(foodCard.transform.DOScale(new Vector2(0.5f, 0.5f), 0.5f));
-            ani.Append(ani1);
+            flyAni.Join(foodCard.transform.DOScale(new Vector2(0.5f, 0.5f), 0.5f));
+            ani.Append(flyAni);
             ani.AppendCallback(() =>
             {
                 GameObjectManager.DestroyGameObject(foodCard);

@@ -33,13 +33,13 @@ namespace Splendor
         /// </summary>
         private void LoadNobleInfo(Nice.Proto.SplendorGameInfo infoProto)
         {
-            foreach (var id in infoProto.NobleInfos.Values)
+            foreach (var nobleProto in infoProto.NobleInfos.Values)
             {
                 var noble = new NobleInfo();
-                noble.Id = id.Id;
-                noble.Idx = id.Idx;
+                noble.Id = nobleProto.Id;
+                noble.Idx = nobleProto.Idx;
                 // Two nobles with the same Idx leave only the last one.
-                gameInfo.NobleInfos[id.Idx] = noble;
+                gameInfo.NobleInfos[nobleProto.Idx] = noble;
             }
         }
 
@@ -62,14 +62,14 @@ namespace Splendor
             {
                 FoodCardInfoList infoListProto = infoProto.BoardFoodCards[key];
                 List<FoodCardInfo> infoList = new List<FoodCardInfo>();
-                foreach (var infoProto1 in infoListProto.Infos)
+                foreach (var cardProto in infoListProto.Infos)
                 {
                     FoodCardInfo foodInfo = new FoodCardInfo();
-                    foodInfo.Id = infoProto1.Id;
-                    foodInfo.Idx = infoProto1.Idx;
-                    foodInfo.Lv = infoProto1.Lv;
-                    foodInfo.CardId = infoProto1.CardId;
-                    foodInfo.Status = infoProto1.Status;
+                    foodInfo.Id = cardProto.Id;
+                    foodInfo.Idx = cardProto.Idx;
+                    foodInfo.Lv = cardProto.Lv;
+                    foodInfo.CardId = cardProto.CardId;
+                    foodInfo.Status = cardProto.Status;
                     infoList.Add(foodInfo);
                 }
 

@@ -38,9 +38,9 @@ namespace Splendor
             // Deals one more noble than players; throws if the config holds fewer nobles.
             for(int i=0;i<splendorGame.Game.Config.playerNum+1;i++)
             {
-                var nc= nobles[i];
+                var nobleConfig= nobles[i];
                 NobleInfo nobleInfo= new NobleInfo();
-                nobleInfo.Id=nc.id;
+                nobleInfo.Id=nobleConfig.id;
                 nobleInfo.Idx=i;
                 splendorGame.Game.NobleInfos[i]=nobleInfo;
             }
@@ -86,11 +86,11 @@ namespace Splendor
                     if (cards.Count == 0)
                     {
                         //没有卡了.换一套卡.
-                        var pars2 = new Dictionary<string, object>();
-                        pars2.Add("lv", lv);
+                        var refillPars = new Dictionary<string, object>();
+                        refillPars.Add("lv", lv);
                         //新手卡不再出现.
-                        pars2.Add("guideCard", false);
-                        cards = FoodConfig.findAll(pars2);
+                        refillPars.Add("guideCard", false);
+                        cards = FoodConfig.findAll(refillPars);
                     }
                 }
 

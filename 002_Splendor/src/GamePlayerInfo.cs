@@ -57,11 +57,11 @@ namespace Splendor
             info.StoreCards = new Dictionary<int, FoodCardInfo>();
 
             // Reserved cards carry only CardId; Id, Lv and Idx stay 0.
-            foreach (var cardId in proto.StoreCards)
+            foreach (var storeCard in proto.StoreCards)
             {
                 FoodCardInfo cardInfo = new FoodCardInfo();
-                cardInfo.CardId = cardId.Value;
-                info.StoreCards[cardId.Key] = cardInfo;
+                cardInfo.CardId = storeCard.Value;
+                info.StoreCards[storeCard.Key] = cardInfo;
             }
 
             // Keys are merged over the pre-seeded zeros, so ids the server leaves out stay 0.

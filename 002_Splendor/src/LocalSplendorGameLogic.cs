@@ -320,10 +320,10 @@ namespace Splendor {
             foreach (var eleType in requireElements.Keys) {
                 //尝试付普通材料
                 int num = requireElements[eleType];
-                int playerNum = PlayerElementNum(playerId, eleType);
+                int heldNum = PlayerElementNum(playerId, eleType);
                 // The player pays with normal tokens first and gold covers the rest. A cost of 4
                 // with 1 held pays 1 normal and 3 gold.
-                int giveNum = Mathf.Min(num, playerNum);
+                int giveNum = Mathf.Min(num, heldNum);
                 if (giveNum > 0) {
                     eleNums[eleType] = SubElementToPlayer(playerId, eleType, giveNum);
                     returnEle[eleType] = giveNum;
@@ -370,20 +370,18 @@ namespace Splendor {
         }
 
         public FoodCardInfo CreateFoodCardInfo(int foodId, int lv) {
-            var info = new FoodCardInfo() {
+            return new FoodCardInfo() {
                 Id = cardIdGen++,
                 CardId = foodId,
                 Lv = lv,
             };
-            return info;
         }
 
         //添加珠宝，返回数量
         public int AddElementToPlayer(int playerId, int elementId) {
             // This moves one token from the bank to the player and returns the player's new count.
             // The bank is not checked for stock.
-            var eleDic = Game.FoodElements;
-            eleDic[elementId]--;
+            Game.FoodElements[elementId]--;
             var playerInfo = Game.Players[playerId];
             if (playerInfo.FoodElements.ContainsKey(elementId)) {
                 playerInfo.FoodElements[elementId]++;

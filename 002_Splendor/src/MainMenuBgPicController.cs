@@ -21,14 +21,14 @@ namespace Splendor
             bgMat.SetFloat("_OffsetUvX", -1);
             // Both UV offsets sweep from -1 to 1 over 20 seconds and repeat forever with linear
             // easing.
-            Tweener faster = bgMat.DOFloat(1, "_OffsetUvX", duration).OnComplete(() => {
+            Tweener xTween = bgMat.DOFloat(1, "_OffsetUvX", duration).OnComplete(() => {
                         bgMat.SetFloat("_OffsetUvX", -1);
                     }).SetEase(Ease.Linear).SetLoops(-1);
-            var slower = bgMat.DOFloat(1, "_OffsetUvY", duration).OnComplete(() => {
+            var yTween = bgMat.DOFloat(1, "_OffsetUvY", duration).OnComplete(() => {
                 bgMat.SetFloat("_OffsetUvY", -1);
             }).SetEase(Ease.Linear).SetLoops(-1);
-            faster.Play();
-            slower.Play();
+            xTween.Play();
+            yTween.Play();
             Debug.Log("end");
         }
     }

@@ -61,7 +61,7 @@ namespace Splendor
         /// <summary>
         /// lv is 1-based; level 1 maps to index 0.
         /// </summary>
-        public BlindStoreCard GetBlindSoreCard(int lv)
+        public BlindStoreCard GetBlindStoreCard(int lv)
         {
             return blindStoreCards[lv - 1];
         }

@@ -42,7 +42,7 @@ namespace Splendor
             // Blind cards are fetched by index 1 to 3, not 0 to 2.
             for (int i = 1; i <= 3; ++i)
             {
-                var card = ui.GetBlindSoreCard(i);
+                var card = ui.GetBlindStoreCard(i);
                 card.ChangeCanClick(false);
             }
             // Only operatedFood is cleared here; operatedEle keeps its entries, and each state is
@@ -94,7 +94,7 @@ namespace Splendor
             {
                 for (int i = 1; i <= 3; ++i)
                 {
-                    var card = ui.GetBlindSoreCard(i);
+                    var card = ui.GetBlindStoreCard(i);
                     card.ChangeCanClick(true);
                 }
             }
