@@ -48,7 +48,7 @@ namespace Splendor
             AudioManager.GetInst().PlaySoundByPath("gameaudios.ab", "GameEnd", gameObject);
 
             int gameType = (int)param["gameType"];
-            int PlayerRank = -1;
+            int playerRank = -1;
             PlayerInfo playerInfo = (PlayerInfo)(DataManager.GetInst().FindCacheData("playerInfo"));
 
             for (int i = 0; i < gamePlayerInfos.Count; i++)
@@ -64,7 +64,7 @@ namespace Splendor
                 // Throws if the cached playerInfo is missing.
                 if (gamePlayerInfo.PlayerInfo.PlayerId == playerInfo.PlayerId)
                 {
-                    PlayerRank = i;
+                    playerRank = i;
                 }
 
             }
@@ -78,7 +78,7 @@ namespace Splendor
             bodyRect.sizeDelta = new Vector2(bodyRect.sizeDelta.x, contentRect.rect.height + 100);
 
             // The task reward is only granted for first place, and never for a watched replay.
-            if (PlayerRank == 0 && gameType != GameType.Replay)
+            if (playerRank == 0 && gameType != GameType.Replay)
             {
                 GlobalEventManager.GetInst().PushLocalEvent(GlobalEventType.addExp, new (){
                     {"exp", 10}

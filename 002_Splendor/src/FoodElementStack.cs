@@ -16,7 +16,7 @@ namespace Splendor
         /// Each token sits 10 units above the one below, e.g. the fourth token (i = 3) sits at y =
         /// 30.
         /// </summary>
-        private const int spaceing = 10;
+        private const int spacing = 10;
         public int FoodElementId { get; set; }
         public List<FoodElement> Elements { get; set; } = new List<FoodElement>();
 
@@ -75,7 +75,7 @@ namespace Splendor
                         }, true);
                 foodElement.name = $"FoodElement_{FoodElementId}_{i}";
                 Elements.Add(foodElement);
-                foodElement.ChangePos(0, i * spaceing);
+                foodElement.ChangePos(0, i * spacing);
             }
         }
 
@@ -92,7 +92,7 @@ namespace Splendor
 
             Vector2 topPos = Peek().GetCurrentPos();
             
-            return new Vector2(topPos.x, topPos.y + spaceing);
+            return new Vector2(topPos.x, topPos.y + spacing);
         }
     }
 }

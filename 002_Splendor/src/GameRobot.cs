@@ -8,7 +8,7 @@ namespace Splendor
         //计算食物得分
         protected override float CalcFoodScore(FoodCardInfo foodCard, RobotAnalyze gameAnalyze) {
             FoodConfig foodConfig = Configs.FoodConfig.findById(foodCard.CardId);
-            float scoreScore = foodConfig.score * (gameAnalyze.MinScore * 1f / UnityEngine.Mathf.Max(1, gameAnalyze.MaxScore)) * RobotConfit.ScoreWeight;
+            float scoreScore = foodConfig.score * (gameAnalyze.MinScore * 1f / UnityEngine.Mathf.Max(1, gameAnalyze.MaxScore)) * RobotConfig.ScoreWeight;
             float elementScore = CalcElementScore(foodConfig.foodElement, gameAnalyze);
             //需求元素数量比例差距
             int requireEleNum = 0;
@@ -27,7 +27,7 @@ namespace Splendor
             float rateScore = requireEleNum == 0 ? 1 : ownEleNum * 1f / requireEleNum;
             
             //需求元素数量相对卡牌需要的元素数量最大差距的比值
-            float costScore = RobotConfit.CostWeight;
+            float costScore = RobotConfig.CostWeight;
             // The cost term shrinks as the remaining cost grows and is weighted by rateScore; when
             // every card costs the same, the divisor is 1.
             costScore *= (1 - requireEleNum * 1f / UnityEngine.Mathf.Max(1, gameAnalyze.MaxCardReqElementNum - gameAnalyze.MinCardReqElementNum)) * rateScore;

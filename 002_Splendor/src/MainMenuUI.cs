@@ -22,8 +22,7 @@ namespace Splendor
 
         private void StartGame()
         {
-            // Opens the game start screen with a scale-in intro; the two trailing flags are passed
-            // through to the UI manager as they stand.
+            // Opens the game start screen with no intro, playing its sound and taking it from the pool.
             UIManager.GetInst()
                 .CreateUI<GameStartUI>(new GameStartUIFactory(), null, UIIntroType.None, true, true);
         }

@@ -69,7 +69,7 @@ namespace Splendor
             foodOperArea.gameObject.SetActive(false);
         }
 
-        public void SetCanComfirm(bool canConfirm)
+        public void SetCanConfirm(bool canConfirm)
         {
             confirmBtn.gameObject.SetActive(canConfirm);
         }

@@ -22,11 +22,11 @@ namespace Splendor
         {
             confirmBtn.onClick.AddListener(() =>
             {
-                CreateOnloneRoom();
+                CreateOnlineRoom();
             });
         }
 
-        private void CreateOnloneRoom()
+        private void CreateOnlineRoom()
         {
             NetManager.WriteProto(ProtoMessageID.RoomCreateReq, new CreateRoomReq()
             {

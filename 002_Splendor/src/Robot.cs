@@ -11,11 +11,11 @@ namespace Splendor
 
     /// <summary>
     /// Computer opponent that listens for its own turn, token-return and noble-pick events and
-    /// answers each with a PICK_AND_STORE event.
+    /// answers each with a RobOperate event.
     /// </summary>
     public class Robot: MonoBehaviour
     {
-        public  RobotSettingConfig RobotConfit { get; set; } = new RobotSettingConfig();
+        public  RobotSettingConfig RobotConfig { get; set; } = new RobotSettingConfig();
     
         public int Type { get; set; }
     
@@ -48,7 +48,7 @@ namespace Splendor
         protected float CalcCardElementScore(int elementId, RobotAnalyze gameAnalyze)
         {
             var num=gameAnalyze.ReqElementsNum[elementId];
-            var weightedGap = ((float) (gameAnalyze.MaxCardReqElementNum - num) * RobotConfit.CardElementWeight);
+            var weightedGap = ((float) (gameAnalyze.MaxCardReqElementNum - num) * RobotConfig.CardElementWeight);
             var reqNumRange = ((float)(gameAnalyze.MaxCardReqElementNum - gameAnalyze.MinCardReqElementNum));
             return weightedGap / reqNumRange;
         }
@@ -61,14 +61,14 @@ namespace Splendor
         protected float CalcElementScore(int elementId,RobotAnalyze gameAnalyze)
         {
             float percent = ((1.0f * gameAnalyze.ReqElementsNum[elementId]) / 1 / gameAnalyze.AllReqElementNum *
-                                    RobotConfit.ElementWeight);
+                                    RobotConfig.ElementWeight);
             int num = gameAnalyze.ClosestReqElementsNums[elementId];
             // An element that no card needs keeps int.MaxValue here, so this part goes far
             // negative for it. When every smallest requirement is the same, the divisor is 1.
             var closestGap=((float)(gameAnalyze.MaxClosestReqElementNum - num) / 1);
             var closestRange=((float) Mathf.Max(1, gameAnalyze.MaxClosestReqElementNum - gameAnalyze.MinClosestReqElementNum));
             var closestScore = closestGap / closestRange;
-            closestScore *= RobotConfit.ClosestElementWeight;
+            closestScore *= RobotConfig.ClosestElementWeight;
 
             return (percent+closestScore);
         }
@@ -159,7 +159,7 @@ namespace Splendor
             }
 
             // Built fresh each turn so the scores reflect the current board and reserves.
-            var gameAnalyze = new RobotAnalyze(gameInfo, playerInfo,RobotConfit.StoreReqWeight,RobotConfit.MaxReqNum);
+            var gameAnalyze = new RobotAnalyze(gameInfo, playerInfo,RobotConfig.StoreReqWeight,RobotConfig.MaxReqNum);
             //可以操作的类型,
             List<RobotOperate> operates = new List<RobotOperate>();
             {
@@ -189,7 +189,7 @@ namespace Splendor
                         operate.OperateType = 2;
                         operate.Lv = food.Lv;
                         operate.Idx = food.Idx;
-                        operate.Score = score*RobotConfit.StoreWeight;
+                        operate.Score = score*RobotConfig.StoreWeight;
                         operate.FoodStatus = food.Status;
                         operates.Add(operate);
                     }
@@ -249,7 +249,7 @@ namespace Splendor
 
                 
                 //增加一定的随机性..
-                if (RobotConfit.IsRandom)
+                if (RobotConfig.IsRandom)
                 {
                     // Shuffling after the sort discards the ranking entirely, making the pick
                     // random among all candidates.

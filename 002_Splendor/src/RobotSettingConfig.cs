@@ -23,7 +23,7 @@ namespace Splendor
 
         public bool IsRandom { get; set; } = false;
 
-        public void PrintConfit()
+        public void PrintConfig()
         {
             Debug.Log(
                 $"ScoreWeight {ScoreWeight} " +

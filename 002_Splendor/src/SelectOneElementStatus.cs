@@ -42,7 +42,7 @@ namespace Splendor
                 ui.ChangeOperateStatus(new SelectEleFinishStatus());
             } else
             {
-                ui.ChangeOperateStatus(new SelectTowDiffEleStatus());
+                ui.ChangeOperateStatus(new SelectTwoDiffEleStatus());
             }
         }
     }

@@ -65,7 +65,7 @@ namespace Splendor
 			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrReturnElement, new EventManager.PayloadEventListenerCallBack(this.OnSvrReturnElement), -1, null);
 			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrStartPickNoble, new EventManager.PayloadEventListenerCallBack(this.OnSvrStartPickNoble), -1, null);
 			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrPickNoble, new EventManager.PayloadEventListenerCallBack(this.OnSvrPickNoble), -1, null);
-			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrGameEndRound, new EventManager.PayloadEventListenerCallBack(this.OnSvrGameEndRoung), -1, null);
+			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrGameEndRound, new EventManager.PayloadEventListenerCallBack(this.OnSvrGameEndRound), -1, null);
 			EventManager.GetInst().ListenPayloadEvent(this.eventListener, SplendorGameEvent.SvrGameEnd, new EventManager.PayloadEventListenerCallBack(this.OnSvrGameEnd), -1, null);
 			EventManager.GetInst().ListenNetEvent(this.eventListener, ProtoMessageID.SkipNotify, SkipNotify.Parser, new EventManager.NetEventListenerCallback(this.OnSvrSkip), null);
 			EventManager.GetInst().ListenEvent(this.eventListener, SplendorGameEvent.CliExitGameUi, delegate(Dictionary<string, object> param)
@@ -176,7 +176,7 @@ namespace Splendor
 			UIManager.GetInst().PushPopup<EndPopup>(new EndPopupUIFactory(), param, PopupAniType.None);
 		}
 
-		private void OnSvrGameEndRoung(object obj)
+		private void OnSvrGameEndRound(object obj)
 		{
 			this.ui.endRoundTxt.gameObject.SetActive(true);
 			this.ui.endRoundTxt.text = LocalizationManager.GetString("txt_end_round");

@@ -141,7 +141,7 @@ namespace Splendor
 
         private void StartWaitDialog(Dictionary<string, object> param)
         {
-            PlayAni(new WatiDialogAni(this));
+            PlayAni(new WaitDialogAni(this));
         }
 
         private void EndWaitDialog(Dictionary<string, object> param)
@@ -171,12 +171,12 @@ namespace Splendor
 
         public void SetCanConfirm(bool canConfirm)
         {
-            operateArea.SetCanComfirm(canConfirm);
+            operateArea.SetCanConfirm(canConfirm);
         }
 
-        public void SetCanCancel(bool canCacncel)
+        public void SetCanCancel(bool canCancel)
         {
-            operateArea.SetCanCancel(canCacncel);
+            operateArea.SetCanCancel(canCancel);
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace Splendor
                 {
                     // ResItems must already exist here, because the local player's counts are
                     // written into them.
-                    LoadSeleInitInfo(info);
+                    LoadSelfInitInfo(info);
                 }
             }
             
@@ -308,7 +308,7 @@ namespace Splendor
             StartCoroutine(DoGameInit(foodElements, boardFoodCards, playerList, nobles));
         }
 
-        private void LoadSeleInitInfo(GamePlayerInfo gamePlayerInfo)
+        private void LoadSelfInitInfo(GamePlayerInfo gamePlayerInfo)
         {
             foreach (var eleNum in gamePlayerInfo.FoodElements)
             {

@@ -77,7 +77,7 @@ namespace Splendor
 			var robotObj = new GameObject();
 			robotObj.name = "Robot_" + gamePlayerInfo.PlayerInfo.PlayerId;
 			var robotScript = robotObj.AddComponent<GameRobot>();
-			robotScript.RobotConfit = robotConfig;
+			robotScript.RobotConfig = robotConfig;
 			robotScript.Type = gamePlayerInfo.PlayerInfo.PlayerId;
 			robotScript.Init(gamePlayerInfo.PlayerInfo.PlayerId, gameInfo);
 			gameObjects.Add(robotObj);

@@ -74,7 +74,7 @@ namespace Splendor
 			else
 			{
 				Debug.Log(" ---------- ");
-				bestRobot.PrintConfit();
+				bestRobot.PrintConfig();
 				Debug.Log(" ---------- ");
 			}
 		}

@@ -14,7 +14,7 @@ namespace Splendor
         public override void Enter0(SplendorGameUI ui)
         {
             ui.GetOperateArea().SetCanCancel(false);
-            ui.GetOperateArea().SetCanComfirm(false);
+            ui.GetOperateArea().SetCanConfirm(false);
             ui.GetOperateArea().HideFoodOperArea();
         }
     }

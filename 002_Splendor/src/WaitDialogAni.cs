@@ -12,10 +12,10 @@ namespace Splendor
     /// Animation wrapper with no play logic of its own; all behaviour comes from the base
     /// constructor arguments.
     /// </summary>
-    public class WatiDialogAni: UIAnimation
+    public class WaitDialogAni: UIAnimation
     {
 
-        public WatiDialogAni(SplendorGameUI ui): 
+        public WaitDialogAni(SplendorGameUI ui): 
             base(ui, UIPriority.Animation, true)
         {
 

@@ -8,7 +8,7 @@ namespace Splendor
     /// Two different elements are held. Only stacks of kinds not yet picked stay clickable, and the
     /// next pick always finishes.
     /// </summary>
-    public class SelectTowDiffEleStatus : UiOperateStatus
+    public class SelectTwoDiffEleStatus : UiOperateStatus
     {
         public override void Enter0(SplendorGameUI ui)
         {
